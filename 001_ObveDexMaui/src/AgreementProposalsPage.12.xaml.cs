@@ -1,0 +1,39 @@
+using ObveDex.Maui.ViewModels;
+using ObveDex.Maui.Views;
+
+namespace ObveDex.Maui;
+
+public partial class AgreementProposalsPage : ContentPageBase
+{
+	private static DataTemplate CreateArticleItemTemplate()
+	{
+		return new DataTemplate(() =>
+		{
+			var nameEntry = new Entry();
+			nameEntry.SetBinding(Entry.TextProperty, nameof(ArticleItemViewModel.Name), BindingMode.TwoWay);
+			nameEntry.SetBinding(View.MarginProperty, nameof(ArticleItemViewModel.MarginBinding));
+			nameEntry.SetBinding(Entry.TextColorProperty, nameof(ArticleItemViewModel.TextColor));
+			nameEntry.SetBinding(SemanticProperties.DescriptionProperty, nameof(ArticleItemViewModel.AgreementExpandedAccessibility));
+
+			var valueEntry = new Entry();
+			valueEntry.SetBinding(View.MarginProperty, nameof(ArticleItemViewModel.MarginBinding));
+			valueEntry.SetBinding(Entry.TextProperty, nameof(ArticleItemViewModel.Value), BindingMode.TwoWay);
+			valueEntry.SetBinding(Entry.TextColorProperty, nameof(ArticleItemViewModel.TextColor));
+
+			var unitEntry = new Entry();
+			unitEntry.SetBinding(View.MarginProperty, nameof(ArticleItemViewModel.MarginBinding));
+			unitEntry.SetBinding(Entry.TextProperty, nameof(ArticleItemViewModel.ArticleUnit), BindingMode.TwoWay);
+			unitEntry.SetBinding(Entry.TextColorProperty, nameof(ArticleItemViewModel.TextColor));
+
+			return new StackLayout
+			{
+				Children =
+				{
+					nameEntry,
+					valueEntry,
+					unitEntry
+				}
+			};
+		});
+	}
+}

@@ -1,0 +1,7 @@
+using ObveDex.Maui.Views;
+
+namespace ObveDex.Maui;
+
+public partial class AgreementSubscribePage : ContentPageBase
+{
+}

@@ -1,0 +1,5 @@
+namespace ObveDex.Maui.Controls;
+
+public class BorderlessEntry : Entry
+{
+}

@@ -1,0 +1,9 @@
+namespace ObveDex.Maui.Controls;
+
+public partial class PurpleButton : StandardButton
+{
+    public PurpleButton()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace ObveDex.Maui.Controls;
+
+public partial class RedButton : StandardButton
+{
+	public RedButton()
+	{
+		InitializeComponent();
+	}
+}

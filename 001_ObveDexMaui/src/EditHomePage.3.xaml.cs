@@ -1,0 +1,44 @@
+using Microsoft.Maui.Controls;
+using ObveDex.Maui.Controls;
+using ObveDex.Maui.ViewModels;
+using ObveDex.Maui.Views;
+
+namespace ObveDex.Maui
+{
+    public partial class EditHomePage : ContentPageBase
+    {
+        public EditHomePage(EditHomePageViewModel viewModel)
+		{
+			var vm = viewModel;
+			BindingContext = vm;
+
+			InitializeComponent();
+			WireControls();
+
+			EditDataTemplate.LoadDataTemplate = () =>
+			{
+				var stackLayout = new StackLayout();
+
+				var swicthWidget = new SwitchWidget();
+
+				swicthWidget.SetBinding(SwitchWidget.IsToggledProperty, new Binding(nameof(EditWidgetItemViewModel.IsToggled)));
+				swicthWidget.SetBinding(SwitchWidget.ShowValueProperty, new Binding(nameof(EditWidgetItemViewModel.ShowValue)));
+				swicthWidget.SetBinding(SwitchWidget.IconProperty, new Binding(nameof(EditWidgetItemViewModel.Icon)));
+				swicthWidget.SetBinding(SwitchWidget.LogoProperty, new Binding(nameof(EditWidgetItemViewModel.Logo)));
+				swicthWidget.SetBinding(SwitchWidget.ShowLogoProperty, new Binding(nameof(EditWidgetItemViewModel.ShowLogo)));
+				swicthWidget.IconFamily = "FontAwesome6Pro";
+				swicthWidget.SetBinding(SwitchWidget.ValueProperty, new Binding(nameof(EditWidgetItemViewModel.Value)));
+				swicthWidget.SetBinding(SwitchWidget.UnitProperty, new Binding(nameof(EditWidgetItemViewModel.Unit)));
+				swicthWidget.SetBinding(SwitchWidget.TextTitleProperty, new Binding(nameof(EditWidgetItemViewModel.TextTitle)));
+				swicthWidget.SetBinding(SwitchWidget.TextDescriptionProperty, new Binding(nameof(EditWidgetItemViewModel.TextDescription)));
+				swicthWidget.SetBinding(SwitchWidget.IsNotGrayProperty, new Binding(nameof(EditWidgetItemViewModel.IsNotGray)));
+				swicthWidget.SetBinding(SwitchWidget.ClickCommandProperty, new Binding("BindingContext.ToggleWidgetCommand",
+					source: FindByName("EditHomePageRoot")));
+				swicthWidget.SetBinding(SwitchWidget.ClickCommandParameterProperty, new Binding("."));
+				stackLayout.Children.Add(swicthWidget);
+
+				return stackLayout;
+			};
+		}
+    }
+}

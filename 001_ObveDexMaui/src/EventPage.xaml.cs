@@ -1,0 +1,11 @@
+using ObveDex.Maui.ViewModels;
+using ObveDex.Maui.Views;
+
+namespace ObveDex.Maui;
+public partial class EventPage : ContentPageBase
+{
+    public EventPage()
+    {
+        InitializeComponent();
+    }
+}

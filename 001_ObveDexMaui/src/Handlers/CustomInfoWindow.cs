@@ -1,0 +1,5 @@
+namespace ObveDex.Maui.Handlers;
+
+public class CustomInfoWindow
+{
+}

@@ -1,0 +1,19 @@
+namespace ObveDex.Maui;
+
+using ObveDex.Maui.ViewModels;
+using ObveDex.Maui.Views;
+
+public partial class InvoicesPage : ContentPageBase
+{
+    public InvoicesPage(InvoicesViewModel viewModel)
+    {
+        InitializeComponent();
+
+        BindingContext = viewModel;
+    }
+
+    protected override void OnNavigatedTo(NavigatedToEventArgs args)
+    {
+        base.OnNavigatedTo(args);
+    }
+}

@@ -1,0 +1,45 @@
+using ObveDex.Utilities;
+using ObveDex.ViewModels;
+using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObveDex
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AgreementProposalsPage : ContentPage
+    {
+        private static DataTemplate CreateArticleItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var grid = new Grid
+                {
+                    Padding = new Thickness(10, 0, 10, -6)
+                };
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(60, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(40, GridUnitType.Star) });
+
+                var nameLabel = new Label
+                {
+                    FontSize = 14
+                };
+                nameLabel.SetBinding(Label.TextProperty, nameof(ArticleItemViewModel.Name));
+                nameLabel.SetBinding(Label.TextColorProperty, nameof(ArticleItemViewModel.TextColor));
+                grid.Children.Add(nameLabel);
+
+                var vatLabel = new Label
+                {
+                    FontSize = 14,
+                    HorizontalTextAlignment = TextAlignment.End
+                };
+                Grid.SetColumn(vatLabel, 1);
+                vatLabel.SetBinding(Label.TextProperty, nameof(ArticleItemViewModel.VatValue));
+                vatLabel.SetBinding(Label.TextColorProperty, nameof(ArticleItemViewModel.TextColor));
+                grid.Children.Add(vatLabel);
+
+                return grid;
+            });
+        }
+    }
+}

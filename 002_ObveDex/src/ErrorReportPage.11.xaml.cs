@@ -1,0 +1,12 @@
+using ObveDex.Services;
+using ObveDex.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObveDex
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ErrorReportPage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ObveDex.Core.Interfaces.Services;
+
+public interface IPushCancel
+{
+	void CancelPush();
+}

@@ -1,0 +1,7 @@
+namespace ObveDex.Core.Interfaces.Services;
+
+public interface IRefreshDstService
+{
+	void Run();
+	Task<bool> TryRenewAsync();
+}

@@ -1,0 +1,7 @@
+namespace ObveDex.Core.Interfaces.Services;
+
+public interface ISetStatusBarColorService
+{
+	void SetLightTheme();
+	void SetDarkTheme();
+}

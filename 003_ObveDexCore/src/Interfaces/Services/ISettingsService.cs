@@ -1,0 +1,8 @@
+namespace ObveDex.Core.Interfaces.Services;
+
+public interface ISettingsService
+{
+	void OpenSettings();
+
+	bool CanOpenBankId();
+}

@@ -1,0 +1,8 @@
+namespace ObveDex.Core.Models.AppItems
+{
+    public enum LoginMethod
+    {
+        UserCredentials,
+        BankId
+    }
+}

@@ -1,0 +1,8 @@
+namespace ObveDex.Core.Models.AppItems.MapItems;
+
+public enum PlacemarkStatus
+{
+	Solved,
+	Error,
+	Maintenance
+}

@@ -1,0 +1,9 @@
+namespace ObveDex.Core.Models.AppItems;
+
+public enum PopupDialog
+{
+	NoConsumptionDataExternalUser,
+	NoConsumptionDataGeneral,
+	HoursNotAvailableForService,
+
+}

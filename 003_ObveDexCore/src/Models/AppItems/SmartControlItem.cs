@@ -1,0 +1,6 @@
+namespace ObveDex.Core.Models.AppItems;
+
+public class SmartControlItem
+{
+    public string Url { get; set; }
+}

@@ -1,0 +1,11 @@
+namespace ObveDex.Core.Models.Enums;
+
+public enum AgreementIconType
+{
+	Unknown,
+	Elhandel,
+	Elnat,
+	Fjarrvarme,
+	FjarrvarmeService,
+	ElhandelProduktion
+}

@@ -1,0 +1,8 @@
+namespace ObveDex.Core.Models.Enums;
+
+public enum  CustomerConsentviceType
+{
+	NotSet,
+	Checkbox,
+	BankIdSign
+}

@@ -1,0 +1,8 @@
+namespace ObveDex.Core.Models.Enums;
+
+public enum DeviceType
+{
+	Unknown,
+	Android,
+	IOS
+}

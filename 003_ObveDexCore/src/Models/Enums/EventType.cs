@@ -1,0 +1,10 @@
+namespace ObveDex.Core.Models.Enums;
+
+public enum EventType
+{
+	OperatingInfo,
+	Monitor,
+	Insights,
+	EnergyAdvice,
+	Anomalies
+}

@@ -1,0 +1,7 @@
+namespace ObveDex.Core.Models.Enums;
+
+public enum LoginMethod
+{
+	UserCredentials,
+	BankId
+}

@@ -1,0 +1,9 @@
+namespace ObveDex.Core.Models.Enums;
+
+public enum SIDataType
+{
+	None,
+	SingleSelect,
+	MultipleSelect,
+	Number
+}

@@ -1,0 +1,9 @@
+namespace ObveDex.Core.Models.Enums;
+
+public enum WidgetCategory
+{
+	Common,
+	Helkoll,
+	SmartControl,
+	Production
+}

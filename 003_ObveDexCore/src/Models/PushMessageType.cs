@@ -1,0 +1,8 @@
+namespace ObveDex.Core.Models;
+
+public enum PushMessageType
+{
+	Misc,
+	Driftmeddelanden,
+	Bevakning
+}

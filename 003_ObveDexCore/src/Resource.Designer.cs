@@ -1,0 +1,6 @@
+namespace ObveDex.Core
+{
+    public class Resource : global::_Microsoft.Android.Resource.Designer.Resource
+    {
+    }
+}

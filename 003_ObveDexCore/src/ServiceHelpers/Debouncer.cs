@@ -1,0 +1,38 @@
+/*
+ * Runs only the most recent action, once a set interval passes with no new Debounce call; each
+ * call replaces the pending action and restarts the timer.
+ */
+using System;
+using System.Timers;
+using Timer = System.Timers.Timer;
+
+namespace ObveDex.Core.ServiceHelpers;
+
+public class Debouncer
+{
+    private Timer _timer;
+    private Action _action;
+    private double _interval;
+
+    public Debouncer(double intervalMilliseconds)
+    {
+        _interval = intervalMilliseconds;
+        _timer = new Timer(intervalMilliseconds);
+        _timer.Elapsed += OnElapsed;
+    }
+
+    public void Debounce(Action action)
+    {
+        _action = action;
+        _timer.Stop();
+        _timer.Start();
+    }
+
+    private void OnElapsed(object sender, ElapsedEventArgs e)
+    {
+        // Stopping the repeating timer makes it fire once per burst; the action runs on a timer
+        // thread, not on the caller's thread.
+        _timer.Stop();
+        _action();
+    }
+}

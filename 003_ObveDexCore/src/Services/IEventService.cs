@@ -1,0 +1,6 @@
+namespace ObveDex.Core.Services;
+
+public interface IEventService
+{
+	Task SyncEvents();
+}

@@ -1,0 +1,8 @@
+using AndroidX.Core.Content;
+
+namespace ObveDex.Droid
+{
+    public class GenericFileProvider : FileProvider
+    {
+    }
+}
