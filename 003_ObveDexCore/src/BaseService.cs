@@ -325,8 +325,8 @@ namespace ObveDex.Core
 
         protected async Task<bool> MakeSilentLoginAsync()
         {
-            var email = await SecureRepository.Current.LoadAsync<string>();
-            var pinCode = await SecureRepository.Current.LoadAsync<string>("Pincode");
+            var email = await SecureRepository.Current.LoadAsync<string>("Username");
+            var pinCode = await SecureRepository.Current.LoadAsync<string>("Password");
 
             try
             {
@@ -340,7 +340,7 @@ namespace ObveDex.Core
                 if (user.LoginMethod == LoginMethod.BankId)
                 {
                     throw new SessionExpiredException($"Session for BankID has expired");
-                } else if (user.LoginMethod == LoginMethod.Email)
+                } else if (user.LoginMethod == LoginMethod.UserCredentials)
                 {
 
                     var dto = await LoginService.Current.SilentLoginAsync(email, pinCode);
@@ -365,7 +365,7 @@ namespace ObveDex.Core
         }
         protected static string GetUrl(string method)
         {
-            return "https://appservices1.example/00000000-0000-0000-0000-000000000000" + method;
+            return (Environment.GetEnvironmentVariable("OBVEDEX_BACKEND_URL") ?? "https://appservices1.example/00000000-0000-0000-0000-000000000000") + method;
         }
     }
 }

@@ -132,7 +132,7 @@ public static class Mapper
             Email = userDto.Email,
             UserId = userDto.UserId,
             UserFullname = userDto.UserFullname,
-            LoginMethod = userDto.LoginBankID ? LoginMethod.BankID : LoginMethod.Manual,
+            LoginMethod = userDto.LoginBankID ? LoginMethod.BankId : LoginMethod.UserCredentials,
             ShowSmartControl = userDto.ShowSmartControl,
             SmartControlConsentviceType = userDto.SmartControlConsentviceType,
             ShowSmartInsights = userDto.ShowSmartInsights,

@@ -23,4 +23,24 @@ public partial class EventService : BaseService, IEventService
     {
         await this.SyncEvents();
     }
+
+    /// <summary>
+    /// Fetches the events of the signed-in user (triggered monitors and operating information);
+    /// nothing is fetched before a subscription is chosen, and failures are logged.
+    /// </summary>
+    public async Task SyncEvents()
+    {
+        if (subscriptionService.CurrentSubscription == SubscriptionService.EmptySubscription)
+            return;
+
+        try
+        {
+            await monitorService.SyncMonitorTriggedItemsAsync();
+            await operatingInfoService.SyncOperatingInfoAsync();
+        }
+        catch (Exception ex)
+        {
+            loggerService.LogException(ex, GetType().ToString());
+        }
+    }
 }

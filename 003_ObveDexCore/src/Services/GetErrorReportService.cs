@@ -169,7 +169,7 @@ public class GetErrorReportService : BaseService, IGetErrorReportService
                 ServiceItems = servicesArray
             };
             var errorOptions = await MakeRequestAsync<List<ErrorOptionDto>>
-                (url: GetUrl("/Failure/errormyplacefa6"), HttpMethod.Post, JsonBody: credentials, ParseType.JSON);
+                (url: GetUrl("/Failure/errormyplacefa6"), HttpMethod.Post, param: credentials, ParseType.JSON);
 
             return errorOptions.Select(x => Mapper.ToErrorOptionItem(x));
         }
@@ -187,7 +187,7 @@ public class GetErrorReportService : BaseService, IGetErrorReportService
 			Token = token,
 		};
 		var errorOptions = await MakeRequestAsync<List<ErrorOptionDto>>
-            (url: GetUrl("/Failure/errorotherplacefa6"), HttpMethod.Post, JsonBody: credentials, ParseType.JSON);
+            (url: GetUrl("/Failure/errorotherplacefa6"), HttpMethod.Post, param: credentials, ParseType.JSON);
 
         return errorOptions.Select(x => Mapper.ToErrorOptionItem(x));
     }

@@ -26,7 +26,7 @@ public class GetNotificationTopicsService : BaseService, IGetNotificationTopicsS
             };
 
             var topics = await MakeRequestAsync<List<string>>
-                (url: GetUrl("/notification/topics"), HttpMethod.Post, JsonBody: topicReferenceRequest, ParseType.JSON);
+                (url: GetUrl("/notification/topics"), HttpMethod.Post, param: topicReferenceRequest, ParseType.JSON);
             return topics;
         }
         catch (Exception ex)
@@ -50,7 +50,7 @@ public class GetNotificationTopicsService : BaseService, IGetNotificationTopicsS
             };
 
             return await MakeRequestAsync<SetOutputResponseDto>
-                (url: GetUrl("/notification/senddeviceinfo"), HttpMethod.Post, JsonBody: credentials, ParseType.JSON);
+                (url: GetUrl("/notification/senddeviceinfo"), HttpMethod.Post, param: credentials, ParseType.JSON);
         }
         catch (Exception ex)
         {
@@ -71,7 +71,7 @@ public class GetNotificationTopicsService : BaseService, IGetNotificationTopicsS
             };
 
             return await MakeRequestAsync<bool>
-                (GetUrl("/notification/deletedeviceinfo"), HttpMethod.Post, JsonBody: credentials, ParseType.JSON);
+                (GetUrl("/notification/deletedeviceinfo"), HttpMethod.Post, param: credentials, ParseType.JSON);
         }
         catch (Exception ex)
         {

@@ -53,7 +53,7 @@ public class InvoiceService : BaseService, IInvoiceService
 				InvoiceNo = invoiceNr
 			};
 			var data = await MakeRequestAsync<byte[]>
-                (url: GetUrl("/invoice/pdf"), HttpMethod.Post, JsonBody: credentials, ParseType.BYTES);
+                (url: GetUrl("/invoice/pdf"), HttpMethod.Post, param: credentials, ParseType.BYTES);
 
             if (!localFileSystemService.Exists("Invoices"))
             {
@@ -77,7 +77,7 @@ public class InvoiceService : BaseService, IInvoiceService
 			Months = months,
         };
 		var invoiceDtos = await MakeRequestAsync<List<InvoiceDto>>
-            (url: GetUrl("/Invoice/all"), method: HttpMethod.Post, JsonBody: credentials, parseType: ParseType.JSON);
+            (url: GetUrl("/Invoice/all"), httpMethod: HttpMethod.Post, param: credentials, parseType: ParseType.JSON);
 
         var invoices = new List<InvoiceItem>();
         foreach (var item in invoiceDtos)
@@ -99,7 +99,7 @@ public class InvoiceService : BaseService, IInvoiceService
             Months = months,
         };
         var invoiceDtos = await MakeRequestAsync<List<InvoiceDto>>
-            (url: GetUrl("/Invoice/byaddress"), method: HttpMethod.Post, JsonBody: credentials, parseType: ParseType.JSON);
+            (url: GetUrl("/Invoice/byaddress"), httpMethod: HttpMethod.Post, param: credentials, parseType: ParseType.JSON);
 
         var invoices = new List<InvoiceItem>();
         foreach (var item in invoiceDtos)

@@ -21,8 +21,14 @@ public class LoginService : BaseService, ILoginService
 	private readonly ISubscriptionService _subscriptionService;
 	private readonly IRefreshDstService _refreshDstService;
 
+	/// <summary>
+	/// The last instance made, through which BaseService logs in again when the token has expired.
+	/// </summary>
+	public static LoginService Current { get; private set; }
+
 	public LoginService(ISubscriptionService subscriptionService, IRefreshDstService refreshDstService, IHttpClientFactory httpClientFactory) : base(httpClientFactory)
 	{
+		Current = this;
 		_subscriptionService = subscriptionService;
 		_refreshDstService = refreshDstService;
 	}
@@ -68,6 +74,20 @@ public class LoginService : BaseService, ILoginService
 		_refreshDstService.Run();
 
 		return true;
+	}
+
+	/// <summary>
+	/// Logs in again with the stored username and password and stores the new token; null when the
+	/// server refuses them.
+	/// </summary>
+	public async Task<UserDto> SilentLoginAsync(string username, string password)
+	{
+		var user = await MakeRequestAsync<UserDto>(GetUrl("/Login"), HttpMethod.Post, new { username, password }, updateDst: false);
+		if (user == null || !string.IsNullOrEmpty(user.ErrDescription))
+			return null;
+
+		await SecureRepository.Current.SaveAsync("Token", user.Dst);
+		return user;
 	}
 
 	public async Task<bool> LoginLastUserAsync()

@@ -21,7 +21,7 @@ public class MapService : BaseService, IMapService
 		{
 			// Appending the local time makes the URL differ for requests made in different
 			// seconds.
-			var url = "https://driftinfo.example/outages/XMLimport/geoms.xml?u=" +
+			var url = (Environment.GetEnvironmentVariable("OBVEDEX_OUTAGEMAP_URL") ?? "https://driftinfo.example") + "/outages/XMLimport/geoms.xml?u=" +
 			          DateTime.Now.ToString("s"); // "s" är yyyy-MM-ddTHH:mm:ss
 			var mapData = await MakeRequestAsync<kml>(url, HttpMethod.Get, null, ParseType.XML);
 			var item = Mapper.ToMapDataItem(mapData);

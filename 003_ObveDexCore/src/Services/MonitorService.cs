@@ -122,7 +122,7 @@ public class MonitorService(ISubscriptionService subscriptionService, IHttpClien
 		var monitorDtos = await MakeRequestAsync<List<MonitorDto>>(
 			url: GetUrl("/monitor/getall"),
 			httpMethod: HttpMethod.Post,
-			postObject: credentials
+			param: credentials
 		);
 
 		var monitors = new List<MonitorItem>(monitorDtos.Select(x => Mapper.ToMonitorItem(x)));
@@ -142,7 +142,7 @@ public class MonitorService(ISubscriptionService subscriptionService, IHttpClien
 		var monitorDtos = await MakeRequestAsync<List<MonitorDto>>(
 			url: GetUrl("/monitor/get"),
 			httpMethod: HttpMethod.Post,
-			postObject: credentials
+			param: credentials
 		);
 
 		var monitors = new List<MonitorItem>(monitorDtos.Select(x => Mapper.ToMonitorItem(x)));
@@ -173,7 +173,7 @@ public class MonitorService(ISubscriptionService subscriptionService, IHttpClien
 		var monitorDto = await MakeRequestAsync<SetOutputResponseDto>(
 			url: GetUrl("/monitor/set"),
 			httpMethod: HttpMethod.Post,
-			postObject: credentials
+			param: credentials
 		);
 
 		if (monitorDto.IsSaved && string.IsNullOrWhiteSpace(monitorDto.Message))
@@ -246,7 +246,7 @@ public class MonitorService(ISubscriptionService subscriptionService, IHttpClien
 			var monitorTriggedDto = await MakeRequestAsync<List<MonitorTriggedDto>>(
 				url: GetUrl("/monitor/getalltrigged"),
 				httpMethod: HttpMethod.Post,
-				postObject: credentials
+				param: credentials
 			);
 
 			var triggedMonitors = new List<MonitorTriggedItem>(

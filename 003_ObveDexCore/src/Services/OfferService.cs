@@ -29,7 +29,7 @@ public class OfferService(IHttpClientFactory httpClientFactory) : BaseService(ht
 		var offerDtos = await MakeRequestAsync<List<OfferProductDto>>(
 			url: GetUrl("/OfferProduct/allv3"),
 			httpMethod: HttpMethod.Post,
-			postObject: credentials
+			param: credentials
 		);
 
 		List<OfferProductItem> offers = [];

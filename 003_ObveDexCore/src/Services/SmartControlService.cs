@@ -6,7 +6,6 @@ using ObveDex.Core.Models.AppItems.SmartControlItems;
 using ObveDex.Core.Models.Dtos;
 using ObveDex.Core.Models.Dtos.SmartControlDtos;
 using ObveDex.Core.Models.Enums;
-using ObveDex.Core.Repositories;
 using ObveDex.Core.Services;
 using System.Net.Http;
 

@@ -1,5 +1,4 @@
 using ObveDex.Core.Interfaces.Services;
-using ObveDex.Core.Models.Api;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.AppItems.SmartInsightsItems;
 using ObveDex.Core.Models.Dtos;
@@ -27,7 +26,7 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
 
         var httpCode = await MakeRequestAsync<int?>(
             url: GetUrl("/smartinsights/completionhomeprofile"),
-            method: HttpMethod.Post,
+            httpMethod: HttpMethod.Post,
             credentials,
             ParseType.JSON);
 
@@ -42,7 +41,7 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
 
         var updatedHomeProfileDto = await MakeRequestAsync<HomeProfileDto>(
             url: GetUrl("/smartinsights/updatehomeprofile"),
-            method: HttpMethod.Post,
+            httpMethod: HttpMethod.Post,
             credentials,
             ParseType.JSON);
 
@@ -60,7 +59,7 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
 
         var homeProfileDto = await MakeRequestAsync<HomeProfileDto>(
             url: GetUrl("/smartinsights/homeprofile"),
-            method: HttpMethod.Post,
+            httpMethod: HttpMethod.Post,
             credentials,
             ParseType.JSON);
 
@@ -82,7 +81,7 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
 
         var categoriesDtos = await MakeRequestAsync<EnergyUsageCategoriesDto>(
             url: GetUrl("/smartinsights/energyusagecategories"),
-            method: HttpMethod.Post,
+            httpMethod: HttpMethod.Post,
             credentials,
             ParseType.JSON);
 
@@ -109,7 +108,7 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
 
         var dto = await MakeRequestAsync<CompareForecastSimilarHomeDto>(
             url: GetUrl("/smartinsights/compforecastsimilarhomes"),
-            method: HttpMethod.Post,
+            httpMethod: HttpMethod.Post,
             credentials,
             ParseType.JSON);
 
@@ -138,7 +137,7 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
 
         var updatedAdviceDto = await MakeRequestAsync<EnergyAdviceDto>(
             url: GetUrl("/smartinsights/updateenergyadvice"),
-            method: HttpMethod.Post,
+            httpMethod: HttpMethod.Post,
             credentials,
             ParseType.JSON);
 
@@ -220,7 +219,7 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
 
                     var energyAdvisorDto = await MakeRequestAsync<EnergyAdvisorDto>(
                         url: GetUrl("/smartinsights/energyadvisor"),
-                        method: HttpMethod.Post,
+                        httpMethod: HttpMethod.Post,
                         credentials,
                         ParseType.JSON);
 
@@ -275,7 +274,7 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
 
         var status = await MakeRequestAsync<SIConnectStatusType>(
             url: GetUrl("/smartinsights/serviceconnectstatus"),
-            method: HttpMethod.Post,
+            httpMethod: HttpMethod.Post,
             credentials,
             ParseType.JSON);
 
@@ -300,7 +299,7 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
 
         var status = await MakeRequestAsync<SetOutputResponseDto>(
             url: GetUrl("/smartinsights/setserviceconsentvice"),
-            method: HttpMethod.Post,
+            httpMethod: HttpMethod.Post,
             credentials,
             ParseType.JSON);
 

@@ -1,4 +1,3 @@
-using ObveDex.Core.Data;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.Dtos;

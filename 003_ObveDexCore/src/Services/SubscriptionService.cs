@@ -1,6 +1,4 @@
-using ObveDex.Core.Data;
 using ObveDex.Core.Exceptions;
-using ObveDex.Core.Interfaces.Repositories;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.Dtos;
@@ -13,6 +11,7 @@ public class SubscriptionService : BaseService, ISubscriptionService
 	public List<SubscriptionItem> SubscriptionsFromLastSync { get; set; } = new();
 	public SubscriptionItem CurrentSubscription { get; private set; } = EmptySubscription;
 	public static SubscriptionItem EmptySubscription { get; set; } = new() { Name = "Empty" };
+	SubscriptionItem ISubscriptionService.EmptySubscription => EmptySubscription;
 
 	public event ISubscriptionService.SubscriptionChangedEventHandler? CurrentSubscriptionChanged;
 	public event EventHandler<DateTime>? SelectedDateChanged;

@@ -8,11 +8,9 @@
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using ObveDex.Core.Extensions;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.Dtos;
-using ObveDex.Core.Services.Background;
 
 namespace ObveDex.Core.Services
 {

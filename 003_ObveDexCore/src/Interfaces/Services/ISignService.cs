@@ -8,7 +8,7 @@ public interface ISignService
 {
 	Task<bool> SignUserCredentialsAsync(string username, string password);
 	Task<BankIdSignInfoDto> SignBankIdAsync(string signText);
-	Task<BankIdSignStatusDto> CompleteSignWithBankIdAsync(string autostartToken, string bankIdOrderRef, string signText, string responseDate);
+	Task<BankIdSignStatusDto> CompleteSignWithBankIdAsync(string autostartToken, string bankIdOrderRef, string responseDate, string signText);
 	Task<BankIdSignStatusDto> CheckBankIdSignAsync(string bankIdOrderRef);
 	Task<string> GenerateSignQrCodeAsync(string autostartToken, string bankIdOrderRef, string responseDate);
 	Task<SignAgreementStatusItem?> SignOfferAsync(SourceType source, UtilityType utility, string subscriptionNr, SignAgreementItem signAgreement);

@@ -15,4 +15,5 @@ public interface ISubscriptionService
 	void SetCurrentSubscription(SubscriptionItem subscriptionItem);
 	void UpdateSelectedDate(DateTime selectedDate);
 	SubscriptionItem? CurrentSubscription { get; }
+	SubscriptionItem EmptySubscription { get; }
 }
