@@ -4,7 +4,6 @@
  * names are fixed text. The label, number-label and tag methods each switch on PeriodType to pick
  * a format, and IsBeforeThen truncates both dates to that period before comparing them.
  */
-using ObveDex.Core.Extensions;
 using ObveDex.Core.Models.Enums;
 
 namespace ObveDex.Maui;

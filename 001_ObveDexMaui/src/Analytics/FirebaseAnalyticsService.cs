@@ -1,4 +1,8 @@
+#if ANDROID
 using Firebase.Analytics;
+#else
+using Plugin.Firebase.Analytics;
+#endif
 
 namespace ObveDex.Maui.Analytics;
 
@@ -19,6 +23,7 @@ public class FirebaseAnalyticsService : IFirebaseAnalyticsService
 
     public void LogEvent(string eventId, IDictionary<string, string> parameters)
     {
+#if ANDROID
         FirebaseAnalytics firebaseAnalytics = FirebaseAnalytics.GetInstance(Android.App.Application.Context);
         if (parameters == null)
         {
@@ -34,6 +39,9 @@ public class FirebaseAnalyticsService : IFirebaseAnalyticsService
 
             firebaseAnalytics.LogEvent(eventId, bundle);
         }
+#else
+        CrossFirebaseAnalytics.Current.LogEvent(eventId, parameters?.ToDictionary(x => x.Key, x => (object)x.Value));
+#endif
     }
 
     public void LogEvent(Page page)

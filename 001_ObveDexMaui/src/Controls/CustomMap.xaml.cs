@@ -7,7 +7,7 @@ using Microsoft.Maui.Controls.Maps;
 
 namespace ObveDex.Maui.Controls;
 
-public class CustomMap : Map
+public class CustomMap : Microsoft.Maui.Controls.Maps.Map
 {
     List<CustomPin> customPins;
 

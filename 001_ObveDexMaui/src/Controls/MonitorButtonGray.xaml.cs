@@ -1,5 +1,3 @@
-using ObveDex.CoreBl.Auth.Entities;
-using ObveDex.CoreBl.Core.Entities;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 
 namespace ObveDex.Maui.Controls;

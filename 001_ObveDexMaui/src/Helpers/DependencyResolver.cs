@@ -9,7 +9,11 @@ public static class DependencyResolver
     {
         get
         {
+#if ANDROID
             return MauiApplication.Current.Services;
+#else
+            return IPlatformApplication.Current.Services;
+#endif
         }
     }
 }

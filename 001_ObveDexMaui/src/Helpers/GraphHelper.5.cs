@@ -8,7 +8,7 @@ using SkiaSharp;
 namespace ObveDex.Maui.Helpers
 {
     // Hjälpklass för att instansiera axlar för grafer i applikationen
-    internal static class GraphHelper
+    internal static partial class GraphHelper
     {
         internal static (Axis[], Axis[], Axis[], Axis[], Axis[], Axis[]) InstantiateAxesBarChart(bool compareWithSpotPricesActive, string noDataMessageEl, string noDataMessageFjarr,
           string noDataMessageProd, List<string> elChartLabels, List<string> fjarrVarmeChartLabels, List<string> prodChartLabels, SKColor labelColor, SKColor axisColor,

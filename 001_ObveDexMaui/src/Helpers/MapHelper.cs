@@ -1,4 +1,6 @@
+#if ANDROID
 using Android.Gms.Maps.Model;
+#endif
 using Microsoft.Maui.Devices.Sensors;
 using ObveDex.Maui.Controls;
 
@@ -7,6 +9,7 @@ namespace ObveDex.Maui.Helpers;
 public static class MapHelper
 {
     public static List<CustomPin> CustomPins { get; set; } = new List<CustomPin>();
+#if ANDROID
 
     public static CustomPin? GetCustomPin(Marker marker)
     {
@@ -79,4 +82,5 @@ public static class MapHelper
                 break;
         }
     }
+#endif
 }

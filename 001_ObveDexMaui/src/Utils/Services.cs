@@ -9,6 +9,10 @@ public static class Services
 
     public static IServiceProvider Current
     {
+#if ANDROID
         get => MauiApplication.Current.Services;
+#else
+        get => IPlatformApplication.Current.Services;
+#endif
     }
 }

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MvvmHelpers;
 using Newtonsoft.Json;
 using ObveDex.Core;
-using ObveDex.Core.DataStore.Logger.Models;
 using ObveDex.Core.Exceptions;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.Enums;
@@ -18,8 +16,7 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
-using Plugin.Firebase.Analytics;
-using CommunityToolkit.Mvvm.Input;
+using Microsoft.AppCenter.Crashes;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.AppItems.SmartInsightsItems;
 using ObveDex.Core.Services;
@@ -27,7 +24,7 @@ using ObveDex.Core.Services;
 
 namespace ObveDex.Maui.ViewModels
 {
-    public class BaseViewModel : INotifyPropertyChanged
+    public class BaseViewModel : CommunityToolkit.Mvvm.ComponentModel.ObservableObject
     {
         internal ISubscriptionService SubscriptionService
         {
@@ -92,23 +89,18 @@ namespace ObveDex.Maui.ViewModels
         {
         }
 
-        public void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string name = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-        }
-
         protected async Task<TResult> ExecuteRequestWithTryCatch<TResult>(Func<Task<TResult>> actionToExecute, bool showAlert, bool handleTimeout = false)
         {
             try
             {
                 return await actionToExecute();
             }
-            catch (BaseException ex) when (ex.ErrorCode == ErrorCodeType.LoggingOff)
+            catch (BaseException ex) when (ex.ErrorCode == ErrorCodeType.DSTException)
             {
                 // logout, showing error message.
-                await UserService.Instance.Logout();
+                await App.Logout();
 
-                AnalyticsService.Track("Logout", true);
+                Logger.LogEvent("Logout", GetType().Name);
 
                 ShowExceptionDialog(ex);
 
@@ -118,12 +110,11 @@ namespace ObveDex.Maui.ViewModels
             {
                 ShowExceptionDialog(exception);
 
-                if (CrashesService.IsEnabled && !(exception is ConnectionNotFoundException || exception is TimeoutException || exception is TaskCanceledException))
+                if (await Crashes.IsEnabledAsync() && !(exception is ConnectionNotFoundException || exception is TimeoutException || exception is TaskCanceledException))
                 {
-                    CrashesService.TrackError(exception, new Dictionary<string, string>
+                    Crashes.TrackError(exception, new Dictionary<string, string>
                     {
-                        { "Class", GetType()?.Name },
-                        { "Url", (exception as KeyValueResponseException)?.URI ?? "" }
+                        { "Class", GetType()?.Name }
                     });
                 }
 
@@ -137,12 +128,12 @@ namespace ObveDex.Maui.ViewModels
             {
                 await actionToExecute();
             }
-            catch (BaseException ex) when (ex.ErrorCode == ErrorCodeType.LoggingOff)
+            catch (BaseException ex) when (ex.ErrorCode == ErrorCodeType.DSTException)
             {
                 // logout, showing error message.
-                await UserService.Instance.Logout();
+                await App.Logout();
 
-                AnalyticsService.Track("Logout", true);
+                Logger.LogEvent("Logout", GetType().Name);
 
                 ShowExceptionDialog(ex);
             }
@@ -150,12 +141,11 @@ namespace ObveDex.Maui.ViewModels
             {
                 ShowExceptionDialog(exception);
 
-                if (CrashesService.IsEnabled && !(exception is ConnectionNotFoundException || exception is TimeoutException || exception is TaskCanceledException))
+                if (await Crashes.IsEnabledAsync() && !(exception is ConnectionNotFoundException || exception is TimeoutException || exception is TaskCanceledException))
                 {
-                    CrashesService.TrackError(exception, new Dictionary<string, string>
+                    Crashes.TrackError(exception, new Dictionary<string, string>
                     {
-                        { "Class", GetType()?.Name },
-                        { "Url", (exception as KeyValueResponseException)?.URI ?? "" }
+                        { "Class", GetType()?.Name }
                     });
                 }
             }
@@ -276,7 +266,7 @@ namespace ObveDex.Maui.ViewModels
 
                     switch (signFailedException.ErrorCode)
                     {
-                        case ErrorCodeType.BankIdSignNotValidPersonnoOnCustomer:
+                        case ErrorCodeType.SignPersonnrNotValidOnCustomer:
                             message = Resources.Strings.BankID_Sign_Not_Valid_Personno_On_Customer;
                             break;
                     }
@@ -401,7 +391,7 @@ namespace ObveDex.Maui.ViewModels
             try
             {
                 var smartInsightsService = DependencyResolver.Resolve<ISmartInsightsService>();
-                await ExecuteRequestWithTryCatch(() => smartInsightsService.SyncEnergyAdviceItemsAsync(currentSub?.Services.FirstOrDefault(x => x.ServiceType.Equals(ServiceType.SmartMetering))?.SubscriptionNr), showConnectionAlert);
+                await ExecuteRequestWithTryCatch(() => smartInsightsService.SyncEnergyAdviceItemsAsync(currentSub?.Services.FirstOrDefault(x => x.ServiceType.Equals(ServiceType.El))?.SubscriptionNr), showConnectionAlert);
                 showConnectionAlert = false;
 
                 var advices = await ExecuteRequestWithTryCatch(() => smartInsightsService.GetEnergyAdvisorAsync(SubscriptionService.CurrentSubscription.Services), showConnectionAlert);
@@ -439,8 +429,12 @@ namespace ObveDex.Maui.ViewModels
             {
                 var monitorService = DependencyResolver.Resolve<IMonitorService>();
 
-                var monitorItems = await ExecuteRequestWithTryCatch(() => monitorService.GetMonitorTriggedItemsAsync(SubscriptionService.CurrentSubscription.Services, 1, 3, requestForCacheRefresh), showConnectionAlert);
-                var allMonitorItems = await ExecuteRequestWithTryCatch(() => monitorService.GetMonitorTriggedItemsAsync(SubscriptionService.CurrentSubscription.Services, 1, 10000), showConnectionAlert);
+                var monitorItems = await ExecuteRequestWithTryCatch(async () =>
+                {
+                    if (requestForCacheRefresh) await monitorService.SyncMonitorTriggedItemsAsync();
+                    return await monitorService.GetAllMonitorTriggedItemsAsync();
+                }, showConnectionAlert);
+                var allMonitorItems = await ExecuteRequestWithTryCatch(() => monitorService.GetAllMonitorTriggedItemsAsync(), showConnectionAlert);
 
                 if (allMonitorItems?.Any(x => x.SubscriptionName.Equals(currentSub?.DisplayName)) == true)
                 {
@@ -474,7 +468,11 @@ namespace ObveDex.Maui.ViewModels
             try
             {
                 var infoService = DependencyResolver.Resolve<IOperatingInfoService>();
-                var items = await ExecuteRequestWithTryCatch(() => infoService.GetOperatingInfosAsync(SubscriptionService.CurrentSubscription.Services, requestForCacheRefresh), showConnectionAlert);
+                var items = await ExecuteRequestWithTryCatch(async () =>
+                {
+                    if (requestForCacheRefresh) await infoService.SyncOperatingInfoAsync();
+                    return await infoService.GetAllOperatingInfoAsync();
+                }, showConnectionAlert);
                 var getProjectedItems = items.Select(x => new OperatingInformationItemViewModel
                 {
                     Id = x.Id,
@@ -674,8 +672,6 @@ namespace ObveDex.Maui.ViewModels
         }
 
         public bool IsNotBusy => !IsBusy;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public bool CanChangeSubscription => this.SubscriptionService.SubscriptionsFromLastSync?.Count > 1;
 

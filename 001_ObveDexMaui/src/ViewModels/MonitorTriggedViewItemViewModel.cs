@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using ObveDex.Core.Models.AppItems;
-using PropertyChanged;
 
 namespace ObveDex.Maui.ViewModels;
 public class MonitorTriggedViewItemViewModel : INotifyPropertyChanged

@@ -43,10 +43,10 @@ public class ChartValueItem
 
 		switch (periodType)
 		{
-			case PeriodType.Day:
+			case PeriodType.Hour:
 				return Date.Value <= DateTime.Now;
-			case PeriodType.Week:
-				// Unlike Day, this drops the time of day: a point dated today at 18:00 and checked
+			case PeriodType.Day:
+				// Unlike Hour, this drops the time of day: a point dated today at 18:00 and checked
 				// at 10:00 fails for Day but passes here.
 				return new DateTime(Date.Value.Year, Date.Value.Month, Date.Value.Day) <= DateTime.Today;
 			case PeriodType.Month:

@@ -19,6 +19,13 @@ public class LineChart : BaseChart
     bool firstTimePositionIsSet;
     bool isSpotChart;
 
+    public LineChart()
+    {
+        EnableTouchEvents = true;
+        PaintSurface += LineChart_PaintSurface;
+        Touch += LineChart_Touch;
+    }
+
     public LineMode LineMode
     {
         get => lineMode;

@@ -3,8 +3,10 @@
  * result. ShowSimpleDialog draws the rows with DialogAdapter, bridges the click callback to a
  * TaskCompletionSource and awaits it, so the caller resumes with the chosen item's Id.
  */
+#if ANDROID
 using Android.App;
 using Android.Content;
+#endif
 using ObveDex.Core;
 
 namespace ObveDex.Maui.Platform.Services
@@ -13,6 +15,7 @@ namespace ObveDex.Maui.Platform.Services
     {
         public async Task<string> ShowSimpleDialog(string title, DialogItem[]? items, bool isCancelable)
         {
+#if ANDROID
             Activity? activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
             var listAdapter = new DialogAdapter(activity, global::Android.Resource.Layout.SelectDialogItem, global::Android.Resource.Id.Text1, items);
 
@@ -40,6 +43,10 @@ namespace ObveDex.Maui.Platform.Services
             var res = await taskCompletionSource.Task;
 
             return res;
+#else
+            var choice = await Application.Current.MainPage.DisplayActionSheet(title, isCancelable ? Resources.Strings.Gen_Cancel : null, null, items?.Select(x => x.Text).ToArray());
+            return items?.FirstOrDefault(x => x.Text == choice)?.Id ?? choice;
+#endif
         }
 
         public async Task<bool> ShowCheckboxDialog(string title, string content)

@@ -5,7 +5,6 @@
  * Move takes full paths as given, and GetStreamFromAssets reads from the packaged app assets.
  */
 using ObveDex.Core;
-using Android.App;
 
 namespace ObveDex.Maui.Platform.Services
 {
@@ -15,7 +14,11 @@ namespace ObveDex.Maui.Platform.Services
         {
         }
 
+#if ANDROID
         public string LocalStorage { get => Environment.GetFolderPath(Environment.SpecialFolder.UserProfile); }
+#else
+        public string LocalStorage { get => FileSystem.AppDataDirectory; }
+#endif
 
         public string GetLocalPath(params string[] paths)
         {
@@ -187,8 +190,12 @@ namespace ObveDex.Maui.Platform.Services
 
         public Stream GetStreamFromAssets(string path)
         {
+#if ANDROID
             var data = Android.App.Application.Context.Assets;
             return data.Open(path);
+#else
+            return FileSystem.OpenAppPackageFileAsync(path).GetAwaiter().GetResult();
+#endif
         }
     }
 }

@@ -6,7 +6,9 @@
  * is what both unsubscribe methods read later, so a later clean-up can reach topics the backend no
  * longer returns. Every method prints and swallows exceptions instead of throwing.
  */
+#if ANDROID
 using Firebase.Messaging;
+#endif
 
 
 using Plugin.Firebase.CloudMessaging;
@@ -41,7 +43,11 @@ namespace ObveDex.Maui.Platform.Services
                 {
                     foreach (string topic in topicsToListen)
                     {
+#if ANDROID
                         FirebaseMessaging.Instance.SubscribeToTopic(topic);
+#else
+                        await CrossFirebaseCloudMessaging.Current.SubscribeToTopicAsync(topic);
+#endif
                     }
 
                     // Saves the full fetched list, not just the chosen topics, and only when at
@@ -73,13 +79,21 @@ namespace ObveDex.Maui.Platform.Services
                 {
                     foreach (var oldTopic in oldTopics)
                     {
+#if ANDROID
                         FirebaseMessaging.Instance.UnsubscribeFromTopic(oldTopic);
+#else
+                        await CrossFirebaseCloudMessaging.Current.UnsubscribeFromTopicAsync(oldTopic);
+#endif
                     }
                 }
                 
                 foreach (string topic in topics)
                 {
+#if ANDROID
                     FirebaseMessaging.Instance.UnsubscribeFromTopic(topic);
+#else
+                    await CrossFirebaseCloudMessaging.Current.UnsubscribeFromTopicAsync(topic);
+#endif
                 }
             }
             catch (Exception e)
@@ -98,7 +112,11 @@ namespace ObveDex.Maui.Platform.Services
                 string selectedTopic = topics.Where(i => i.ToLower().EndsWith(topic.ToLower())).FirstOrDefault();
                 if (!String.IsNullOrEmpty(selectedTopic))
                 {
+#if ANDROID
                     FirebaseMessaging.Instance.SubscribeToTopic(selectedTopic);
+#else
+                    await CrossFirebaseCloudMessaging.Current.SubscribeToTopicAsync(selectedTopic);
+#endif
                     // Stores the whole fetched list, so a later UnsubscribeToTopicAsync can find
                     // this topic by its suffix.
                     await StorageRepository.Current.SaveAsync("Topics", topics.ToList());
@@ -122,7 +140,11 @@ namespace ObveDex.Maui.Platform.Services
                     string oldTopic = oldTopics.Where(i => i.ToLower().EndsWith(topic.ToLower())).FirstOrDefault();
                     if(!string.IsNullOrEmpty(oldTopic))
                     {
+#if ANDROID
                         FirebaseMessaging.Instance.UnsubscribeFromTopic(oldTopic);
+#else
+                        await CrossFirebaseCloudMessaging.Current.UnsubscribeFromTopicAsync(oldTopic);
+#endif
                     }
                 }
                 // Returns true whether or not a stored topic matched; false only when an exception

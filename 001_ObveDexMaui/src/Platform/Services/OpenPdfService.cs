@@ -3,14 +3,16 @@
  * external files folder, exposes the copy through a FileProvider content URI and starts a system
  * chooser for apps that handle its MIME type.
  */
+#if ANDROID
 using Android.App;
 using Android.Content;
 using Android.Net;
 using Android.Webkit;
 using Android.Widget;
 using AndroidX.Core.Content;
-using ObveDex.Core;
 using File = Java.IO.File;
+#endif
+using ObveDex.Core;
 
 namespace ObveDex.Maui.Platform.Services
 {
@@ -26,6 +28,7 @@ namespace ObveDex.Maui.Platform.Services
         public async Task View(PDFOpenContext context, params string[] paths)
         {
             string path = localFileSystemService.GetLocalPath(paths);
+#if ANDROID
 
             string extension = MimeTypeMap.GetFileExtensionFromUrl(path);
             // The type comes from the extension alone; for example "bill.PDF" is lowered to "pdf",
@@ -62,6 +65,9 @@ namespace ObveDex.Maui.Platform.Services
                 ex.Print();
                 Toast.MakeText(Android.App.Application.Context, "Saknar app på enheten som kan öppna filtypen", ToastLength.Long).Show();
             }
+#else
+            await Launcher.Default.OpenAsync(new OpenFileRequest("Välj app", new ReadOnlyFile(path)));
+#endif
         }
     }
 }

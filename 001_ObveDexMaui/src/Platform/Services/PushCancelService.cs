@@ -15,8 +15,10 @@ namespace ObveDex.Maui.Platform.Services
 
         public void CancelPush()
         {
+#if ANDROID
             Android.App.NotificationManager notificationManager = Android.App.NotificationManager.FromContext(Android.App.Application.Context);
             notificationManager.CancelAll();
+#endif
         }
 
     }

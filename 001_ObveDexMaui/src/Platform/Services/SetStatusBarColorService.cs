@@ -2,7 +2,9 @@
  * Offers dark and light status-bar theme calls that each queue work on the main thread, check for
  * API level 23 or higher and swallow any exception.
  */
+#if ANDROID
 using Android.OS;
+#endif
 using ObveDex.Core.Interfaces.Services;
 
 namespace ObveDex.Maui.Platform.Services
@@ -17,10 +19,12 @@ namespace ObveDex.Maui.Platform.Services
             {
                 try
                 {
+#if ANDROID
                     if (Build.VERSION.SdkInt >= BuildVersionCodes.M) // Api level 23
                     {
 
                     }
+#endif
                 }
                 catch (System.Exception)
                 {
@@ -35,10 +39,12 @@ namespace ObveDex.Maui.Platform.Services
                 try
                 {
 
+#if ANDROID
                     if (Build.VERSION.SdkInt >= BuildVersionCodes.M) // Api level 23
                     {
 
                     }
+#endif
                 }
                 catch (System.Exception)
                 {

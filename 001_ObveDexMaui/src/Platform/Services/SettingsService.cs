@@ -2,8 +2,10 @@
  * Detects whether the e-ID app is installed and opens the system app-details settings screen for a
  * fixed package.
  */
+#if ANDROID
 using Android.Content;
 using Android.Content.PM;
+#endif
 using ObveDex.Core.Interfaces.Services;
 
 namespace ObveDex.Maui.Platform.Services
@@ -12,6 +14,7 @@ namespace ObveDex.Maui.Platform.Services
     {
         public bool CanOpenBankId()
         {
+#if ANDROID
             const string bankIdPackageName = "com.bankid.bus";
 
             try
@@ -29,10 +32,14 @@ namespace ObveDex.Maui.Platform.Services
             {
                 return false;
             }
+#else
+            return Launcher.Default.CanOpenAsync("bankid:///").GetAwaiter().GetResult();
+#endif
         }
 
         public void OpenSettings()
         {
+#if ANDROID
             try
             {
                 Intent settingsIntent = new Intent(Android.Provider.Settings.ActionApplicationDetailsSettings);
@@ -46,6 +53,9 @@ namespace ObveDex.Maui.Platform.Services
             catch (System.Exception)
             {
             }
+#else
+            AppInfo.Current.ShowSettingsUI();
+#endif
         }
     }
 

@@ -10,9 +10,8 @@
 using System;
 using System.Linq;
 using System.Windows.Input;
-using Xamarin.Forms;
 
-namespace ObveDex.Controls
+namespace ObveDex.Maui.Controls
 {
     public class ExtendedDatePicker : Grid
     {
@@ -67,13 +66,13 @@ namespace ObveDex.Controls
             if (Children.Any())
                 return;
 
-            if (Device.RuntimePlatform == Device.iOS)
+            if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
                 Children.Add(new CustomDatePicker_iOS(this));
                 return;
             }
 
-            if (Device.RuntimePlatform == Device.Android)
+            if (DeviceInfo.Platform == DevicePlatform.Android)
             {
                 Children.Add(new CustomDatePicker_Droid(this));
                 return;
@@ -163,9 +162,9 @@ namespace ObveDex.Controls
             if (!DateTime.TryParse(newValue?.ToString(), out var max))
                 return;
 
-            if (Device.RuntimePlatform == Device.Android)
+            if (DeviceInfo.Platform == DevicePlatform.Android)
             {
-                newDatePicker.CustomDatePickerDroid.MaximumDate = max;
+                newDatePicker.CustomDatePickerDroid?.MaximumDate = max;
             }
         }
 
@@ -195,9 +194,9 @@ namespace ObveDex.Controls
             if (!DateTime.TryParse(newValue?.ToString(), out var min))
                 return;
 
-            if (Device.RuntimePlatform == Device.Android)
+            if (DeviceInfo.Platform == DevicePlatform.Android)
             {
-                newDatePicker.CustomDatePickerDroid.MinimumDate = min;
+                newDatePicker.CustomDatePickerDroid?.MinimumDate = min;
             }
         }
 
@@ -235,7 +234,7 @@ namespace ObveDex.Controls
 
             newDatePicker.UpdateSelectableValuesEvent?.Invoke(newDatePicker, null);
 
-            if(Device.RuntimePlatform == Device.Android)
+            if(DeviceInfo.Platform == DevicePlatform.Android)
             {
                 newDatePicker.CustomDatePickerDroid.Date = selectedDate;
             }
@@ -277,9 +276,9 @@ namespace ObveDex.Controls
         /// The date is stored before the command runs, so any change callback has already updated
         /// the child and listeners when the command sees the date.
         /// </summary>
-        public void DateChanged(DateTime date)
+        public void DateChanged(DateTime? date)
         {
-            SelectedDate = date;
+            SelectedDate = date.Value;
             SelectedDateChangedCommand?.Execute(date);
         }
 
