@@ -101,19 +101,19 @@ public static class DateTimeExtensions
     {
         switch (periodType)
         {
-            case PeriodType.Day:
-                // Day truncates to the hour, so 14:35 becomes "14:00", while Hour gives just "14".
+            case PeriodType.Hour:
+                // Hour truncates to the hour, so 14:35 becomes "14:00", while SimpleHour gives just "14".
                 return dateTime.ToString("HH") + ":00";
 
-            case PeriodType.Hour:
+            case PeriodType.SimpleHour:
                 return dateTime.ToString("HH");
 
-            case PeriodType.Month:
-                // Month periods label by day number, so the 5th gives "5 " followed by the
+            case PeriodType.Day:
+                // Day periods label by day number, so the 5th gives "5 " followed by the
                 // lowercased short month name.
                 return dateTime.Day + " " + dateTime.GetShortMonthName().ToLower();
 
-            case PeriodType.Quarter:
+            case PeriodType.Month:
                 return dateTime.GetShortMonthName().ToLower();
 
             case PeriodType.Year:
@@ -128,15 +128,15 @@ public static class DateTimeExtensions
     {
         switch (periodType)
         {
-            case PeriodType.Day:
+            case PeriodType.Hour:
                 return dateTime.ToString("HH") + ":00";
 
-            case PeriodType.Month:
-                // Month gives day, month and year as two-, two- and four-digit numbers joined by
-                // hyphens, while Quarter keeps the short month's casing and appends the year.
+            case PeriodType.Day:
+                // Day gives day, month and year as two-, two- and four-digit numbers joined by
+                // hyphens, while Month keeps the short month's casing and appends the year.
                 return dateTime.ToString("dd-MM-yyyy");
 
-            case PeriodType.Quarter:
+            case PeriodType.Month:
                 return dateTime.GetShortMonthName() + " " + dateTime.ToString("yyyy");
 
             case PeriodType.Year:
@@ -153,13 +153,13 @@ public static class DateTimeExtensions
         // number or year.
         switch (periodType)
         {
-            case PeriodType.Day:
+            case PeriodType.Hour:
                 return dateTime.ToString("HH:mm");
 
-            case PeriodType.Month:
+            case PeriodType.Day:
                 return dateTime.ToString("dd");
 
-            case PeriodType.Quarter:
+            case PeriodType.Month:
                 return dateTime.ToString("MM");
 
             case PeriodType.Year:
@@ -182,20 +182,20 @@ public static class DateTimeExtensions
 
         switch (periodType)
         {
-            case PeriodType.Day:
+            case PeriodType.Hour:
                 date1 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day);
                 date2 = new DateTime(dateToCompare.Year, dateToCompare.Month, dateToCompare.Day);
                 break;
 
-            case PeriodType.Month:
+            case PeriodType.Day:
                 // Both dates move to the first of their month, so the 15th and the 2nd of the same
                 // month compare equal, which gives false unless checkSameDate is set.
                 date1 = new DateTime(dateTime.Year, dateTime.Month, 1);
                 date2 = new DateTime(dateToCompare.Year, dateToCompare.Month, 1);
                 break;
 
-            case PeriodType.Quarter:
-                // Quarter compares whole years only, so any two months of one year count as the
+            case PeriodType.Month:
+                // Month compares whole years only, so any two months of one year count as the
                 // same period.
                 date1 = new DateTime(dateTime.Year, 1, 1);
                 date2 = new DateTime(dateToCompare.Year, 1, 1);

@@ -29,7 +29,7 @@ internal static class EnergyAdvisorExtensions
             Key = advice.Key,
 
             Icon = SmartInsightsIconHelper.GetEnergyAdviceIcon(advice.Type),
-            ButtonText = (advice.Status != EnergyAdviceStatus.Unmarked) ? ((advice.Status == EnergyAdviceStatus.Completed) 
+            ButtonText = (advice.Status != EnergyAdviceStatus.None) ? ((advice.Status == EnergyAdviceStatus.Implemented) 
             ? "Klar" : "Återställ") : "Klarmarkera",
 
             Status = advice.Status,

@@ -43,7 +43,7 @@ public class LoggerService : ILoggerService
                 { "Version", version }
             };
 
-            Analytics.TrackEvent(name, properties);
+            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(name, properties);
         }
         catch (Exception exc)
         {

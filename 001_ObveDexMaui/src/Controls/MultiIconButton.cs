@@ -16,7 +16,7 @@ public partial class MultiIconButton : ContentView
     public static readonly BindableProperty ElementOneColorProperty = BindableProperty.Create(nameof(ElementOneColor), typeof(Color), typeof(MultiIconButton), ApplicationExtension.DarkPrimaryColor(Application.Current), BindingMode.TwoWay);
     public static readonly BindableProperty ElementOneFontAttributeProperty = BindableProperty.Create(nameof(ElementOneFontAttribute), typeof(FontAttributes), typeof(MultiIconButton), null, BindingMode.TwoWay);
     public static readonly BindableProperty ElementTwoHorizontalOptionsProperty = BindableProperty.Create(nameof(ElementTwoHorizontalOptions), typeof(LayoutOptions), typeof(MultiIconButton), LayoutOptions.StartAndExpand, BindingMode.TwoWay);
-    public static readonly BindableProperty ElementTwoAsIconProperty = BindableProperty.Create(nameof(ElementTwoAsIcon), typeof(object), typeof(MultiIconButton), null, BindingMode.TwoWay);
+    public static readonly BindableProperty ElementTwoAsIconProperty = BindableProperty.Create(nameof(ElementTwoAsIconValue), typeof(object), typeof(MultiIconButton), null, BindingMode.TwoWay);
     public static readonly BindableProperty ElementTwoAsTextProperty = BindableProperty.Create(nameof(ElementTwoAsText), typeof(string), typeof(MultiIconButton), null, BindingMode.TwoWay);
     public static readonly BindableProperty ElementTwoMarginProperty = BindableProperty.Create(nameof(ElementTwoMargin), typeof(Thickness), typeof(MultiIconButton), null, BindingMode.TwoWay);
     public static readonly BindableProperty ElementTwoFontSizeProperty = BindableProperty.Create(nameof(ElementTwoFontSize), typeof(double), typeof(MultiIconButton), null, BindingMode.TwoWay);

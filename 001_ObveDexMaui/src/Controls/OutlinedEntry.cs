@@ -417,10 +417,14 @@ public partial class OutlinedEntry : ContentView
     /// </summary>
     private void Entry_Completed(object sender, EventArgs e)
     {
-        if (Platform.CurrentActivity.CurrentFocus != null)
+#if ANDROID
+        if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.CurrentFocus != null)
         {
-            Platform.CurrentActivity.HideKeyboard(Platform.CurrentActivity.CurrentFocus);
+            Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.HideKeyboard(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.CurrentFocus);
         }
+#else
+        _ = (sender as Entry)?.HideSoftInputAsync(CancellationToken.None);
+#endif
 
         Completed?.Invoke(this, e);
     }

@@ -9,6 +9,9 @@ namespace ObveDex.Maui.Controls;
 
 public partial class SwitchWidget : ContentView
 {
+    SwitchWidget rootLayout;
+    StackLayout frameRoot;
+
     private void InitializeComponent()
     {
         var frame = new StackLayout
@@ -62,7 +65,7 @@ public partial class SwitchWidget : ContentView
         iconLabel.SetBinding(Label.FontFamilyProperty, new Binding("IconFamily", source: this));
         iconLabel.SetBinding(Label.TextColorProperty, new Binding("TextColor", source: this));
         iconLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "True", Label.TextColorProperty, GetResourceColor("PrimaryColor")));
-        iconLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "False", Label.TextColorProperty, Color.FromArgb("#727578")));
+        iconLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "False", Label.TextColorProperty, Microsoft.Maui.Graphics.Color.FromArgb("#727578")));
         leftStack.Children.Add(iconLabel);
 
         var logoImage = new Image
@@ -82,8 +85,8 @@ public partial class SwitchWidget : ContentView
         Grid.SetRow(valueLabel, 1);
         Grid.SetColumn(valueLabel, 0);
         valueLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowValue", source: this));
-        valueLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "True", Label.TextColorProperty, Color.FromArgb("#3C1053")));
-        valueLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "False", Label.TextColorProperty, Color.FromArgb("#727578")));
+        valueLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "True", Label.TextColorProperty, Microsoft.Maui.Graphics.Color.FromArgb("#3C1053")));
+        valueLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "False", Label.TextColorProperty, Microsoft.Maui.Graphics.Color.FromArgb("#727578")));
 
         var valueSpan = new Span { FontSize = 16, FontFamily = "SKSansBlack" };
         valueSpan.SetBinding(Span.TextProperty, new Binding("Value", source: this));
@@ -125,7 +128,7 @@ public partial class SwitchWidget : ContentView
         titleLabel.SetBinding(Label.TextColorProperty, new Binding("TextColor", source: this));
         titleLabel.SetBinding(Label.TextProperty, new Binding("TextTitle", source: this));
         titleLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "True", Label.TextColorProperty, GetResourceColor("PrimaryColor")));
-        titleLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "False", Label.TextColorProperty, Color.FromArgb("#727578")));
+        titleLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "False", Label.TextColorProperty, Microsoft.Maui.Graphics.Color.FromArgb("#727578")));
         textStack.Children.Add(titleLabel);
 
         var descriptionLabel = new Label
@@ -141,8 +144,8 @@ public partial class SwitchWidget : ContentView
         Grid.SetColumn(descriptionLabel, 1);
         descriptionLabel.SetBinding(Label.TextColorProperty, new Binding("TextColor", source: this));
         descriptionLabel.SetBinding(Label.TextProperty, new Binding("TextDescription", source: this));
-        descriptionLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "True", Label.TextColorProperty, Color.FromArgb("#3C1053")));
-        descriptionLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "False", Label.TextColorProperty, Color.FromArgb("#727578")));
+        descriptionLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "True", Label.TextColorProperty, Microsoft.Maui.Graphics.Color.FromArgb("#3C1053")));
+        descriptionLabel.Triggers.Add(CreateTrigger(typeof(Label), "IsNotGray", "False", Label.TextColorProperty, Microsoft.Maui.Graphics.Color.FromArgb("#727578")));
         textStack.Children.Add(descriptionLabel);
 
         grid.Children.Add(textStack);
@@ -153,7 +156,7 @@ public partial class SwitchWidget : ContentView
             VerticalOptions = LayoutOptions.Center,
             HorizontalOptions = LayoutOptions.End,
             Margin = new Thickness(16, 12, 0, 8),
-            OnColor = Color.FromArgb("#C9B1D0"),
+            OnColor = Microsoft.Maui.Graphics.Color.FromArgb("#C9B1D0"),
         };
         Grid.SetColumn(toggleSwitch, 2);
         Grid.SetRowSpan(toggleSwitch, 2);
@@ -169,9 +172,9 @@ public partial class SwitchWidget : ContentView
         toggleSwitch.Behaviors.Add(toggledBehavior);
 
         toggleSwitch.Triggers.Add(CreateTrigger(typeof(CustomSwitch), "IsToggled", "True", Switch.ThumbColorProperty, GetResourceColor("PrimaryColor")));
-        toggleSwitch.Triggers.Add(CreateTrigger(typeof(CustomSwitch), "IsToggled", "False", Switch.ThumbColorProperty, Color.FromArgb("#F3F3F3")));
+        toggleSwitch.Triggers.Add(CreateTrigger(typeof(CustomSwitch), "IsToggled", "False", Switch.ThumbColorProperty, Microsoft.Maui.Graphics.Color.FromArgb("#F3F3F3")));
         toggleSwitch.Triggers.Add(CreateTrigger(typeof(CustomSwitch), "IsToggled", "True", CustomSwitch.SwitchOffColorProperty, GetResourceColor("PrimaryColor")));
-        toggleSwitch.Triggers.Add(CreateTrigger(typeof(CustomSwitch), "IsToggled", "False", CustomSwitch.SwitchOffColorProperty, Color.FromArgb("#272726")));
+        toggleSwitch.Triggers.Add(CreateTrigger(typeof(CustomSwitch), "IsToggled", "False", CustomSwitch.SwitchOffColorProperty, Microsoft.Maui.Graphics.Color.FromArgb("#272726")));
         grid.Children.Add(toggleSwitch);
 
         // Transparent button over the card so a tap runs the command too

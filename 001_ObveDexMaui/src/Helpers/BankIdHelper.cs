@@ -110,7 +110,7 @@ public class BankIdHelper
                 throw new LoginCancelledException("ErrCode: " + errCodeOrProgressCode + "\n ErrcodeDescription: " + errCodeDescription)
                 {
                     Title = "Cancelled",
-                    ErrorCode = Core.Models.Enums.ErrorCodeType.LoginCancelled
+                    ErrorCode = Core.Models.Enums.ErrorCodeType.Cancelled
                 };
             case "CERTIFICATE_ERR":
                 throw new LoginFailedException(Resources.Strings.BankID_Certificate_Error_Exception)
@@ -126,7 +126,7 @@ public class BankIdHelper
                 throw new LoginFailedException("ErrCode: " + errCodeOrProgressCode + "\n ErrcodeDescription: " + errCodeDescription)
                 {
                     Title = "Login failed",
-                    ErrorCode = Core.Models.Enums.ErrorCodeType.LoginFailed
+                    ErrorCode = Core.Models.Enums.ErrorCodeType.UnknownLoginError
                 };
         }
     }

@@ -8,10 +8,10 @@ internal static class EventHelper
     {
         return type switch
         {
-            EventType.SpotPrice => Application.Current.Resources["BoltIcon"].ToString(),
-            EventType.UsageHistory => Application.Current.Resources["HouseSuccessIcon"].ToString(),
-            EventType.Tips => Application.Current.Resources["LightbulbIcon"].ToString(),
-            EventType.News => Application.Current.Resources["ListCheckIcon"].ToString(),
+            EventType.OperatingInfo => Application.Current.Resources["BoltIcon"].ToString(),
+            EventType.Monitor => Application.Current.Resources["HouseSuccessIcon"].ToString(),
+            EventType.Insights => Application.Current.Resources["LightbulbIcon"].ToString(),
+            EventType.EnergyAdvice => Application.Current.Resources["ListCheckIcon"].ToString(),
             _ => Application.Current.Resources["LightbulbIcon"].ToString(),
         };
     }
@@ -20,10 +20,10 @@ internal static class EventHelper
     {
         return type switch
         {
-            EventType.SpotPrice => "Driftinformation",
-            EventType.UsageHistory => "Förbrukningshistorik",
-            EventType.Tips => "Se månadsinsikter",
-            EventType.News => "Se energitips",
+            EventType.OperatingInfo => "Driftinformation",
+            EventType.Monitor => "Förbrukningshistorik",
+            EventType.Insights => "Se månadsinsikter",
+            EventType.EnergyAdvice => "Se energitips",
             _ => "",
         };
     }

@@ -57,9 +57,9 @@ namespace ObveDex.Maui.Helpers
                     GeometryFill = new SolidColorPaint(new SKColor(144, 90, 159)), // Pastell lila circles
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 3 }, // White outline
                     Values = elChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, 0) : new(entry, index, 0, quarternaryValue * 3),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, 0, 0, 0) : new(entry, index, 0, quarternaryValue * 3, 0, 0),
                     IsVisible = true,
-                    Fill = new LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null) // Semi-transparent lavender fill
+                    Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null) // Semi-transparent lavender fill
                 },
                 new LineSeries<double, SVGPathGeometry>
                 {
@@ -71,12 +71,12 @@ namespace ObveDex.Maui.Helpers
                     GeometrySize = 1,
                     ClippingMode = ClipMode.None,
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
-                    GeometrySvg = LiveChartsCore.Drawing.SVGPoints.Triangle,
+                    GeometrySvg = TriangleSvg,
                     LineSmoothness = 1,
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = compareElChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, 0) : new(entry, index, 0, quarternaryValue),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, 0, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
                     IsVisible = compareWithPreviousPeriodActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh"
@@ -89,16 +89,16 @@ namespace ObveDex.Maui.Helpers
                     MiniatureShapeSize = 17,
                     DataLabelsSize = 8,
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
-                    GeometrySvg = LiveChartsCore.Drawing.SVGPoints.Triangle,
+                    GeometrySvg = TriangleSvg,
                     GeometrySize = 1,
                     ClippingMode = ClipMode.None,
                     LineSmoothness = 0,
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(206, 131, 65)) { StrokeThickness = 2 }, // Pastell dark orange line
                     Values = elCompareWithProductionChartEntries.Select(x => x == MissingDataCheckValue ? x : -x).ToList(),
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue) : new(entry, index, 0, quarternaryValue),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
                     IsVisible = compareElWithProductionActive,
-                    Fill = new LinearGradientPaint(new SKColor[] { new(236, 161, 84, 245), new(236, 161, 84, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent brown fill
+                    Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(236, 161, 84, 245), new(236, 161, 84, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent brown fill
                     Tag = "kWh"
                 },
                 new LineSeries<double, SVGPathGeometry>
@@ -109,14 +109,14 @@ namespace ObveDex.Maui.Helpers
                     MiniatureShapeSize = 17,
                     DataLabelsSize = 8,
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
-                    GeometrySvg = LiveChartsCore.Drawing.SVGPoints.Triangle,
+                    GeometrySvg = TriangleSvg,
                     GeometrySize = 1,
                     ClippingMode = ClipMode.None,
                     LineSmoothness = 1,
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = elCompareWithFjarrvarmeChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue) : new(entry, index, 0, quarternaryValue),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
                     IsVisible = compareElWithFjarrvarmeActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh"
@@ -131,11 +131,11 @@ namespace ObveDex.Maui.Helpers
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Light orange line
                     GeometrySize = 1,
                     ClippingMode = ClipMode.None,
-                    GeometrySvg = LiveChartsCore.Drawing.SVGPoints.Triangle,
+                    GeometrySvg = TriangleSvg,
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 3 }, // White outline
                     Values = compareWithSpotPriceChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue) : new(entry, index, 0, quarternaryValue),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
                     IsVisible = compareWithSpotPricesActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh",
@@ -161,9 +161,9 @@ namespace ObveDex.Maui.Helpers
                     GeometryFill = new SolidColorPaint(new SKColor(144, 90, 159)), // Pastell lila circles
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 3 }, // White outline
                     Values = compareWithElConsumptionActive ? elCompareWithFjarrvarmeChartEntries : fjarrvarmeChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 3) : new(entry, index, 0, quarternaryValue * 3),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 3, 0, 0) : new(entry, index, 0, quarternaryValue * 3, 0, 0),
                     IsVisible = true,
-                    Fill = new LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent lavender fill
+                    Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent lavender fill
                     Tag = "kWh"
                 },
                 new LineSeries<double, SVGPathGeometry>
@@ -173,7 +173,7 @@ namespace ObveDex.Maui.Helpers
                     Name = compareDateValueText,
                     MiniatureShapeSize = 17,
                     DataLabelsSize = 8,
-                    GeometrySvg = LiveChartsCore.Drawing.SVGPoints.Triangle,
+                    GeometrySvg = TriangleSvg,
                     GeometrySize = 1,
                     ClippingMode = ClipMode.None,
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
@@ -181,7 +181,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = compareFjarrvarmeChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue) : new(entry, index, 0, quarternaryValue),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
                     IsVisible = compareWithPreviousPeriodActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh"
@@ -193,7 +193,7 @@ namespace ObveDex.Maui.Helpers
                     Name = selectedDateValueText,
                     MiniatureShapeSize = 17,
                     DataLabelsSize = 8,
-                    GeometrySvg = LiveChartsCore.Drawing.SVGPoints.Triangle,
+                    GeometrySvg = TriangleSvg,
                     GeometrySize = 1,
                     ClippingMode = ClipMode.None,
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
@@ -201,7 +201,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = elChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue) : new(entry, index, 0, quarternaryValue),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
                     IsVisible = compareWithElConsumptionActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh"
@@ -227,9 +227,9 @@ namespace ObveDex.Maui.Helpers
                     LineSmoothness = 0,
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 3 }, // White outline
                     Values = compareWithElConsumptionActive ? elCompareWithProductionChartEntries.Select(x => x == MissingDataCheckValue ? x : -x).ToList() : productionChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 4) : new(entry, index, 0, quarternaryValue * 4),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 4, 0, 0) : new(entry, index, 0, quarternaryValue * 4, 0, 0),
                     IsVisible = true,
-                    Fill = new LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent lavender fill
+                    Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent lavender fill
                     Tag = "kWh"
                 },
                 new LineSeries<double, SVGPathGeometry>
@@ -240,7 +240,7 @@ namespace ObveDex.Maui.Helpers
                     MiniatureShapeSize = 17,
                     DataLabelsSize = 8,
                     DataLabelsPadding = new(0, 0, 0, 0),
-                    GeometrySvg = LiveChartsCore.Drawing.SVGPoints.Triangle,
+                    GeometrySvg = TriangleSvg,
                     GeometrySize = 1,
                     ClippingMode = ClipMode.None,
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
@@ -248,7 +248,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = compareProductionChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue) : new(entry, index, 0, quarternaryValue),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
                     IsVisible = compareWithPreviousPeriodActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh"
@@ -261,16 +261,16 @@ namespace ObveDex.Maui.Helpers
                     MiniatureShapeSize = 17,
                     DataLabelsSize = 8,
                     DataLabelsPadding = new(0, 0, 0, 0),
-                    GeometrySvg = LiveChartsCore.Drawing.SVGPoints.Triangle,
+                    GeometrySvg = TriangleSvg,
                     GeometrySize = 1,
                     ClippingMode = ClipMode.None,
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = elChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 2) : new(entry, index, 0, quarternaryValue * 2),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 2, 0, 0) : new(entry, index, 0, quarternaryValue * 2, 0, 0),
                     IsVisible = compareWithElConsumptionActive,
-                    Fill = new LinearGradientPaint(new SKColor[] { new(236, 161, 84, 245), new(236, 161, 84, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent brown fill
+                    Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(236, 161, 84, 245), new(236, 161, 84, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent brown fill
                     Tag = "kWh"
                 },
                 new StepLineSeries<double, SVGPathGeometry>
@@ -283,11 +283,11 @@ namespace ObveDex.Maui.Helpers
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Light orange line
                     GeometrySize = 1,
                     ClippingMode = ClipMode.None,
-                    GeometrySvg = LiveChartsCore.Drawing.SVGPoints.Triangle,
+                    GeometrySvg = TriangleSvg,
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 3 }, // White outline
                     Values = compareWithSpotPriceChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue) : new(entry, index, 0, quarternaryValue),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
                     IsVisible = compareWithSpotPricesActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh",

@@ -49,7 +49,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue * 3, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue * 3, 0, 0, Error.Empty),                
                 IsVisible = true,
-                Fill = new LinearGradientPaint
+                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
                 (
                     new SKColor[] { new (130, 70, 175, 245), new (130, 70, 175, 10) },
                     new SKPoint(0.5f, 0),
@@ -72,7 +72,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, 0, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareWithPreviousPeriodActive,
-                Fill = new LinearGradientPaint
+                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -97,7 +97,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareElWithProductionActive,
-                Fill = new LinearGradientPaint
+                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -121,7 +121,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareElWithFjarrvarmeActive,
-                Fill = new LinearGradientPaint
+                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -137,7 +137,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
                 DataLabelsFormatter = (chartPoint) => $"{chartPoint.Context.Series.Name}: {chartPoint.Coordinate}",
                 Name = selectedDateValueText,
                 GeometrySize = 1,
-                GeometrySvg = SVGPoints.Triangle,
+                GeometrySvg = TriangleSvg,
                 Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 },
                 GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)),
                 MiniatureShapeSize = 17,
@@ -173,7 +173,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue * 3, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue * 3, 0, 0, Error.Empty),                
                 IsVisible = true,
-                Fill = new LinearGradientPaint
+                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
                 (
                     new SKColor[] { new (130, 70, 175, 245), new (130, 70, 175, 10) },
                     new SKPoint(0.5f, 0),
@@ -197,7 +197,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, 0, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareWithPreviousPeriodActive,
-                Fill = new LinearGradientPaint
+                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -221,7 +221,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareWithElConsumptionActive,
-                Fill = new LinearGradientPaint
+                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -250,7 +250,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue * 4, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue * 4, 0, 0, Error.Empty),                
                 IsVisible = true,
-                Fill = new LinearGradientPaint
+                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
                 (
                     new SKColor[] { new (130, 70, 175, 245), new (130, 70, 175, 10) },
                     new SKPoint(0.5f, 0),
@@ -275,7 +275,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, 0, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareWithPreviousPeriodActive,
-                Fill = new LinearGradientPaint
+                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -300,7 +300,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue * 2, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue * 2, 0, 0, Error.Empty),                
                 IsVisible = compareWithElConsumptionActive,
-                Fill = new LinearGradientPaint
+                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -316,7 +316,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
                 DataLabelsFormatter = (chartPoint) => $"{chartPoint.Context.Series.Name}: {chartPoint.Coordinate}",
                 Name = selectedDateValueText,
                 GeometrySize = 1,
-                GeometrySvg = SVGPoints.Triangle,
+                GeometrySvg = TriangleSvg,
                 Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 },
                 GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)),
                 MiniatureShapeSize = 17,

@@ -10,5 +10,8 @@ namespace ObveDex.Maui.Helpers
     internal static partial class GraphHelper
     {
         private const double MissingDataCheckValue = 1e-07;
+
+        // A triangle marker path in the 24-unit box of LiveCharts' SVGPoints, which has none.
+        private const string TriangleSvg = "M12 2L22 22H2Z";
     }
 }

@@ -16,9 +16,9 @@ static class SmartInsightsIconHelper
     internal static string GetEnergyAdviceIcon(EnergyAdviceType type) =>
         type switch
         {
-            EnergyAdviceType.ElectricityPriceIncreased => Application.Current.Resources["CoinsIcon"].ToString(),
-            EnergyAdviceType.PriceDecreased => Application.Current.Resources["CoinsIcon"].ToString(),
-            EnergyAdviceType.UsageIncreased => Application.Current.Resources["GraphUpIcon"].ToString(),
+            EnergyAdviceType.EnergyTip => Application.Current.Resources["CoinsIcon"].ToString(),
+            EnergyAdviceType.None => Application.Current.Resources["CoinsIcon"].ToString(),
+            EnergyAdviceType.Upgrade => Application.Current.Resources["GraphUpIcon"].ToString(),
             _ => Application.Current.Resources["CoinsIcon"].ToString()
         };
 

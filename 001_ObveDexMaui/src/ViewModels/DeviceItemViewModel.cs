@@ -224,7 +224,7 @@ namespace ObveDex.Maui.ViewModels
         {
             get
             {
-                return ProductType.Equals(ProductType.Heater);
+                return ProductType.Equals(ProductType.HeatPump);
             }
         }
 

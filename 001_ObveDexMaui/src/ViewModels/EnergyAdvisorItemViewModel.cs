@@ -183,13 +183,13 @@ public class EnergyAdvisorItemViewModel : BaseViewModel
         }
     }
 
-    public bool ShowRemoveButton => Status.Equals(EnergyAdviceStatus.ACTIVE);
+    public bool ShowRemoveButton => Status.Equals(EnergyAdviceStatus.None);
 
-    public bool ShowStatusText => !Status.Equals(EnergyAdviceStatus.ACTIVE);
+    public bool ShowStatusText => !Status.Equals(EnergyAdviceStatus.None);
 
-    public string? StatusText => Status.Equals(EnergyAdviceStatus.ACTIVE) 
+    public string? StatusText => Status.Equals(EnergyAdviceStatus.None) 
         ? "" 
-        : Status.Equals(EnergyAdviceStatus.COMPLETED) 
+        : Status.Equals(EnergyAdviceStatus.Implemented) 
             ? $"Klarmarkerad {UpdatedStatusAt:yyyy-MM-dd}"
             : $"Borttagen {UpdatedStatusAt:yyyy-MM-dd}";
 
@@ -207,11 +207,11 @@ public class EnergyAdvisorItemViewModel : BaseViewModel
     }
 
     /// <summary>
-    /// Returns the "CheckIcon" resource as text if the current Energy Advice is {COMPLETED} or {ACTIVE}.
+    /// Returns the "CheckIcon" resource as text if the current Energy Advice is {Implemented} or {None}.
     /// Returns null else.
     /// </summary>
-    public string? ButtonIcon => Status.Equals(EnergyAdviceStatus.COMPLETED) 
-        || Status.Equals(EnergyAdviceStatus.ACTIVE)
+    public string? ButtonIcon => Status.Equals(EnergyAdviceStatus.Implemented) 
+        || Status.Equals(EnergyAdviceStatus.None)
             ? Application.Current?.Resources["CheckIcon"]?.ToString()
             : null;
 

@@ -113,13 +113,13 @@ public class ServiceItemViewModel : BaseViewModel
 	{
         switch (serviceItem.ServiceType)
         {
-            case ServiceType.Electricity:
+            case ServiceType.El:
                 Name = Strings.Gen_El;
                 break;
-            case ServiceType.DistrictHeating:
+            case ServiceType.Fjarrvarme:
                 Name = Strings.Gen_Fjarrvarme;
                 break;
-            case ServiceType.Production:
+            case ServiceType.Produktion:
                 Name = Strings.Gen_Produktion;
                 break;
             default:
@@ -144,7 +144,7 @@ public class ServiceItemViewModel : BaseViewModel
         {
             ServicePeriods = new List<PeriodItemViewModel>() { hour, day, month, year };
         }
-        else if (IsDayMeasured || ServiceType == ServiceType.DistrictHeating)
+        else if (IsDayMeasured || ServiceType == ServiceType.Fjarrvarme)
         {
             ServicePeriods = new List<PeriodItemViewModel>() { day, month, year };
         }
@@ -165,9 +165,9 @@ public class ServiceItemViewModel : BaseViewModel
         {
             return ServiceType switch
             {
-                ServiceType.Electricity => $"Elförbrukning, {(IsSelected ? "dölj" : "visa")} förbrukning el",
-                ServiceType.Production => $"Elproduktion, {(IsSelected ? "dölj" : "visa")} producerad el",
-                ServiceType.DistrictHeating => $"Fjärrvärmeförbrukning, {(IsSelected ? "dölj" : "visa")} förbrukning fjärrvärme",
+                ServiceType.El => $"Elförbrukning, {(IsSelected ? "dölj" : "visa")} förbrukning el",
+                ServiceType.Produktion => $"Elproduktion, {(IsSelected ? "dölj" : "visa")} producerad el",
+                ServiceType.Fjarrvarme => $"Fjärrvärmeförbrukning, {(IsSelected ? "dölj" : "visa")} förbrukning fjärrvärme",
                 _ => "",
             };
         }

@@ -61,7 +61,7 @@ public static class FontTypeService
 
 		try
 		{
-			var stream = Services.GetService<ILocalFileSystemService>().GetStreamFromAssets(fileName);
+			var stream = Utils.Services.GetService<ILocalFileSystemService>().GetStreamFromAssets(fileName);
 			if (stream == null)
 			{
 				fontSKSansRegularFamily = SKTypeface.Default;
@@ -108,7 +108,7 @@ public static class FontTypeService
 
 		try
 		{
-			var stream = Services.GetService<ILocalFileSystemService>().GetStreamFromAssets(fileName);
+			var stream = Utils.Services.GetService<ILocalFileSystemService>().GetStreamFromAssets(fileName);
 			if (stream == null)
 			{
 				fontSKSansBlackFamily = SKTypeface.Default;
@@ -153,7 +153,7 @@ public static class FontTypeService
 
 		try
 		{
-			var stream = Services.GetService<ILocalFileSystemService>().GetStreamFromAssets(fileName);
+			var stream = Utils.Services.GetService<ILocalFileSystemService>().GetStreamFromAssets(fileName);
 			if (stream == null)
 			{
 				fontSKSansBoldFamily = SKTypeface.Default;
