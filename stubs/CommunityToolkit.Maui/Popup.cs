@@ -1,0 +1,73 @@
+// Stands in for CommunityToolkit.Maui's Popup and its page extensions: a popup shows as a modal page until Close(result).
+namespace CommunityToolkit.Maui.Views;
+
+public class Popup : ContentView
+{
+    INavigation navigation;
+    ContentPage host;
+    TaskCompletionSource<object> closed;
+
+    public Size Size { get; set; }
+
+    internal async Task<object> ShowAsync(Page page)
+    {
+        navigation = page.Navigation;
+        closed = new TaskCompletionSource<object>();
+        var result = closed.Task;
+        if (!Size.IsZero)
+        {
+            WidthRequest = Size.Width;
+            HeightRequest = Size.Height;
+        }
+
+        host = new PopupPage(this);
+        await navigation.PushModalAsync(host, false);
+        return await result;
+    }
+
+    public async void Close(object result = null)
+    {
+        var page = host;
+        var done = closed;
+        host = null;
+        closed = null;
+        if (page == null)
+            return;
+
+        try
+        {
+            if (navigation.ModalStack.LastOrDefault() == page)
+                await navigation.PopModalAsync(false);
+        }
+        finally
+        {
+            page.Content = null;
+            done.TrySetResult(result);
+        }
+    }
+
+    // The modal page that hosts a shown popup; the back button dismisses it without a result.
+    class PopupPage : ContentPage
+    {
+        readonly Popup popup;
+
+        public PopupPage(Popup popup)
+        {
+            this.popup = popup;
+            Content = popup;
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            popup.Close();
+            return true;
+        }
+    }
+}
+
+public static class PopupExtensions
+{
+    public static Task<object> ShowPopupAsync(this Page page, Popup popup) => popup.ShowAsync(page);
+
+    public static void ShowPopup(this Page page, Popup popup) => _ = popup.ShowAsync(page);
+}
