@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.Messaging;
 using LiveChartsCore;
 using LiveChartsCore.Drawing;
+using LiveChartsCore.Kernel;
 using LiveChartsCore.Kernel.Events;
 using LiveChartsCore.Kernel.Sketches;
 using LiveChartsCore.Measure;
@@ -57,7 +58,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryFill = new SolidColorPaint(new SKColor(144, 90, 159)), // Pastell lila circles
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 3 }, // White outline
                     Values = elChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, 0, 0, 0) : new(entry, index, 0, quarternaryValue * 3, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, 0, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue * 3, 0, 0, Error.Empty),
                     IsVisible = true,
                     Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null) // Semi-transparent lavender fill
                 },
@@ -76,7 +77,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = compareElChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, 0, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, 0, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),
                     IsVisible = compareWithPreviousPeriodActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh"
@@ -96,7 +97,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(206, 131, 65)) { StrokeThickness = 2 }, // Pastell dark orange line
                     Values = elCompareWithProductionChartEntries.Select(x => x == MissingDataCheckValue ? x : -x).ToList(),
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),
                     IsVisible = compareElWithProductionActive,
                     Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(236, 161, 84, 245), new(236, 161, 84, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent brown fill
                     Tag = "kWh"
@@ -116,7 +117,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = elCompareWithFjarrvarmeChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),
                     IsVisible = compareElWithFjarrvarmeActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh"
@@ -135,7 +136,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 3 }, // White outline
                     Values = compareWithSpotPriceChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),
                     IsVisible = compareWithSpotPricesActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh",
@@ -161,7 +162,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryFill = new SolidColorPaint(new SKColor(144, 90, 159)), // Pastell lila circles
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 3 }, // White outline
                     Values = compareWithElConsumptionActive ? elCompareWithFjarrvarmeChartEntries : fjarrvarmeChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 3, 0, 0) : new(entry, index, 0, quarternaryValue * 3, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 3, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue * 3, 0, 0, Error.Empty),
                     IsVisible = true,
                     Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent lavender fill
                     Tag = "kWh"
@@ -181,7 +182,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = compareFjarrvarmeChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),
                     IsVisible = compareWithPreviousPeriodActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh"
@@ -201,7 +202,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = elChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),
                     IsVisible = compareWithElConsumptionActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh"
@@ -227,7 +228,7 @@ namespace ObveDex.Maui.Helpers
                     LineSmoothness = 0,
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 3 }, // White outline
                     Values = compareWithElConsumptionActive ? elCompareWithProductionChartEntries.Select(x => x == MissingDataCheckValue ? x : -x).ToList() : productionChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 4, 0, 0) : new(entry, index, 0, quarternaryValue * 4, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 4, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue * 4, 0, 0, Error.Empty),
                     IsVisible = true,
                     Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent lavender fill
                     Tag = "kWh"
@@ -248,7 +249,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = compareProductionChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),
                     IsVisible = compareWithPreviousPeriodActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh"
@@ -268,7 +269,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 4 }, // White outline
                     Stroke = new SolidColorPaint(new SKColor(236, 161, 84)) { StrokeThickness = 2 }, // Pastell brown line
                     Values = elChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 2, 0, 0) : new(entry, index, 0, quarternaryValue * 2, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 2, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue * 2, 0, 0, Error.Empty),
                     IsVisible = compareWithElConsumptionActive,
                     Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(236, 161, 84, 245), new(236, 161, 84, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent brown fill
                     Tag = "kWh"
@@ -287,7 +288,7 @@ namespace ObveDex.Maui.Helpers
                     GeometryFill = new SolidColorPaint(new SKColor(236, 161, 84)), // Pastell brown circles
                     GeometryStroke = new SolidColorPaint(new SKColor(255, 255, 255)) { StrokeThickness = 3 }, // White outline
                     Values = compareWithSpotPriceChartEntries,
-                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0) : new(entry, index, 0, quarternaryValue, 0, 0),
+                    Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),
                     IsVisible = compareWithSpotPricesActive,
                     Fill = null, // No fill for the pastell brown line
                     Tag = "kWh",

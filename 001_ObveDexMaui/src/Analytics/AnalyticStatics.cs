@@ -1,4 +1,4 @@
-namespace ObveDex.Analytics
+namespace ObveDex.Maui.Analytics
 {
     public class AnalyticStatics
     {

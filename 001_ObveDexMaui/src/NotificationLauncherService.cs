@@ -4,7 +4,7 @@
  */
 using System;
 
-namespace ObveDex
+namespace ObveDex.Maui
 {
     public class NotificationLauncherService
     {

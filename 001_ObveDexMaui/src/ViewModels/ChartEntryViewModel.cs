@@ -4,9 +4,8 @@
  */
 using ObveDex.Core.Models.Enums;
 using System.ComponentModel;
-using Xamarin.Forms;
 
-namespace ObveDex.ViewModels
+namespace ObveDex.Maui.ViewModels
 {
     public class ChartEntryViewModel : INotifyPropertyChanged
     {
@@ -31,11 +30,11 @@ namespace ObveDex.ViewModels
             {
                 switch ((ServiceType)Id)
                 {
-                    case ServiceType.Electricity:
+                    case ServiceType.El:
                         return $"Elförbrukning för {Date}, {Value}";
-                    case ServiceType.Production:
+                    case ServiceType.Produktion:
                         return $"Elproduktion för {Date}, {Value}";
-                    case ServiceType.DistrictHeating:
+                    case ServiceType.Fjarrvarme:
                         return $"Fjärrvärmeförbrukning för {Date}, {Value}";
                     default:
                         return "";

@@ -1,6 +1,5 @@
-using Xamarin.Forms;
 
-namespace ObveDex.Controls
+namespace ObveDex.Maui.Controls
 {
     public class SegmentControlItem
     {

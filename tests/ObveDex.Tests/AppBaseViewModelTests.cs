@@ -1,0 +1,42 @@
+using ObveDex.Core.Exceptions;
+using ObveDex.Core.Models.Enums;
+using ObveDex.Maui.Resources;
+using ObveDex.Maui.ViewModels;
+
+namespace ObveDex.Tests;
+
+/// <summary>How a failed request reaches the user: which alert shows, and which failures are logged.</summary>
+public class AppBaseViewModelTests
+{
+    class RequestViewModel : BaseViewModel
+    {
+        public Task<int> Run(Exception failure) => ExecuteRequestWithTryCatch<int>(() => throw failure, true);
+    }
+
+    public static TheoryData<Exception, string, string, bool> Failures => new()
+    {
+        { new ConnectionNotFoundException("offline"), Strings.Gen_Err_NoNetworkTitle, Strings.Gen_Err_NoNetworkMessage, true },
+        { new LoginFailedException("Fel lösenord") { ShowCustomErrorMessage = true, Title = "Inloggning" }, "Inloggning", "Fel lösenord", true },
+        { new SignFailedException("sign") { ErrorCode = ErrorCodeType.SignPersonnrNotValidOnCustomer }, Strings.Gen_Error_Sign, Strings.BankID_Sign_Not_Valid_Personno_On_Customer, true },
+        { new ServerCommunicationException("500"), Strings.Gen_Err_Server_Title, Strings.Gen_Err_Server_Message, true },
+        { new InvoiceNotFoundException("pdf"), Strings.Gen_Pdf_Fail_Title, Strings.Gen_Pdf_Fail_Message, true },
+        { new InvalidOperationException("bug"), Strings.Gen_Err_Title, Strings.Gen_Err_Message, true },
+        { new RequestException("stopped") { ErrorCode = ErrorCodeType.Cancelled }, null, null, false },
+        { new LoginCancelledException("user cancel"), null, null, true },
+        { new SessionExpiredException("expired") { LogException = false }, null, null, false },
+    };
+
+    [Theory]
+    [MemberData(nameof(Failures))]
+    public async Task A_failed_request_shows_its_message_and_is_logged_unless_it_was_cancelled(Exception failure, string title, string message, bool logged)
+    {
+        AppPlatformSetup.Init();
+        AppPlatformSetup.Alerts.Clear();
+        AppPlatformSetup.LoggedExceptions.Clear();
+
+        Assert.Equal(0, await new RequestViewModel().Run(failure));
+
+        Assert.Equal(title is null ? [] : [(title, message)], AppPlatformSetup.Alerts);
+        Assert.Equal(logged, AppPlatformSetup.LoggedExceptions.Contains(failure));
+    }
+}
