@@ -6,7 +6,6 @@
  */
 namespace ObveDex.Maui;
 
-public partial class SpotPricePage { }
 
 public partial class App
 {

@@ -1,43 +1,10 @@
-using CommunityToolkit.Maui.Views;
-using CommunityToolkit.Mvvm.Messaging;
-using CommunityToolkit.Maui.Core;
-using Maui.Skeleton.Controls;
-using Microsoft.Extensions.Logging;
-using Plugin.Firebase.Analytics;
-using ObveDex.Core.Message;
-using ObveDex.Core.Services;
-using ObveDex.Core.Services.Measurements;
-using ObveDex.Maui.Contracts.ViewModels;
-using ObveDex.Maui.Controls;
-using ObveDex.Maui.Resources.Strings;
-using ObveDex.Maui.Services;
 using ObveDex.Maui.ViewModels;
 using ObveDex.Maui.Views;
-using ObveDex.Maui.Views.SmartInsights.Popups;
-
-using static ObveDex.Maui.Converters.ConsumptionPageColor;
 
 namespace ObveDex.Maui;
 
 public partial class ConsumptionPage : ContentPageBase
 {
-    public ConsumptionPage()
-    {
-        InitializeComponent();
-
-        RegisterForTooltipMessages();
-
-        Analytics.LogScreen("ConsumptionPage", nameof(ConsumptionPage));
-    }
-
-    private void RegisterForTooltipMessages()
-    {
-        WeakReferenceMessenger.Default.Register<ShowTooltipMessage>(this, (r, m) =>
-        {
-            this.ShowPopup(new ConsumptionTooltipView(m.Content, m.ChartTitle, m.StartTime, m.EndTime, m.TabViewModel, m.ChartViewModel));
-        });
-    }
-
     private DataTemplate CreateEnergyCategoryItemTemplate() => new DataTemplate(() =>
     {
         var grid = new Grid

@@ -10,6 +10,8 @@ public partial class ConsumptionPage : ContentPageBase
         BindingContext = viewModel;
 
         InitializeComponent();
+
+        BindableLayout.SetItemTemplate(CategoriesLayout, CreateEnergyCategoryItemTemplate());
     }
 
     protected override void OnBindingContextChanged()

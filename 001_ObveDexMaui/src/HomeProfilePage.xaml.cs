@@ -11,6 +11,10 @@ public partial class HomeProfilePage : ContentPageBase
         BindingContext = viewModel;
 
         InitializeComponent();
+
+        foreach (var optionsLayout in new[] { PropertiesLayout, CookingLayout, AppliancesLayout, CoolingEquipmentsLayout, ExtrasLayout })
+            BindableLayout.SetItemTemplate(optionsLayout, CreateOptionItemTemplate());
+        BindableLayout.SetItemTemplate(MissingValuesLayout, CreateTextItemTemplate());
     }
 
     void OnEntryTextChanged(object sender, TextChangedEventArgs e)

@@ -1,6 +1,7 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using CommunityToolkit.Maui.Behaviors;
+using ObveDex.Maui.Controls;
 using ObveDex.Maui.ViewModels;
 
 namespace ObveDex.Maui;
@@ -17,6 +18,7 @@ public partial class HomeProfilePage : ObveDex.Maui.Views.ContentPageBase
         return new DataTemplate(() =>
         {
             var layout = new VerticalStackLayout { Spacing = 8 };
+            layout.SetBinding(VisualElement.IsVisibleProperty, nameof(HomeProfileOptionItemViewModel.IsVisible));
             layout.Children.Add(CreateOptionHeader());
             layout.Children.Add(CreateSingleSelect());
             layout.Children.Add(CreateLimitSelect());
@@ -90,10 +92,11 @@ public partial class HomeProfilePage : ObveDex.Maui.Views.ContentPageBase
         var entry = new Entry { Keyboard = Keyboard.Numeric };
         var updateBehavior = new EventToCommandBehavior { EventName = nameof(Entry.Unfocused) };
         updateBehavior.SetBinding(EventToCommandBehavior.CommandProperty, nameof(HomeProfileOptionItemViewModel.UpdateValueCommand));
-        entry.SetBinding(Entry.MaxLengthProperty, nameof(HomeProfileOptionItemViewModel.ValidateNumberLength));
+        entry.SetBinding(Entry.MaxLengthProperty, nameof(HomeProfileOptionItemViewModel.MaxLimits));
+        entry.SetBinding(Entry.TextProperty, "ValidateNumber.Value");
 
         var validationBehavior = new NumericValidationBehavior();
-        validationBehavior.SetBinding(NumericValidationBehavior.MaximumValueProperty, nameof(HomeProfileOptionItemViewModel.MaxLimits));
+        validationBehavior.SetBinding(NumericValidationBehavior.MaximumValueProperty, "Limits.Max");
 
         updateBehavior.SetBinding(EventToCommandBehavior.CommandParameterProperty, nameof(HomeProfileOptionItemViewModel.ValidateNumber));
         entry.Behaviors.Add(updateBehavior);

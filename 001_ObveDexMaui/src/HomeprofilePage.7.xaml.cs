@@ -1,30 +1,12 @@
 /*
- * Builds the dashboard page from its XAML and gives it a screen name; a static factory supplies
- * the template that draws each list entry as a label.
+ * The template that draws each entry of a plain string list as a label.
  */
-using Microsoft.Maui.Layouts;
-using Microsoft.Maui.Controls.Shapes;
-using ObveDex.Core.Models;
-using ObveDex.Maui.Helper;
-using ObveDex.Maui.ViewModels;
-using ObveDex.Maui.ViewModels.BillPage;
 using ObveDex.Maui.Views;
-using ObveDex.Maui.Views.Calender;
-using ObveDex.Models;
-using ObveDex.Services;
-using ObveDex.ViewModels;
 
 namespace ObveDex.Maui;
 
 public partial class HomeProfilePage : ContentPageBase
 {
-	public HomeProfilePage()
-	{
-        
-        InitializeComponent();
-        ScreenName = "Dashboard";
-    }
-
     /// <summary>
     /// Static, so callers need no page instance; each call returns a new template whose factory
     /// builds a fresh label for every item.

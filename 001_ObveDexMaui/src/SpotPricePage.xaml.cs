@@ -14,6 +14,7 @@ public partial class SpotPricePage : ContentPageBase
     public SpotPricePage(SpotPriceViewModel viewModel)
     {
         InitializeComponent();
+        BindableLayout.SetItemTemplate(SpotDaysLayout, CreateSpotDayTemplate());
         BindingContext = viewModel;
         viewModel.MaxValuePressed += MaxValuePressed;
         viewModel.MinValuePressed += MinValuePressed;

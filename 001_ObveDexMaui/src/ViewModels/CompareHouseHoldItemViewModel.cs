@@ -1,5 +1,4 @@
 using System;
-using ObveDex_Core.Extensions;
 
 namespace ObveDex.Maui.ViewModels
 {

@@ -19,15 +19,12 @@ using ObveDex.Core;
 using ObveDex.Maui.Controls.CustomPopups;
 using ObveDex.Core.Exceptions;
 using ObveDex.Core.Interfaces.Services;
-using ObveDex.Core.Interfaces.Services.Platform;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.AppItems.SmartInsightsItems;
 using ObveDex.Core.Models.Enums;
 using ObveDex.Core.ServiceHelpers;
 using ObveDex.Core.Services;
-using ObveDex.Maui.Controls.Bubble;
 using ObveDex.Maui.Helpers;
-using ObveDex.Core.Models.Generic;
 using ObveDex.Core.Models;
 using System.Diagnostics.Contracts;
 using System.Linq;
@@ -144,13 +141,12 @@ namespace ObveDex.Maui.ViewModels
 
 
         /// <summary>
-        /// Only LoadConsumptionAsync assigns this, from the unit of the month data. That is why the
-        /// setter is private while the value setter is public.
+        /// LoadConsumptionAsync assigns this, from the unit of the month data.
         /// </summary>
         public string ElConsumptionUnit
         {
             get => _elConsumptionUnit;
-            private set
+            set
             {
                 if (string.Equals(_elConsumptionUnit, value, StringComparison.Ordinal))
                 {
@@ -189,7 +185,7 @@ namespace ObveDex.Maui.ViewModels
                                              $"{ElProductionUnit}";
 
         /// <summary>
-        /// Assigned by LoadConsumptionAsync from the first non-comparison ServiceType.District
+        /// Assigned by LoadConsumptionAsync from the first non-comparison ServiceType.Fjarrvarme
         /// entry. If a month has no such entry, the previous figure stays in place.
         /// </summary>
         public string FjarrvarmeConsumption
@@ -212,7 +208,7 @@ namespace ObveDex.Maui.ViewModels
         public string FjarrvarmeConsumptionUnit
         {
             get => _fjarrvarmeConsumptionUnit;
-            private set
+            set
             {
                 if (string.Equals(_fjarrvarmeConsumptionUnit, value, StringComparison.Ordinal))
                 {
@@ -226,7 +222,7 @@ namespace ObveDex.Maui.ViewModels
         }
 
         /// <summary>
-        /// Rounded whole-number text from the first non-comparison ServiceType.ElectricityProd
+        /// Rounded whole-number text from the first non-comparison ServiceType.Produktion
         /// entry. A null consumption value is shown as "0".
         /// </summary>
         public string ElProduction
@@ -248,7 +244,7 @@ namespace ObveDex.Maui.ViewModels
         public string ElProductionUnit
         {
             get => _elProductionUnit;
-            private set
+            set
             {
                 if (string.Equals(_elProductionUnit, value, StringComparison.Ordinal))
                 {
@@ -847,7 +843,7 @@ namespace ObveDex.Maui.ViewModels
         public bool IsBusyLoadHomeProfileCompletion
         {
             get => _isBusyLoadHomeProfileCompletion;
-            private set
+            set
             {
                 if (_isBusyLoadHomeProfileCompletion == value)
                 {
@@ -1257,7 +1253,7 @@ namespace ObveDex.Maui.ViewModels
                 // sections.
                 await LoadConsumptionAsync(selectedSubscription, false);
             }
-            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.NoMobileConnection)
+            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.CommunicationError)
             {
                 // No mobile connection: stop without a dialog. The finally still clears every busy
                 // flag.
@@ -1320,18 +1316,18 @@ namespace ObveDex.Maui.ViewModels
                     case SIConnectStatusType.Approved:
                         ApprovedSmartInsightsWithData = true;
                         break;
-                    case SIConnectStatusType.ApprovedWithoutData:
+                    case SIConnectStatusType.ApprovedNoData:
                         ApprovedSmartInsightsWithoutData = true;
                         break;
                     case SIConnectStatusType.NotApproved:
                         SmartInsightsNotApproved = true;
                         break;
-                    case SIConnectStatusType.NotAvailable:
+                    case SIConnectStatusType.NoService:
                         SmartInsightsNotAvailable = true;
                         break;
                 }
             }
-            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.NoMobileConnection)
+            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.CommunicationError)
             {
                 return;
             }
@@ -1479,14 +1475,14 @@ namespace ObveDex.Maui.ViewModels
                             SubscrType = agreement.SubscriptionType,
                             Utility = agreement.Utility,
                             CanRenewAgreement = agreement.CanRenewAgreement &&
-                                                agreement.SubscriptionType.Equals(SubscrType.STROM),
+                                                agreement.SubscriptionType.Equals(SubscrType.EL),
                             CanRenewProdAgreement = agreement.CanRenewAgreement &&
-                                                    agreement.SubscriptionType.Equals(SubscrType.OVERSKOTTSEL),
+                                                    agreement.SubscriptionType.Equals(SubscrType.PROD),
                             Icon = agreement.AgreementIconType,
                             CanShowSpotPrices = agreement.CanShowSpotPrices,
                             IsFutureAgreement = agreement.IsFutureAgreement,
                             IsFurtherMore = agreement.IsFurtherMore,
-                            IsFurtherMoreEl = agreement.IsFurtherMore && agreement.SubscriptionType.Equals(SubscrType.STROM) && !string.IsNullOrWhiteSpace(agreement.CodeKey) && agreement.CodeKey.ToLower().IndexOf("b") > -1 && agreement.Utility.Equals(UtilityType.NET),
+                            IsFurtherMoreEl = agreement.IsFurtherMore && agreement.SubscriptionType.Equals(SubscrType.EL) && !string.IsNullOrWhiteSpace(agreement.CodeKey) && agreement.CodeKey.ToLower().IndexOf("b") > -1 && agreement.Utility.Equals(UtilityType.EL),
                             Articles = agreement.ArticleItems == null || !agreement.ArticleItems.Any()
                                 ? new ObservableCollection<ArticleItemViewModel>()
                                 : new ObservableCollection<ArticleItemViewModel>(
@@ -1534,7 +1530,7 @@ namespace ObveDex.Maui.ViewModels
                     HasHomeProfile = false;
                 }
             }
-            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.NoMobileConnection)
+            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.CommunicationError)
             {
                 return;
             }
@@ -1591,28 +1587,28 @@ namespace ObveDex.Maui.ViewModels
                 // For each type the first non-comparison month entry is used. A type without an
                 // entry leaves its earlier figure on screen, while an entry with a null value
                 // shows "0". Values are rounded with ToRounded(0) before being turned into text.
-                var el = monthTask.Result?.FirstOrDefault(x => x.ServiceType == ServiceType.Electricity && !x.IsCompare);
+                var el = monthTask.Result?.FirstOrDefault(x => x.ServiceType == ServiceType.El && !x.IsCompare);
                 if (el is not null)
                 {
                     ElConsumption = el.ConsumptionValue is null ? 0.ToString() : el.ConsumptionValue.Value.ToRounded(0).ToString();
                     ElConsumptionUnit = el.Unit;
                 }
 
-                var airHeating = monthTask.Result?.FirstOrDefault(x => x.ServiceType == ServiceType.District && !x.IsCompare);
+                var airHeating = monthTask.Result?.FirstOrDefault(x => x.ServiceType == ServiceType.Fjarrvarme && !x.IsCompare);
                 if (airHeating is not null)
                 {
                     FjarrvarmeConsumption = airHeating.ConsumptionValue is null ? 0.ToString() : airHeating.ConsumptionValue.Value.ToRounded(0).ToString();
                     FjarrvarmeConsumptionUnit = airHeating.Unit;
                 }
 
-                var prod = monthTask.Result?.FirstOrDefault(x => x.ServiceType == ServiceType.ElectricityProd && !x.IsCompare);
+                var prod = monthTask.Result?.FirstOrDefault(x => x.ServiceType == ServiceType.Produktion && !x.IsCompare);
                 if (prod is not null)
                 {
                     ElProduction = prod.ConsumptionValue is null ? 0.ToString() : prod.ConsumptionValue.Value.ToRounded(0).ToString();
                     ElProductionUnit = prod.Unit;
                 }
             }
-            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.NoMobileConnection)
+            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.CommunicationError)
             {
                 return;
             }
@@ -1679,14 +1675,14 @@ namespace ObveDex.Maui.ViewModels
                 // too-little-data case offers the read-more link.
                 switch (se.ErrorCode)
                 {
-                    case ErrorCodeType.ProfileCompletionLevelUnder10:
+                    case ErrorCodeType.SmartInsightsHomeProfileIncomplete:
                         HasEnergyCategories = false;
                         EnergyCategoriesEmptyStateHeader = "Komplettera din hemprofil för att se kategorier av din elanvändning";
                         EnergyCategoriesEmptyStateText = "För att se kategorier behöver din hemprofil kompletteras.";
                         ShowEnergyCategoriesEmptyStateReadMore = false;
                         break;
                     
-                    case ErrorCodeType.ConsumptionNotTimeMeasured:
+                    case ErrorCodeType.SmartInsightsNotEnoughData:
                         HasEnergyCategories = false;
                         EnergyCategoriesEmptyStateHeader = "För lite data";
                         EnergyCategoriesEmptyStateText = "Kategorierna uppdateras när vi har tillräckligt med data för att göra analys av din elanvändning.";
@@ -1701,7 +1697,7 @@ namespace ObveDex.Maui.ViewModels
                         break;
                 }
             }
-            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.NoMobileConnection)
+            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.CommunicationError)
             {
                 return;
             }
@@ -1735,7 +1731,7 @@ namespace ObveDex.Maui.ViewModels
                     showConnectionAlert, false);
             }
 
-            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.NoMobileConnection)
+            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.CommunicationError)
             {
                 return;
             }
@@ -1780,7 +1776,7 @@ namespace ObveDex.Maui.ViewModels
                 HasAnyPrevComparisonText = ComparesMonth.HasPreviousMonthCompareText || ComparesMonth.HasPreviousYearCompareText;
                 HasBothPrevComparisonTexts = ComparesMonth.HasPreviousMonthCompareText && ComparesMonth.HasPreviousYearCompareText;
             }
-            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.NoMobileConnection)
+            catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.CommunicationError)
             {
                 return;
             }
@@ -2424,17 +2420,17 @@ namespace ObveDex.Maui.ViewModels
                         IsDayMeasured = !IsExternalSubscription || service.IsHourMeasured
                     }));
 
-                if (ServiceItems?.Any(x => x.ServiceType == ServiceType.Electricity) == true)
+                if (ServiceItems?.Any(x => x.ServiceType == ServiceType.El) == true)
                 {
                     HasElConsumption = true;
                 }
 
-                if (ServiceItems?.Any(x => x.ServiceType == ServiceType.District) == true)
+                if (ServiceItems?.Any(x => x.ServiceType == ServiceType.Fjarrvarme) == true)
                 {
                     HasFjarrvarme = true;
                 }
 
-                if (ServiceItems?.Any(x => x.ServiceType == ServiceType.ElectricityProd) == true)
+                if (ServiceItems?.Any(x => x.ServiceType == ServiceType.Produktion) == true)
                 {
                     HasElProduction = true;
                 }
@@ -2450,8 +2446,8 @@ namespace ObveDex.Maui.ViewModels
         {
             // Both flags come from the IsBeforeThen extension, called with the bound and
             // SelectedDate in the order shown here.
-            IsNextDateEnabled = MaximumDate.IsBeforeThen(SelectedDate);
-            IsPreviousDateEnabled = SelectedDate.IsBeforeThen(MinimumDate);
+            IsNextDateEnabled = MaximumDate.IsBeforeThen(SelectedDate, PeriodType.Day);
+            IsPreviousDateEnabled = SelectedDate.IsBeforeThen(MinimumDate, PeriodType.Day);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@
  */
 using System;
 using System.Collections.Generic;
-using ObveDex.Core.Models.User;
 using Microsoft.Maui;
 
 namespace ObveDex.Maui.ViewModels

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using ObveDex.Core;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.Enums;
-using ObveDex.Core.Models.StateModels;
 using ObveDex.Maui.Controls.CustomPopups;
 using ObveDex.Maui.Helpers;
 
@@ -139,7 +138,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
         }
         catch (Core.Exceptions.SmartInsightsServerNotRespondingException snre)
         {
-            ShowExceptionDialog(snre, showTryAgain: true);
+            ShowExceptionDialog(snre, showDialogOnRegularException: true);
         }
         catch (Exception ex)
         {
@@ -209,7 +208,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
 
     public async Task<List<EnergyAdvisorItemViewModel>> LoadEnergyAdvice()
     {
-        var advices = await ExecuteRequestWithTryCatch(() => _smartInsightsService.GetEnergyAdvisorAsync(SubscriptionService.CurrentSubscription.Services));
+        var advices = await ExecuteRequestWithTryCatch(() => _smartInsightsService.GetEnergyAdvisorAsync(SubscriptionService.CurrentSubscription.Services), true);
 
         return new List<EnergyAdvisorItemViewModel>(advices.Select(advice => advice.ToEnergyAdviceItemViewModel()));
     }
@@ -244,7 +243,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
             if (ToDoSelected)
             {
                 filteredGroupAdvices = group.Advices
-                .Where(x => x.Status.Equals(EnergyAdviceStatus.New))
+                .Where(x => x.Status.Equals(EnergyAdviceStatus.None))
                     .ToList();
 
                 if (group.Advices.Any())
@@ -262,7 +261,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
             else if (DoneSelected)
             {
                 filteredGroupAdvices = group.Advices
-                    .Where(x => x.Status.Equals(EnergyAdviceStatus.Done))
+                    .Where(x => x.Status.Equals(EnergyAdviceStatus.Implemented))
                     .ToList();
                 EmptyStateHeader = "Inga utförda energitips";
                 EmptyStateText = "De tips som markerats som klara kommer att visas här.";
@@ -271,7 +270,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
             else if (RejectedSelected)
             {
                 filteredGroupAdvices = group.Advices
-                    .Where(x => x.Status.Equals(EnergyAdviceStatus.Rejected) || x.Status.Equals(EnergyAdviceStatus.Expired))
+                    .Where(x => x.Status.Equals(EnergyAdviceStatus.Skipped) || x.Status.Equals(EnergyAdviceStatus.NotRelevant))
                     .ToList();
                 EmptyStateHeader = "Inga borttagna energitips";
                 EmptyStateText = "De tips som tagits bort kommer att visas här. Du har då möjligheten att återställa dem så att de hamnar under \"Att göra\" fliken igen.";
@@ -312,7 +311,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
                    //Start animation removing energy advice and making it not visible when set to rejected status
                    energyGroup = FilteredEnergyAdvices.First(x => x.Advices.Contains(energyAdvice));
 
-                   var newStatus = EnergyAdviceStatus.Rejected;
+                   var newStatus = EnergyAdviceStatus.Skipped;
 
                    foreach (var group in EnergyAdvices)
                    {
@@ -339,7 +338,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
 
                    //Make API call and update object
                    var res = await ExecuteRequestWithTryCatch(() => _smartInsightsService.UpdateEnergyAdviceAsync(
-                        SubscriptionService.CurrentSubscription.Services, energyAdvice.Id, newStatus));
+                        SubscriptionService.CurrentSubscription.Services, energyAdvice.Id, newStatus), true);
                    if (res != null)
                    {
                        EnergyAdvisorItemViewModel updatedEnergyAdvice = res.ToEnergyAdviceItemViewModel();
@@ -365,7 +364,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
                }
                catch (Exception ex)
                {
-                   ShowExceptionDialog(ex, showTryAgain: true);
+                   ShowExceptionDialog(ex, showDialogOnRegularException: true);
                }
                finally
                {
@@ -397,7 +396,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
 
                 //update button text to "Klar" when marking energy advice as "Utförd"
                 energyAdvice.ShowCheckIcon = false;
-                if (energyAdvice.Status == EnergyAdviceStatus.New)
+                if (energyAdvice.Status == EnergyAdviceStatus.None)
                 {
                     energyAdvice.ButtonText = "Klar";
                     energyAdvice.ShowCheckIcon = true;
@@ -412,16 +411,16 @@ public class EnergyAdvisorViewModel : BaseViewModel
                     EnergyAdviceStatus newStatus;
 
                     //update status to done when marking energy advice as "Utförd"
-                    if (oldStatus.Equals(EnergyAdviceStatus.New))
+                    if (oldStatus.Equals(EnergyAdviceStatus.None))
                     {
-                        newStatus = EnergyAdviceStatus.Done;
+                        newStatus = EnergyAdviceStatus.Implemented;
                     }
                     //need to show popup to confirm to reset energy advice as this lets user move energy advice back to "Att göra"
-                    else if (oldStatus.Equals(EnergyAdviceStatus.Done))
+                    else if (oldStatus.Equals(EnergyAdviceStatus.Implemented))
                     {
                         var popup = new StandardPopup("Är tipset inte utfört?", 
                             "Du flyttar nu tillbaka tipset till fliken \"Att göra\".", "Godkänn", "Avbryt", "", false);
-                        newStatus = EnergyAdviceStatus.New;
+                        newStatus = EnergyAdviceStatus.None;
 
                         var accepted = await Application.Current.MainPage?.ShowPopupAsync(popup)!;
                         if (accepted == null) //added null check if user clicked back button on popup
@@ -437,7 +436,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
                     }
                     else
                     {
-                        newStatus = EnergyAdviceStatus.New;
+                        newStatus = EnergyAdviceStatus.None;
                     }
 
                     //Start animation removing energy advice and making it not visible
@@ -451,7 +450,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
                             int groupIndex = FilteredEnergyAdvices.IndexOf(energyGroup);
                             int adviceIndex = energyGroup.Advices.IndexOf(energyAdvice);
 
-                            if (newStatus == EnergyAdviceStatus.Done) //need some delay so uses see that they completed energy advice before it is removed
+                            if (newStatus == EnergyAdviceStatus.Implemented) //need some delay so uses see that they completed energy advice before it is removed
                             {
                                 await Task.Delay(1000);
                             }
@@ -477,7 +476,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
 
                     //Make API call and update object
                     var res = await ExecuteRequestWithTryCatch(() => _smartInsightsService.UpdateEnergyAdviceAsync(
-                        SubscriptionService.CurrentSubscription.Services, energyAdvice.Id, newStatus));
+                        SubscriptionService.CurrentSubscription.Services, energyAdvice.Id, newStatus), true);
                     if (res != null)
                     {
                         EnergyAdvisorItemViewModel updatedEnergyAdvice = res.ToEnergyAdviceItemViewModel();
@@ -503,7 +502,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
                 }
                 catch (Exception ex)
                 {
-                    ShowExceptionDialog(ex, showTryAgain: true);
+                    ShowExceptionDialog(ex, showDialogOnRegularException: true);
                 }
                 finally
                 {

@@ -2,7 +2,6 @@ using System.Windows.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using MvvmHelpers;
 using ObveDex.Core.Interfaces.Services;
-using ObveDex.Core.Messages;
 using ObveDex.Core.Models.Enums;
 using Command = Microsoft.Maui.Controls.Command;
 
@@ -31,8 +30,8 @@ namespace ObveDex.Maui.ViewModels
         {
             _consumptionService = consumptionService;
             
-            LineDiagram = new DiagramTypeItemViewModel { Name = "Linje", Value = DiagramType.LineDiagram };
-            BarDiagram = new DiagramTypeItemViewModel { Name = "Stapel", Value = DiagramType.BarDiagram };
+            LineDiagram = new DiagramTypeItemViewModel { Name = "Linje", Value = DiagramType.Line };
+            BarDiagram = new DiagramTypeItemViewModel { Name = "Stapel", Value = DiagramType.Bar };
             var list = new ObservableRangeCollection<DiagramTypeItemViewModel>();
             list.Add(LineDiagram);
             list.Add(BarDiagram);
@@ -49,7 +48,7 @@ namespace ObveDex.Maui.ViewModels
                 base.OnAppearing();
                 var graphdatatype = await _consumptionService.GetGraphSettings();
 
-                if(graphdatatype.Equals(DiagramType.LineDiagram))
+                if(graphdatatype.Equals(DiagramType.Line))
                 {
                     SelectedDiagramType = LineDiagram;
                 }

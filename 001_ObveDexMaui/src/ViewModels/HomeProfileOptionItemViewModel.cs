@@ -289,17 +289,17 @@ namespace ObveDex.Maui.ViewModels
             // The picker is used when the range spans at most ten steps. Min 0, Max 10, Step 1
             // gives 10 and shows a picker of 11 values, while ShowEntry takes the cases above ten.
             // Both stay false for other data types or when Limits is null.
-            get { return DataType.Equals(SIDataType.NUMBER) && Limits != null && ((Limits.Max - Limits.Min) / Limits.Step) <= 10; }
+            get { return DataType.Equals(SIDataType.Number) && Limits != null && ((Limits.Max - Limits.Min) / Limits.Step) <= 10; }
         }
 
         public bool ShowSingleSelect
         {
-            get { return DataType.Equals(SIDataType.OPTION); }
+            get { return DataType.Equals(SIDataType.SingleSelect); }
         }
 
         public bool ShowMultipleSelect
         {
-            get { return DataType.Equals(SIDataType.MULTIOPTION); }
+            get { return DataType.Equals(SIDataType.MultipleSelect); }
         }
 
         public int ValidateNumberLength
@@ -313,7 +313,7 @@ namespace ObveDex.Maui.ViewModels
             {
                 // Exact complement of ShowLimit for number questions with limits: Min 0, Max 100,
                 // Step 5 gives 20, which is above ten, so free entry is shown.
-                if (DataType.Equals(SIDataType.NUMBER) && Limits != null && (Limits.Max - Limits.Min) / Limits.Step > 10)
+                if (DataType.Equals(SIDataType.Number) && Limits != null && (Limits.Max - Limits.Min) / Limits.Step > 10)
                 {
                     return true;
                 }
@@ -332,7 +332,8 @@ namespace ObveDex.Maui.ViewModels
             }
 
             // Refills the existing list rather than assigning a new one, so no change notification
-            // is raised for ValueStringMulti.
+            // is raised for ValueStringMulti; a question without answers starts a new list.
+            ValueStringMulti ??= new List<string>();
             ValueStringMulti.Clear();
             foreach (var index in SelectedValuesMultiPicker)
             {
@@ -380,7 +381,7 @@ namespace ObveDex.Maui.ViewModels
                                 // -1. The answer is read from the passed item: SelectedLimit for a
                                 // number question, or the option at its SelectedPropertyItem for a
                                 // single choice. Other data types change nothing.
-                                if (model.DataType.Equals(SIDataType.NUMBER))
+                                if (model.DataType.Equals(SIDataType.Number))
                                 {
                                     if (SelectedPropertyItem > -1)
                                     {
@@ -389,7 +390,7 @@ namespace ObveDex.Maui.ViewModels
 
                                     ValueNumber = model.SelectedLimit;
                                 }
-                                else if (model.DataType.Equals(SIDataType.OPTION))
+                                else if (model.DataType.Equals(SIDataType.SingleSelect))
                                 {
                                     if (SelectedPropertyItem > -1)
                                     {

@@ -7,11 +7,9 @@ using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.AppItems.SmartInsightsItems;
 using ObveDex.Core.Models.Dtos;
 using ObveDex.Core.Models.Enums;
-using ObveDex.Core.Models.Settings;
 using ObveDex.Core;
 using ObveDex.Maui.Controls.CustomPopups;
 using ObveDex.Maui.Helpers;
-using ObveDex.Maui.Helpers.ApplicationResourceWrapper;
 using System.Windows.Input;
 using Newtonsoft.Json;
 using CommunityToolkit.Maui.Views;
@@ -236,10 +234,10 @@ namespace ObveDex.Maui.ViewModels
                 SelectedLimit = optionItem.DataType.Equals(SIDataType.Number) && optionItem.ValueNumber != null ? optionItem.ValueNumber.Value : -1,
                 
                 ValueString = optionItem.ValueString,
-                SelectedPropertyItem = (optionItem.DataType.Equals(SIDataType.OptionPicker) && optionItem.ValueString != null) ? GetSelectedIndex(optionItem.ValueString, possibleValues) : -1,
+                SelectedPropertyItem = (optionItem.DataType.Equals(SIDataType.SingleSelect) && optionItem.ValueString != null) ? GetSelectedIndex(optionItem.ValueString, possibleValues) : -1,
                 
                 ValueStringMulti = optionItem.ValueStringMulti,
-                SelectedValuesMultiPicker = optionItem.DataType.Equals(SIDataType.OptionMultiPicker) ? GetSelectedIndices(optionItem.ValueStringMulti, possibleValues) : null,
+                SelectedValuesMultiPicker = optionItem.DataType.Equals(SIDataType.MultipleSelect) ? GetSelectedIndices(optionItem.ValueStringMulti, possibleValues) : null,
 
                 Icon = getIcons ? SmartInsightsIconHelper.GetHomeProfileOptionIcon(optionItem.Key) : "",
                 Limits = limits,
@@ -315,6 +313,41 @@ namespace ObveDex.Maui.ViewModels
                 Extras = extrasProperties
             };
         }
+        /// <summary>
+        /// The way back from ToHomeProfileOptionItemViewModel. A question answered in the number
+        /// entry takes the entry's text, and gives null when that text fails its rules; number
+        /// questions of the counted lists send 0 when unanswered.
+        /// </summary>
+        private static HomeProfileOptionItem ToHomeProfileOptionItem(HomeProfileOptionItemViewModel model, bool readNumberEntry, bool zeroWhenUnanswered)
+        {
+            if (model == null) return null;
+
+            var valueNumber = model.ValueNumber;
+            if (readNumberEntry && model.ShowEntry)
+            {
+                if (!model.ValidateNumber.Validate()) return null;
+                valueNumber = double.TryParse(model.ValidateNumber.Value, out var number) ? number : null;
+            }
+            if (zeroWhenUnanswered && model.DataType.Equals(SIDataType.Number))
+            {
+                valueNumber ??= 0;
+            }
+
+            return new HomeProfileOptionItem
+            {
+                Name = model.Name,
+                Key = model.Key,
+                DataType = model.DataType,
+                IsRequired = model.IsRequired,
+                ValueString = model.ValueString,
+                ValueNumber = valueNumber,
+                ValueStringMulti = model.ValueStringMulti,
+                Limits = model.Limits == null ? null : new LimitsItem { Min = model.Limits.Min, Max = model.Limits.Max, Step = model.Limits.Step },
+                PossibleValues = model.PossibleValues?.Select(value => new PossibleValueItem { Name = value.Name, Type = value.Type, Value = value.Value }).ToList(),
+                DependentProperties = model.DependentProperties?.Select(dp => new DependentPropertyItem { Property = dp.Property, AcceptedValues = dp.AcceptedValues }).ToList()
+            };
+        }
+
         public void HandleTextChanged()
         {
             if (MultiSelectionPickerText?.Length > 32)

@@ -1,7 +1,6 @@
 using MvvmHelpers;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models;
-using ObveDex.Core.Models.Api;
 using ObveDex.Core.Models.Enums;
 
 namespace ObveDex.Maui.ViewModels

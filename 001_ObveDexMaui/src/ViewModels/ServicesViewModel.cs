@@ -11,7 +11,6 @@ using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.Enums;
-using ObveDex.Core.Resources;
 using ObveDex.Core.ServiceHelpers;
 using ObveDex.Maui.Controls.Charts;
 using ObveDex.Maui.Helpers;
@@ -700,9 +699,9 @@ namespace ObveDex.Maui.ViewModels
                 OnPropertyChanged();
             }
         }
-        public bool DayIsVisible => SelectedPeriod?.PeriodType == PeriodType.PerHour;
-        public bool MonthIsVisible => SelectedPeriod?.PeriodType == PeriodType.PerHour || SelectedPeriod?.PeriodType == PeriodType.PerDay;
-        public bool YearIsVisible => SelectedPeriod?.PeriodType == PeriodType.PerHour || SelectedPeriod?.PeriodType == PeriodType.PerDay || SelectedPeriod?.PeriodType == PeriodType.PerMonth;
+        public bool DayIsVisible => SelectedPeriod?.PeriodType == PeriodType.Hour;
+        public bool MonthIsVisible => SelectedPeriod?.PeriodType == PeriodType.Hour || SelectedPeriod?.PeriodType == PeriodType.Day;
+        public bool YearIsVisible => SelectedPeriod?.PeriodType == PeriodType.Hour || SelectedPeriod?.PeriodType == PeriodType.Day || SelectedPeriod?.PeriodType == PeriodType.Month;
         private void SetNoDataMessages()
         {
             if ((CompareWithPreviousPeriodActive && ChartEntries.FirstOrDefault(x => x.Id == 0)?.Items.All(x => x.MissingValue) == true &&
@@ -790,7 +789,7 @@ namespace ObveDex.Maui.ViewModels
             {
                 elCompareValues.Add(ProductionCompare);
             }
-            if (HasFjarrvarme && !SelectedPeriod.PeriodType.Equals(PeriodType.PerHour))
+            if (HasFjarrvarme && !SelectedPeriod.PeriodType.Equals(PeriodType.Hour))
             {
                 elCompareValues.Add(FjarrvarmeCompare);
             }
@@ -839,7 +838,7 @@ namespace ObveDex.Maui.ViewModels
         }
         private CompareItemViewModel CalculateElComparisonPickerSelectedItem()
         {
-            if (!SelectedPeriod.PeriodType.Equals(PeriodType.PerYear))
+            if (!SelectedPeriod.PeriodType.Equals(PeriodType.Year))
             {
                 if (HasElProduction && HasFjarrvarme)
                 {
@@ -853,7 +852,7 @@ namespace ObveDex.Maui.ViewModels
                     }
                     else if (CompareWithPreviousPeriodActive)
                     {
-                        if (SelectedPeriod.PeriodType.Equals(PeriodType.PerHour))
+                        if (SelectedPeriod.PeriodType.Equals(PeriodType.Hour))
                         {
                             return PreviousCompareDay;
                         }
@@ -879,7 +878,7 @@ namespace ObveDex.Maui.ViewModels
                     }
                     else if (CompareWithPreviousPeriodActive)
                     {
-                        if (SelectedPeriod.PeriodType.Equals(PeriodType.PerHour))
+                        if (SelectedPeriod.PeriodType.Equals(PeriodType.Hour))
                         {
                             return PreviousCompareDay;
                         }
@@ -905,7 +904,7 @@ namespace ObveDex.Maui.ViewModels
                     }
                     else if (CompareWithPreviousPeriodActive)
                     {
-                        if (SelectedPeriod.PeriodType.Equals(PeriodType.PerHour))
+                        if (SelectedPeriod.PeriodType.Equals(PeriodType.Hour))
                         {
                             return PreviousCompareDay;
                         }
@@ -927,7 +926,7 @@ namespace ObveDex.Maui.ViewModels
                 {
                     if (CompareWithPreviousPeriodActive)
                     {
-                        if (SelectedPeriod.PeriodType.Equals(PeriodType.PerHour))
+                        if (SelectedPeriod.PeriodType.Equals(PeriodType.Hour))
                         {
                             return PreviousCompareDay;
                         }
@@ -993,10 +992,10 @@ namespace ObveDex.Maui.ViewModels
         }
         private void SetCompareValues(PeriodType type)
         {
-            HourIsSelected = type.Equals(PeriodType.PerHour);
-            DayIsSelected = type.Equals(PeriodType.PerDay);
-            MonthIsSelected = type.Equals(PeriodType.PerMonth);
-            YearIsSelected = type.Equals(PeriodType.PerYear);
+            HourIsSelected = type.Equals(PeriodType.Hour);
+            DayIsSelected = type.Equals(PeriodType.Day);
+            MonthIsSelected = type.Equals(PeriodType.Month);
+            YearIsSelected = type.Equals(PeriodType.Year);
 
             var selectedElItem = CalculateElComparisonPickerSelectedItem();
 
@@ -1012,7 +1011,7 @@ namespace ObveDex.Maui.ViewModels
 
             if (CompareWithPreviousPeriodActive)
             {
-                if (SelectedPeriod.PeriodType.Equals(PeriodType.PerHour))
+                if (SelectedPeriod.PeriodType.Equals(PeriodType.Hour))
                 {
                     SelectedProdCompareValue = PreviousCompareDay;
                     SelectedFjarrCompareValue = PreviousCompareDay;
@@ -1046,27 +1045,27 @@ namespace ObveDex.Maui.ViewModels
 
             if (CompareWithPreviousPeriodActive)
             {
-                type = GraphComparisonType.PreviousPeriod;
+                type = GraphComparisonType.CompareWithPreviousPeriod;
             }
             else if (CompareElWithProductionActive)
             {
-                type = GraphComparisonType.ElWithProduction;
+                type = GraphComparisonType.CompareElWithProduction;
             }
             else if (CompareElWithFjarrvarmeActive)
             {
-                type = GraphComparisonType.ElWithFjarrvarme;
+                type = GraphComparisonType.CompareElWithFjarrvarme;
             }
             else if (CompareWithElConsumptionActive)
             {
-                type = GraphComparisonType.ConsumptionWithEl;
+                type = GraphComparisonType.CompareWithElConsumption;
             }
             else if (CompareWithSpotPricesActive)
             {
-                type = GraphComparisonType.ConsumptionWithSpotPrice;
+                type = GraphComparisonType.CompareWithSpotPrices;
             }
             else
             {
-                type = GraphComparisonType.None;
+                type = GraphComparisonType.NoComparison;
             }
 
             await ExecuteRequestWithTryCatch(() => _consumptionService.SaveComparisonSettings(type), false, false);
@@ -1081,7 +1080,7 @@ namespace ObveDex.Maui.ViewModels
                 CompareWithSpotPricesActive = false;
                 SelectedElCompareValue = NoCompare;
             }
-            if (!FjarrCompareValues.Any(x => x.Id == SelectedFjarrCompareValue?.Id) && !SelectedPeriod.PeriodType.Equals(PeriodType.PerHour))
+            if (!FjarrCompareValues.Any(x => x.Id == SelectedFjarrCompareValue?.Id) && !SelectedPeriod.PeriodType.Equals(PeriodType.Hour))
             {
                 CompareWithPreviousPeriodActive = false;
                 CompareWithElConsumptionActive = false;
@@ -1397,7 +1396,7 @@ namespace ObveDex.Maui.ViewModels
         }
         private void ShowCrosshairAndTooltip()
         {
-            crosshairPaintAxes.StrokeThickness = GraphType.Equals(DiagramType.BarChart)
+            crosshairPaintAxes.StrokeThickness = GraphType.Equals(DiagramType.Bar)
                 ? this.CalculateCrosshairThickness()
                 : 2;
             crosshairPaintAxes.Color = CrosshairColor;
@@ -1421,13 +1420,13 @@ namespace ObveDex.Maui.ViewModels
         {
             switch (SelectedPeriod.PeriodType)
             {
-                case PeriodType.PerHour:
+                case PeriodType.Hour:
                     return 9;
-                case PeriodType.PerDay:
+                case PeriodType.Day:
                     return 9;
-                case PeriodType.PerMonth:
+                case PeriodType.Month:
                     return 23;
-                case PeriodType.PerYear:
+                case PeriodType.Year:
                     return 28;
                 default:
                     return 9;
@@ -1441,12 +1440,12 @@ namespace ObveDex.Maui.ViewModels
             }
             else
             {
-                if (SelectedPeriod != null && SelectedPeriod.PeriodType.Equals(PeriodType.PerHour))
+                if (SelectedPeriod != null && SelectedPeriod.PeriodType.Equals(PeriodType.Hour))
                 {
                     var value = (double)chartValueItem.Value;
                     return value.ToRounded(2);
                 }
-                else if (SelectedPeriod != null && selectedPeriod.PeriodType.Equals(PeriodType.PerDay))
+                else if (SelectedPeriod != null && selectedPeriod.PeriodType.Equals(PeriodType.Day))
                 {
                     var value = (double)chartValueItem.Value;
                     return value.ToRounded(1);
@@ -1465,7 +1464,7 @@ namespace ObveDex.Maui.ViewModels
             }
             else
             {
-                if (SelectedPeriod != null && SelectedPeriod.PeriodType.Equals(PeriodType.PerHour))
+                if (SelectedPeriod != null && SelectedPeriod.PeriodType.Equals(PeriodType.Hour))
                 {
                     var value = (double)spotHourItem.Price;
                     return spotHourItem.Price.ToRounded(2);
@@ -1481,22 +1480,22 @@ namespace ObveDex.Maui.ViewModels
         {
             switch (SelectedPeriod.PeriodType)
             {
-                case PeriodType.PerHour:
+                case PeriodType.Hour:
                     SelectedPeriodValueText = $"{SelectedDate.Day} {SelectedDate.GetShortMonthName().ToLower()} {SelectedDate.ToString("yyyy")}";
                     SelectedDateValueText = $":00 {SelectedDate.Day} {SelectedDate.GetShortMonthName().ToLower()} {SelectedDate.ToString("yyyy")}";
                     CompareDateValueText = $":00 {CompareDate.Day} {CompareDate.GetShortMonthName().ToLower()} {CompareDate.ToString("yyyy")}";
                     break;
-                case PeriodType.PerDay:
+                case PeriodType.Day:
                     SelectedPeriodValueText = $" {SelectedDate.GetMonthName()} {SelectedDate.Year}";
                     SelectedDateValueText = $" {SelectedDate.GetShortMonthName().ToLower()} {SelectedDate.Year}";
                     CompareDateValueText = $" {CompareDate.GetShortMonthName().ToLower()} {CompareDate.Year}";
                     break;
-                case PeriodType.PerMonth:
+                case PeriodType.Month:
                     SelectedPeriodValueText = $" {SelectedDate.Year}";
                     SelectedDateValueText = $" {SelectedDate.Year}";
                     CompareDateValueText = $" {CompareDate.Year}";
                     break;
-                case PeriodType.PerYear:
+                case PeriodType.Year:
                     SelectedPeriodValueText = "";
                     SelectedDateValueText = "";
                     CompareDateValueText = "";
@@ -1547,8 +1546,8 @@ namespace ObveDex.Maui.ViewModels
                             Date = consumptionItem.Date,
                             Value = (float)consumptionItem.Value,
                             HiddenValue = consumptionItem.MeterNumber,
-                            UseRoundValue = SelectedPeriod?.PeriodType == PeriodType.PerHour,
-                            UseRoundValueDay = SelectedPeriod?.PeriodType == PeriodType.PerDay,
+                            UseRoundValue = SelectedPeriod?.PeriodType == PeriodType.Hour,
+                            UseRoundValueDay = SelectedPeriod?.PeriodType == PeriodType.Day,
                             MissingValue = consumptionItem.MissingValue
                         }
                         )) : new List<ChartValueItem>()
@@ -1571,8 +1570,8 @@ namespace ObveDex.Maui.ViewModels
                                     Date = consumptionItem.Date,
                                     Value = (float)consumptionItem.Value,
                                     HiddenValue = consumptionItem.MeterNumber,
-                                    UseRoundValue = SelectedPeriod?.PeriodType == PeriodType.PerHour,
-                                    UseRoundValueDay = SelectedPeriod?.PeriodType == PeriodType.PerDay,
+                                    UseRoundValue = SelectedPeriod?.PeriodType == PeriodType.Hour,
+                                    UseRoundValueDay = SelectedPeriod?.PeriodType == PeriodType.Day,
                                     MissingValue = consumptionItem.MissingValue
                                 }
                             )) : new List<ChartValueItem>()
@@ -1726,7 +1725,7 @@ namespace ObveDex.Maui.ViewModels
 
                     try
                     {
-                        await Shell.Current.GoToAsync(nameof(Pages.MeasuredValuePage), navParam);
+                        await Shell.Current.GoToAsync(nameof(MeasuredValuePage), navParam);
                     }
                     finally
                     {
@@ -1750,7 +1749,7 @@ namespace ObveDex.Maui.ViewModels
 
                     try
                     {
-                        await Shell.Current.GoToAsync(nameof(Pages.GraphSettingsPage), navParam);
+                        await Shell.Current.GoToAsync(nameof(GraphSettingsPage), navParam);
                     }
                     finally
                     {
@@ -1770,19 +1769,19 @@ namespace ObveDex.Maui.ViewModels
 
                     switch (SelectedPeriod.PeriodType)
                     {
-                        case PeriodType.PerHour:
+                        case PeriodType.Hour:
                             newDate = SelectedDate.AddDays(-1);
                             compareDate = CompareDate.AddDays(-1);
                             break;
-                        case PeriodType.PerDay:
+                        case PeriodType.Day:
                             newDate = SelectedDate.AddMonths(-1);
                             compareDate = CompareDate.AddMonths(-1);
                             break;
-                        case PeriodType.PerMonth:
+                        case PeriodType.Month:
                             newDate = SelectedDate.AddYears(-1);
                             compareDate = CompareDate.AddYears(-1);
                             break;
-                        case PeriodType.PerYear:
+                        case PeriodType.Year:
                             return;
                         default:
                             return;
@@ -1814,15 +1813,15 @@ namespace ObveDex.Maui.ViewModels
 
                     switch (SelectedPeriod.PeriodType)
                     {
-                        case PeriodType.PerHour:
+                        case PeriodType.Hour:
                             newDate = SelectedDate.AddDays(1);
                             compareDate = CompareDate.AddDays(1);
                             break;
-                        case PeriodType.PerDay:
+                        case PeriodType.Day:
                             newDate = SelectedDate.AddMonths(1);
                             compareDate = CompareDate.AddMonths(1);
                             break;
-                        case PeriodType.PerMonth:
+                        case PeriodType.Month:
                             newDate = SelectedDate.AddYears(1);
                             compareDate = CompareDate.AddYears(1);
                             if (newDate > DateTime.Now)
@@ -1834,7 +1833,7 @@ namespace ObveDex.Maui.ViewModels
                                 compareDate = new DateTime(compareDate.Year, 1, 1);
                             }
                             break;
-                        case PeriodType.PerYear:
+                        case PeriodType.Year:
                             return;
                         default:
                             return;
@@ -1861,7 +1860,7 @@ namespace ObveDex.Maui.ViewModels
             {
                 return setElComparisonSettingsCommand ?? (setElComparisonSettingsCommand = new Command<object>(async param =>
                 {
-                    if (ServiceSelected.Equals((int)ServiceType.Electricity) &&
+                    if (ServiceSelected.Equals(0d) &&
                         !isRunningElComparison)
                     {
                         isRunningElComparison = true;
@@ -2026,16 +2025,16 @@ namespace ObveDex.Maui.ViewModels
 
                         switch (SelectedPeriod.PeriodType)
                         {
-                            case PeriodType.PerHour:
+                            case PeriodType.Hour:
                                 CompareDate = SelectedDate.AddDays(-1);
                                 break;
-                            case PeriodType.PerDay:
+                            case PeriodType.Day:
                                 CompareDate = SelectedDate.AddYears(-1);
                                 break;
-                            case PeriodType.PerMonth:
+                            case PeriodType.Month:
                                 CompareDate = SelectedDate.AddYears(-1);
                                 break;
-                            case PeriodType.PerYear:
+                            case PeriodType.Year:
                                 return;
                             default:
                                 return;
@@ -2116,7 +2115,7 @@ namespace ObveDex.Maui.ViewModels
         }
         #endregion
         #region Service selection
-        public double ServiceSelected => _serviceSelected;
+        public double ServiceSelected { get => _serviceSelected; set { _serviceSelected = value; LoadTableItems(); } }
 
         #endregion
         #region Chart entries
@@ -2342,17 +2341,17 @@ namespace ObveDex.Maui.ViewModels
                             CompareWithPreviousPeriodActive = true;
                             _yearSelectedAndPreviousPeriodActive = false;
                         }
-                        if (SelectedPeriod.PeriodType == PeriodType.PerHour)
+                        if (SelectedPeriod.PeriodType == PeriodType.Hour)
                         {
                             CompareDate = SelectedDate.AddDays(-1);
                             DisplayPeriodValue();
                         }
-                        else if (SelectedPeriod.PeriodType == PeriodType.PerDay)
+                        else if (SelectedPeriod.PeriodType == PeriodType.Day)
                         {
                             CompareDate = SelectedDate.AddYears(-1);
                             DisplayPeriodValue();
                         }
-                        else if (SelectedPeriod.PeriodType == PeriodType.PerYear && CompareWithPreviousPeriodActive)
+                        else if (SelectedPeriod.PeriodType == PeriodType.Year && CompareWithPreviousPeriodActive)
                         {
                             _yearSelectedAndPreviousPeriodActive = true;
                         }
@@ -2586,9 +2585,9 @@ namespace ObveDex.Maui.ViewModels
                 IsBusy = true;
                 ServiceItems.Clear();
                 ServiceItems.AddRange(SelectedSubscription.Services?.OrderBy(service => service.ServiceType).Select(service => new ServiceItemViewModel(service, true) { IsDayMeasured = IsExternalSubscription == false ? true : service.IsHourMeasured })); //Track the IsHourMeasured flag
-                HasElConsumption = ServiceItems?.Any(x => x.ServiceType == ServiceType.Electricity) == true;
-                HasFjarrvarme = ServiceItems?.Any(x => x.ServiceType == ServiceType.DistrictHeating) == true;
-                HasElProduction = ServiceItems?.Any(x => x.ServiceType == ServiceType.ElectricityProduction) == true;
+                HasElConsumption = ServiceItems?.Any(x => x.ServiceType == ServiceType.El) == true;
+                HasFjarrvarme = ServiceItems?.Any(x => x.ServiceType == ServiceType.Fjarrvarme) == true;
+                HasElProduction = ServiceItems?.Any(x => x.ServiceType == ServiceType.Produktion) == true;
 
                 SetSelectablePeriods();
                 DisplayPeriodValue();
@@ -2618,19 +2617,19 @@ namespace ObveDex.Maui.ViewModels
 
             switch (type)
             {
-                case GraphComparisonType.PreviousPeriod:
+                case GraphComparisonType.CompareWithPreviousPeriod:
                     CompareWithPreviousPeriodActive = true;
                     break;
-                case GraphComparisonType.ElWithProduction:
+                case GraphComparisonType.CompareElWithProduction:
                     CompareElWithProductionActive = true;
                     break;
-                case GraphComparisonType.ElWithFjarrvarme:
+                case GraphComparisonType.CompareElWithFjarrvarme:
                     CompareElWithFjarrvarmeActive = true;
                     break;
-                case GraphComparisonType.ConsumptionWithEl:
+                case GraphComparisonType.CompareWithElConsumption:
                     CompareWithElConsumptionActive = true;
                     break;
-                case GraphComparisonType.ConsumptionWithSpotPrice:
+                case GraphComparisonType.CompareWithSpotPrices:
                     CompareWithSpotPricesActive = true;
                     break;
             }
@@ -2650,13 +2649,13 @@ namespace ObveDex.Maui.ViewModels
         }
         public async void BackButtonPressed()
         {
-            if (SourcePagePath.Contains(nameof(Pages.ConsumptionPage)))
+            if (SourcePagePath.Contains(nameof(ConsumptionPage)))
             {
                 await Shell.Current.Navigation.PopAsync();
             }
             else if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
-                var pages = SourcePagePath.SplitPageString();
+                var pages = PathHelper.SplitPageString(SourcePagePath);
                 if (pages.Length > 1)
                 {
                     for (int i = 0; i < pages.Length; i++)
@@ -2719,7 +2718,7 @@ namespace ObveDex.Maui.ViewModels
         }
         private void InstantiateAxes()
         {
-            if (GraphType.Equals(DiagramType.ChartArea))
+            if (GraphType.Equals(DiagramType.Line))
             {
                 (ElXAxes, FjarrXAxes, ProdXAxes, ElYAxes, FjarrYAxes, ProdYAxes) = GraphHelper.InstantiateAxesLineChart(
                 CompareWithSpotPricesActive,
@@ -2917,7 +2916,7 @@ namespace ObveDex.Maui.ViewModels
                     ChangeTableHeader();
                     SetNoDataMessages();
                     LoadTableItems();
-                    if (GraphType.Equals(DiagramType.ChartArea))
+                    if (GraphType.Equals(DiagramType.Line))
                     {
                         (ElSeries, FjarrvarmeSeries, ProductionSeries) = GraphHelper.LoadLineChart(
                         ElChartEntries,
@@ -2985,12 +2984,12 @@ namespace ObveDex.Maui.ViewModels
             List<string> list;
             try
             {
-                if (SelectedPeriod.PeriodType.Equals(PeriodType.PerHour))
+                if (SelectedPeriod.PeriodType.Equals(PeriodType.Hour))
                 {
                     list = ChartEntries.Where(item => item.Id == id).
                         SelectMany(item => item.Items.Select(chartValueItem => chartValueItem.Label.Remove(chartValueItem.Label.Length - 3, 3))).ToList();
                 }
-                else if (SelectedPeriod.PeriodType.Equals(PeriodType.PerDay))
+                else if (SelectedPeriod.PeriodType.Equals(PeriodType.Day))
                 {
                     list = ChartEntries.Where(item => item.Id == id).
                         SelectMany(item => item.Items.Select(chartValueItem => Regex.Replace(chartValueItem.Label, "[A-Za-z ]", ""))).ToList();
@@ -3029,6 +3028,130 @@ namespace ObveDex.Maui.ViewModels
             DisplayPeriodValue();
         }
         private bool _yearSelectedAndPreviousPeriodActive = false;
+        #endregion
+        #region Periods and table
+        public bool AllowDecimal => SelectedPeriod?.PeriodType == PeriodType.Hour;
+        public string PeriodHelpText => selectedPeriod?.PeriodName + ", periodväljare, välj för att byta period";
+        public int ColumnCount => ShowComparisonInTable || CompareElWithProductionActive || CompareElWithFjarrvarmeActive ? 3 : 2;
+        private void SetSelectablePeriods()
+        {
+            var keptPeriodType = SelectedPeriod?.PeriodType;
+
+            loadingPeriods = true;
+            var hourPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Hour, PeriodType = PeriodType.Hour };
+            var dayPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Day, PeriodType = PeriodType.Day };
+            var monthPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Month, PeriodType = PeriodType.Month };
+            var yearPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Year, PeriodType = PeriodType.Year };
+
+            if (SelectedSubscription.ShowHour)
+                Periods = new ObservableRangeCollection<PeriodItemViewModel> { hourPeriod, dayPeriod, monthPeriod, yearPeriod };
+            else if (!SelectedSubscription.IsLocalNetArea)
+                Periods = new ObservableRangeCollection<PeriodItemViewModel> { monthPeriod, yearPeriod };
+            else
+                Periods = new ObservableRangeCollection<PeriodItemViewModel> { dayPeriod, monthPeriod, yearPeriod };
+
+            loadingPeriods = false;
+
+            // A period restored from another page, or the month sent by the consumption page, is
+            // kept; otherwise the older version's starting point: external users see their months,
+            // from the previous month before the 10th, internal users yesterday's month by day.
+            var period = Periods.FirstOrDefault(x => x.PeriodType == keptPeriodType);
+            if (period == null && SelectedDateSent && SelectedDate != default)
+            {
+                period = Periods.FirstOrDefault(x => x.PeriodType == PeriodType.Day) ?? monthPeriod;
+            }
+            else if (period == null && IsExternalSubscription)
+            {
+                SelectedDate = DateTime.Now.Day < 10 ? DateTime.Now.AddMonths(-1) : DateTime.Now;
+                period = monthPeriod;
+            }
+            else if (period == null)
+            {
+                SelectedDate = DateTime.Now.AddDays(-1);
+                period = dayPeriod;
+            }
+
+            selectedPeriod = null;
+            SetSelectedPeriod(period);
+        }
+        private void HideComparerYear()
+        {
+            ShowComparer = SelectedPeriod?.PeriodType != PeriodType.Year || ServiceItems.Count > 1;
+        }
+        private void ChangeTableHeader()
+        {
+            TableDateHeader = SelectedPeriod?.PeriodName;
+            TableServiceHeader = "Förbrukning (kWh)";
+            TableCompareHeader = CompareWithPreviousPeriodActive ? (SelectedPeriod?.PeriodType == PeriodType.Hour ? "Föregående dag" : "Föregående år")
+                : CompareWithSpotPricesActive ? "Timpris (öre/kWh)"
+                : CompareElWithProductionActive ? "Produktion (kWh)"
+                : CompareElWithFjarrvarmeActive ? "Fjärrvärme (kWh)"
+                : CompareWithElConsumptionActive ? "El (kWh)"
+                : "";
+        }
+        private void LoadTableItems()
+        {
+            if (SelectedPeriod == null)
+                return;
+
+            // The table shows the selected tab's service (tabs El, Fjärrvärme, Produktion) beside the
+            // chosen comparison, row by row as in the chart.
+            var serviceType = ServiceSelected.Equals(1d) ? ServiceType.Fjarrvarme : ServiceSelected.Equals(2d) ? ServiceType.Produktion : ServiceType.El;
+            var entries = ChartEntries.FirstOrDefault(x => x.Id == (int)serviceType)?.Items ?? new List<ChartValueItem>();
+            var compareValues = CompareWithPreviousPeriodActive ? PreviousPeriodChartEntries.FirstOrDefault(x => x.Id == (int)serviceType)?.Items.Select(GetChartValue).ToList()
+                : CompareWithSpotPricesActive ? CompareWithSpotPriceChartEntries
+                : CompareElWithProductionActive && serviceType == ServiceType.El ? ElCompareWithProductionChartEntries
+                : CompareElWithFjarrvarmeActive && serviceType == ServiceType.El ? ElCompareWithFjarrvarmeChartEntries
+                : CompareWithElConsumptionActive && serviceType != ServiceType.El ? ElChartEntries
+                : null;
+
+            var tableItems = new List<ConsumptionTableItem>();
+            double total = 0, compareTotal = 0;
+            foreach (var (entryItem, index) in entries.Where(x => x.IsDateValid(SelectedPeriod.PeriodType)).OrderBy(x => x.Date).Select((x, i) => (x, i)))
+            {
+                var text = entryItem.MissingValue ? Resources.Strings.Gen_No_Data : $"{GetChartValue(entryItem)} kWh";
+                var item = new ConsumptionTableItem
+                {
+                    Date = entryItem.Date.Value.GetNumberLabelName(SelectedPeriod.PeriodType),
+                    ActualDate = entryItem.Date.Value
+                };
+                switch (serviceType)
+                {
+                    case ServiceType.El:
+                        item.El = text;
+                        item.ActualElValue = entryItem.Value;
+                        item.ActualElMeterValue = float.TryParse(entryItem.HiddenValue, out var meterValue) ? meterValue : 0;
+                        break;
+                    case ServiceType.Fjarrvarme:
+                        item.Fjarr = text;
+                        item.ActualFjarrValue = entryItem.Value;
+                        break;
+                    default:
+                        item.Prod = text;
+                        item.ActualProdValue = entryItem.Value;
+                        break;
+                }
+                if (!entryItem.MissingValue)
+                    total += GetChartValue(entryItem);
+
+                if (compareValues != null && index < compareValues.Count)
+                {
+                    var compareValue = compareValues[index];
+                    item.ActualCompare = compareValue;
+                    item.Compare = compareValue == MissingDataCheckValue ? Resources.Strings.Gen_No_Data : CompareWithSpotPricesActive ? $"{compareValue} öre" : $"{compareValue} kWh";
+                    if (compareValue != MissingDataCheckValue)
+                        compareTotal += compareValue;
+                }
+                tableItems.Add(item);
+            }
+
+            if (tableItems.Count > 0)
+                tableItems[^1].IsLastItem = true;
+
+            TableServiceFooter = $"{total.ToRounded(AllowDecimal ? 2 : 0)} kWh";
+            TableCompareFooter = compareValues == null || CompareWithSpotPricesActive ? "" : $"{compareTotal.ToRounded(AllowDecimal ? 2 : 0)} kWh";
+            TableItems.ReplaceRange(tableItems);
+        }
         #endregion
 
     }

@@ -727,6 +727,25 @@ namespace ObveDex.Maui.ViewModels
         #endregion
 
         #region Helper methods
+        private async Task LoadNordPoolSpotPricesAsync(bool refresh)
+        {
+            // A refresh fetches the day's prices anew; otherwise the cached ones serve.
+            if (refresh)
+            {
+                await ExecuteRequestWithTryCatch(() => _spotPricesService.SyncNordPoolSpotPricesAsync(), true);
+            }
+
+            var elAreaCode = ElAreaCode ?? SelectedSubscription?.ElAreaCode;
+            var spotHourItems = await ExecuteRequestWithTryCatch(() => _spotPricesService.GetNordPoolSpotHourItemsAsync(elAreaCode), true);
+
+            SpotHourItems = spotHourItems ?? new List<SpotHourItem>();
+            SortSpotItemsByDay();
+            ShowEmptyState = false;
+            SetSelectedSpotDay(SelectedSpotDay ?? SpotDayViewItems.First(x => x.SpotDayType == SpotDayType.Today));
+        }
+
+        private static bool HaveSamePrice(SpotHourItem spotHourItem, double price) => spotHourItem.Price == price;
+
         private bool IsLastItemInList(SpotHourItem x, List<SpotHourItem> spotHourItems)
         {
             if (x == spotHourItems.LastOrDefault())
@@ -752,7 +771,7 @@ namespace ObveDex.Maui.ViewModels
                 .Select(i => new ChartValueItem()
                 {
                     Date = i.SpotDate,
-                    Label = i.SpotDate.GetLabelName(),
+                    Label = i.SpotDate.GetLabelName(PeriodType.SimpleHour),
                     Value = (float)i.Price,
                     Tag = $"{i.SpotDate.GetTag(PeriodType.Year)}-{i.SpotDate.GetTag(PeriodType.Month)}-{i.SpotDate.GetTag(PeriodType.Day)}-{i.SpotDate.GetTag(PeriodType.Hour)}",
                     HiddenValue = i.PriceFormatted,
@@ -764,7 +783,7 @@ namespace ObveDex.Maui.ViewModels
                 .Select(i => new ChartValueItem()
                 {
                     Date = i.SpotDate,
-                    Label = i.SpotDate.GetLabelName(),
+                    Label = i.SpotDate.GetLabelName(PeriodType.SimpleHour),
                     Value = (float)i.Price,
                     Tag = $"{i.SpotDate.GetTag(PeriodType.Year)}-{i.SpotDate.GetTag(PeriodType.Month)}-{i.SpotDate.GetTag(PeriodType.Day)}-{i.SpotDate.GetTag(PeriodType.Hour)}",
                     HiddenValue = i.PriceFormatted,

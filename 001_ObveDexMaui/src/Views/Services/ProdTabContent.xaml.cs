@@ -1,0 +1,9 @@
+namespace ObveDex.Maui.Views.Services;
+
+public partial class ProdTabContent
+{
+    public ProdTabContent()
+    {
+        InitializeComponent();
+    }
+}
