@@ -1,11 +1,9 @@
 /*
- * Build scaffold, not program code: stands in for the two members that the shared parts name before
- * their own files are in the build. SpotPricePage comes with issue 6 (BaseViewModel checks for it)
- * and App.Logout with App.xaml.cs in issue 9 (BaseViewModel logs out through it). Delete this file
- * when those come in.
+ * Build scaffold, not program code: stands in for the member that the shared parts name before its
+ * own file is in the build: App.Logout comes with App.xaml.cs in issue 9 (BaseViewModel logs out
+ * through it). Delete this file when it comes in.
  */
 namespace ObveDex.Maui;
-
 
 public partial class App
 {
