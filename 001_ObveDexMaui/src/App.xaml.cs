@@ -37,10 +37,12 @@ namespace ObveDex.Maui
 
             MapPinHandler.Mapper.AppendToMapping("MyCustomPinHandler", (handler, view) =>
       {
+#if ANDROID
           if (view is CustomPin)
           {
               MapHelper.SetMarkerOptionIcon(handler.PlatformView, (view as CustomPin)?.PinType);
           }
+#endif
       });
 
             MapHandler.Mapper.AppendToMapping("MyCustomMapHandler", (handler, view) =>
@@ -74,7 +76,7 @@ namespace ObveDex.Maui
             _ = Task.Run(async () =>
             {
                 var loginMethod = (await DatabaseRepository.Current.LoadAllAsync<Core.Models.AppItems.UserItem>())?.FirstOrDefault()?.LoginMethod;
-                if (loginMethod == LoginMethod.Bankid)
+                if (loginMethod == LoginMethod.BankId)
                 {
                     var refreshDstService = DependencyResolver.Resolve<IRefreshDstService>();
                     _ = await refreshDstService.TryRenewAsync();

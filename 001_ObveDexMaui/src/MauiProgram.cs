@@ -5,14 +5,12 @@ using Microsoft.Maui.LifecycleEvents;
 
 using Microsoft.Maui.Controls.Maps;
 
-using Plugin.Firebase.Core.Platforms.Android;
 using Plugin.Firebase.Analytics;
 using Plugin.Firebase.CloudMessaging;
 using ObveDex.Core;
 using ObveDex.Core.Services;
 using ObveDex.Maui.Handlers;
 using ObveDex.Maui.Platform.Services;
-using ObveDex.Maui.Platform.Services.FilePicker;
 using ObveDex.Maui.Analytics;
 using ObveDex.Maui.ViewModels;
 using ObveDex.Maui.Views;
@@ -20,13 +18,14 @@ using ObveDex.Core.Interfaces.Services;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using ObveDex.Maui.Platforms.Android;
+using ObveDex.Maui.Controls;
 using ObveDex.Maui.Controls.Charts;
 using SkiaSharp.Views.Maui.Controls.Hosting;
-using ObveDex.Maui.Platforms.Android.FilePicker;
 
 
 #if ANDROID
+using Plugin.Firebase.Core.Platforms.Android;
+using ObveDex.Maui.Platforms.Android;
 using Android.Content;
 using Controls = Android.Views;
 #elif IOS
@@ -37,8 +36,46 @@ namespace ObveDex.Maui;
 
 public static class MauiProgram
 {
+    public static MauiApp CreateMauiApp()
+    {
+        var builder = MauiApp.CreateBuilder();
+        builder
+            .UseMauiApp<App>()
+            .UseMauiCommunityToolkit()
+            .UseSkiaSharp()
+            .UseMauiMaps()
+            .RegisterFirebaseServices()
+            .RegisterServices()
+            .RegisterViewModels()
+            .RegisterViews()
+            .ConfigureFonts(fonts =>
+            {
+                fonts.AddFont("FontAwesome6Pro-Regular.otf", "FontAwesome6Pro");
+                fonts.AddFont("FontAwesome6Pro-Solid.otf", "FontAwesome6Pro-Solid");
+                fonts.AddFont("SKSans-Regular.otf", "SKSansRegular");
+                fonts.AddFont("SKSans-Bold.otf", "SKSansBold");
+                fonts.AddFont("SKSans-Black.otf", "SKSansBlack");
+                fonts.AddFont("BelvoRio-Regular.otf", "BelvoRioRegular");
+                fonts.AddFont("BelvoRio-Black.otf", "BelvoRioBlack");
+            });
+#if ANDROID
+        builder.ConfigureMauiHandlers(handlers =>
+        {
+            handlers.AddHandler(typeof(AppShell), typeof(CustomShellRenderer));
+            handlers.AddHandler(typeof(BorderlessEntry), typeof(BorderlessEntryHandler));
+            handlers.AddHandler(typeof(CustomMap), typeof(CustomMapHandler));
+            handlers.AddHandler(typeof(BaseChart), typeof(OldGraphBaseChartSKCanvasHandler));
+        });
+#endif
+
+        InitAppCenter();
+
+        return builder.Build();
+    }
+
     private static MauiAppBuilder RegisterFirebaseServices(this MauiAppBuilder builder)
     {
+#if ANDROID
         builder.ConfigureLifecycleEvents(events =>
         {
             events.AddAndroid(android => android.OnCreate((activity, _) =>
@@ -47,6 +84,7 @@ public static class MauiProgram
                 FirebaseAnalyticsImplementation.Initialize(activity);
             }));
         });
+#endif
 
         builder.Services.AddSingleton<IFirebaseCloudMessaging>(_ => CrossFirebaseCloudMessaging.Current);
         builder.Services.AddSingleton<IFirebaseAnalytics>(_ => CrossFirebaseAnalytics.Current);
