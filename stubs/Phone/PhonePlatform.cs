@@ -49,6 +49,17 @@ public static class PhonePlatform
         UiThread.WorkDone += Update;
     }
 
+    /// <summary>Starts the UI thread and on it the app, and waits until the app has settled after its start.</summary>
+    public static void Run(Func<MauiApp> createApp)
+    {
+        UiThread.Start();
+        UiThread.Invoke(() => Start(createApp));
+        UiThread.WaitUntilSettled(Settle);
+    }
+
+    /// <summary>How long the phone waits at most for the app to settle after a touch.</summary>
+    public static TimeSpan Settle { get; } = TimeSpan.FromSeconds(20);
+
     /// <summary>Starts the app as the platform does: builds it, creates its window and shows the window's page.</summary>
     public static Window Start(Func<MauiApp> createApp)
     {

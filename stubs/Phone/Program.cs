@@ -7,38 +7,18 @@ using Phone;
 
 Console.OutputEncoding = Encoding.UTF8;
 Console.InputEncoding = Encoding.UTF8;
-var data = args.SkipWhile(arg => arg != "--data").Skip(1).FirstOrDefault() ?? Path.Combine(AppContext.BaseDirectory, "data");
-PhonePlatform.Init(data);
+PhonePlatform.Init(args.SkipWhile(arg => arg != "--data").Skip(1).FirstOrDefault() ?? Path.Combine(AppContext.BaseDirectory, "data"));
+PhonePlatform.Run(ObveDex.Maui.MauiProgram.CreateMauiApp);
 var ui = PhonePlatform.UiThread;
-var settle = TimeSpan.FromSeconds(20);
-
-var person = new Thread(() =>
+Console.WriteLine(Screen.Help);
+Console.WriteLine(ui.Invoke(Screen.Show));
+while (Console.ReadLine() is { } command && command.Trim() != "quit")
 {
-    try
-    {
-        ui.Invoke(() => PhonePlatform.Start(ObveDex.Maui.MauiProgram.CreateMauiApp));
-        ui.WaitUntilSettled(settle);
-        Console.WriteLine(Screen.Help);
-        Console.WriteLine(ui.Invoke(Screen.Show));
-        while (Console.ReadLine() is { } command && command.Trim() != "quit")
-        {
-            if (Console.IsInputRedirected)
-                Console.WriteLine($"> {command}");
-            var answer = ui.Invoke(() => Screen.Run(command));
-            if (answer != null)
-                Console.WriteLine(answer);
-            ui.WaitUntilSettled(settle);
-            Console.WriteLine(ui.Invoke(Screen.Show));
-        }
-    }
-    catch (Exception e)
-    {
-        Console.WriteLine($"[phone] {e}");
-    }
-    finally
-    {
-        ui.Stop();
-    }
-});
-person.Start();
-ui.Run(() => { });
+    if (Console.IsInputRedirected)
+        Console.WriteLine($"> {command}");
+    var answer = ui.Invoke(() => Screen.Run(command));
+    if (answer != null)
+        Console.WriteLine(answer);
+    ui.WaitUntilSettled(PhonePlatform.Settle);
+    Console.WriteLine(ui.Invoke(Screen.Show));
+}

@@ -1,6 +1,6 @@
 // Stands in for the phone's UI thread: one thread runs queued work in turn, with a synchronization context so
-// that awaits come back to it. Until a thread runs the queue (and in tests, which run none), work runs at once
-// on the caller's thread. It counts the async void work in flight, so the phone knows when the app has settled.
+// that awaits come back to it; until it starts, work runs at once on the caller's thread. It counts the async
+// void work in flight, so the phone knows when the app has settled.
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using Microsoft.Maui.Dispatching;
@@ -46,12 +46,19 @@ public class UiThread : IDispatcher, IDispatcherProvider
 
     public IDispatcherTimer CreateTimer() => new Timer(this);
 
-    /// <summary>Runs the queue on the calling thread, starting with first, until Stop.</summary>
-    public void Run(Action first)
+    /// <summary>Starts the UI thread, which runs the queue until Stop.</summary>
+    public void Start()
+    {
+        using var started = new ManualResetEventSlim();
+        new Thread(() => Run(started)) { IsBackground = true, Name = "UI" }.Start();
+        started.Wait();
+    }
+
+    void Run(ManualResetEventSlim started)
     {
         thread = Thread.CurrentThread;
         SynchronizationContext.SetSynchronizationContext(new Context(this));
-        Dispatch(first);
+        started.Set();
         foreach (var action in queue.GetConsumingEnumerable())
         {
             try
