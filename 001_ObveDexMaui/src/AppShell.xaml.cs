@@ -94,6 +94,7 @@ public partial class AppShell : Shell
         Routing.RegisterRoute("MeasuredValuePage", typeof(MeasuredValuePage));
         Routing.RegisterRoute("SmartControlPage", typeof(SmartControlPage));
         Routing.RegisterRoute("AddDevicePage", typeof(AddDevicePage));
+        Routing.RegisterRoute("AddDeviceModelPage", typeof(AddDeviceModelPage));
         Routing.RegisterRoute("ServicesPage", typeof(ServicesPage));
         Routing.RegisterRoute("GraphSettingsPage", typeof(GraphSettingsPage));
         Routing.RegisterRoute("DeviceConfirmationPage", typeof(DeviceConfirmationPage));

@@ -25,7 +25,7 @@ public class ErrorReportFormTemplateSelector : DataTemplateSelector
                 return FormTemplate;
             case ErrorReportType.FormWithPhoto:
                 return FormWithPhotoTemplate;
-            case ErrorReportType.FormWithPhotoAndGps:
+            case ErrorReportType.FormWithPhotoGps:
                 return FormWithPhotoGpsTemplate;
             case ErrorReportType.Call:
                 return CallTemplate;

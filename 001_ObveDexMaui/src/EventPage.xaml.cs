@@ -4,8 +4,9 @@ using ObveDex.Maui.Views;
 namespace ObveDex.Maui;
 public partial class EventPage : ContentPageBase
 {
-    public EventPage()
+    public EventPage(EventViewModel viewModel)
     {
         InitializeComponent();
+        BindingContext = viewModel;
     }
 }

@@ -1,5 +1,3 @@
-using ObveDex.Core.Models.DataObjects;
-using ObveDex.Core.Resources;
 using ObveDex.Maui.ViewModels;
 using ObveDex.Maui.Views;
 using Microsoft.Maui.Maps;

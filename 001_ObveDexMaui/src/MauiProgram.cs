@@ -146,6 +146,7 @@ public static class MauiProgram
         mauiAppBuilder.Services.AddTransient<MeasuredValueViewModel>();
         mauiAppBuilder.Services.AddTransient<SmartControlViewModel>();
         mauiAppBuilder.Services.AddTransient<AddDeviceViewModel>();
+        mauiAppBuilder.Services.AddTransient<AddDeviceModelViewModel>();
         mauiAppBuilder.Services.AddTransient<DeviceConfirmationViewModel>();
         mauiAppBuilder.Services.AddTransient<SmartControlInfoViewModel>();
         mauiAppBuilder.Services.AddTransient<ServerDisturbancesViewModel>();
@@ -187,6 +188,7 @@ public static class MauiProgram
         mauiAppBuilder.Services.AddTransient<MeasuredValuePage>();
         mauiAppBuilder.Services.AddTransient<SmartControlPage>();
         mauiAppBuilder.Services.AddTransient<AddDevicePage>();
+        mauiAppBuilder.Services.AddTransient<AddDeviceModelPage>();
         mauiAppBuilder.Services.AddTransient<DeviceConfirmationPage>();
         mauiAppBuilder.Services.AddTransient<SmartControlInfoPage>();
         mauiAppBuilder.Services.AddTransient<ServerDisturbancesPage>();

@@ -1,8 +1,8 @@
 /*
- * Test-side stand-in for what the phone gives the app's shared parts: a dispatcher that runs work
- * at once, the App with App.xaml's resources, the app's services through IPlatformApplication, and
- * a main page with plain handlers whose alerts are recorded (through a proxy over MAUI's internal
- * alert manager) instead of shown.
+ * Test-side stand-in for what the phone gives the app's shared parts: a dispatcher and a main
+ * thread that run work at once, the App with App.xaml's resources, the app's services through
+ * IPlatformApplication (analytics recorded by a fake), and a main page with plain handlers whose
+ * alerts are recorded (through a proxy over MAUI's internal alert manager) instead of shown.
  */
 using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
@@ -32,12 +32,15 @@ public static class AppPlatformSetup
     {
         CorePlatformSetup.Init();
         DispatcherProvider.SetCurrent(new InlineDispatcherProvider());
+        typeof(Microsoft.Maui.ApplicationModel.MainThread).GetMethod("SetCustomImplementation", BindingFlags.NonPublic | BindingFlags.Static)!
+            .Invoke(null, [(Func<bool>)(() => true), (Action<Action>)(action => action())]);
 
         var alertManager = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManager")!;
         var proxy = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, [])!.MakeGenericMethod(alertManager, typeof(AlertRecorder)).Invoke(null, null)!;
         var services = new ServiceCollection()
             .AddSingleton(alertManager, proxy)
             .AddSingleton<ILoggerService, RecordingLogger>()
+            .AddSingleton(AppServiceFake<ObveDex.Maui.Analytics.IFirebaseAnalyticsService>.Create())
             .AddSingleton<ISubscriptionService>(new SubscriptionService(new CorePlatformSetup.Topics(), null, CorePlatformSetup.Backend((_, _) => (System.Net.HttpStatusCode.OK, "[]"))))
             .BuildServiceProvider();
 

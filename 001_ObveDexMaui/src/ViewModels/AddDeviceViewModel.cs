@@ -48,14 +48,12 @@ public class AddDeviceViewModel : BaseViewModel
 
             if (manufacturers?.Any() is true)
             {
-                CompatibleManufacturers.ReplaceRange(manufacturers
-                    .Where(x => !x.ProductType.Equals(ProductType.Unknown))
-                );
+                CompatibleManufacturers.ReplaceRange(manufacturers);
                 CompatibleElectricCarManufacturers.ReplaceRange(manufacturers
-                    .Where(x => x.ProductType.Equals(ProductType.ElectricCar))
+                    .Where(x => x.ProductType.Equals(ProductType.Car))
                 );
                 CompatibleChargerManufacturers.ReplaceRange(manufacturers
-                    .Where(x => x.ProductType.Equals(ProductType.ElectricCharger))
+                    .Where(x => x.ProductType.Equals(ProductType.Charger))
                 );
 
                 // Last Item
@@ -112,8 +110,9 @@ public class AddDeviceViewModel : BaseViewModel
     
     private async Task<IList<CompatibleManufacturerItemViewModel>> LoadCompatibleManufacturersAsync()
     {
-        var manufacturers = await _smartControlService.GetCompatibleManufacturersAsync(SubscriptionService.CurrentSubscription.ElectricCarSubscriptionId);
-        return manufacturers?.Select(manufacturer =>
+        var manufacturers = await _smartControlService.GetCompatibleManufacturersAsync();
+        // The core lists a manufacturer of a product type it does not know as null.
+        return manufacturers?.Where(manufacturer => manufacturer != null).Select(manufacturer =>
         {
             var copy = new CompatibleManufacturerItemViewModel
             {

@@ -1,9 +1,7 @@
 using System.Windows.Input;
-using Maui.Skeleton.Services.Analytics;
 using MvvmHelpers;
 using ObveDex.Core;
 using ObveDex.Core.Interfaces.Services;
-using ObveDex.Maui.Utilities;
 
 namespace ObveDex.Maui.ViewModels
 {

@@ -11,7 +11,7 @@ public class ErrorOption : INotifyPropertyChanged
         _id = item.Id;
         _question = item.Question;
         _title = item.Title;
-        Options = item.Options.Select(option => new ErrorOption(option)).ToList();
+        Options = item.Options?.Select(option => new ErrorOption(option)).ToList();
         IsDisabled = item.KnownIssues || (item.IsSubscriptionItem && item.Title.EndsWith("(inaktiv)"));
         ErrorReport = item.ErrorReport;
         _checkpoints = item.Checkpoints;

@@ -428,8 +428,8 @@ public class ErrorReportViewModel : BaseViewModel
         }));
 
     /// <summary>
-    /// Acts on the leaf reached. Three report types send the form, PhoneCall dials the Contact
-    /// string, and Internet opens Contact in the system browser. A current option without a report
+    /// Acts on the leaf reached. Three report types send the form, Call dials the Contact
+    /// string, and Webpage opens Contact in the system browser. A current option without a report
     /// does nothing.
     /// </summary>
     public ICommand ErrorReportCommand =>
@@ -439,12 +439,12 @@ public class ErrorReportViewModel : BaseViewModel
                 return;
             switch (CurrentErrorOption.ErrorReport.Type)
             {
-                case Core.Models.Enums.ErrorReportType.Product:
-                case Core.Models.Enums.ErrorReportType.OtherPlace:
-                case Core.Models.Enums.ErrorReportType.LannoZaNet:
+                case Core.Models.Enums.ErrorReportType.Form:
+                case Core.Models.Enums.ErrorReportType.FormWithPhoto:
+                case Core.Models.Enums.ErrorReportType.FormWithPhotoGps:
                     await SendErrorReportAsync();
                     break;
-                case Core.Models.Enums.ErrorReportType.PhoneCall:
+                case Core.Models.Enums.ErrorReportType.Call:
                     // Dialer failures are caught here, so they show a dialog rather than escaping
                     // the async command.
                     try
@@ -456,7 +456,7 @@ public class ErrorReportViewModel : BaseViewModel
                         ShowExceptionDialog(ex, true);
                     }
                     break;
-                case Core.Models.Enums.ErrorReportType.Internet:
+                case Core.Models.Enums.ErrorReportType.Webpage:
                     // For this type, Contact is passed straight to Browser.OpenAsync, so it holds
                     // a web address.
                     await Browser.OpenAsync(CurrentErrorOption.ErrorReport.Contact, new BrowserLaunchOptions
@@ -569,7 +569,7 @@ public class ErrorReportViewModel : BaseViewModel
                    }
                };
                var navParam = new Dictionary<string, object>{{ "callback", callback }};
-               await Shell.Current.GoToAsync(nameof(Views.MapPositionPickerPage), navParam);
+               await Shell.Current.GoToAsync(nameof(MapPositionPickerPage), navParam);
            }
            catch (Exception ex) { ex.Print(); }
            finally

@@ -4,12 +4,8 @@ using MvvmHelpers;
 using ObveDex.Core;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.Enums;
-using ObveDex.Core.Extensions;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Maui.Helpers;
-using ObveDex.Maui.Pages.BasicPages;
-using ObveDex.Maui.Pages.BluePages;
-using ObveDex.Maui.Pages.YellowPages;
 using System.Windows.Input;
 
 namespace ObveDex.Maui.ViewModels
@@ -175,10 +171,10 @@ namespace ObveDex.Maui.ViewModels
                             Title = item.FirstLabelText,
                             FirstText = item.DateLabelText,
                             SecondText = item.SecondLabelText,
-                            ButtonText = EventHelper.GetButtonText(EventType.MonitorAlert),
-                            Icon = EventHelper.GetEventIcon(EventType.MonitorAlert),
+                            ButtonText = EventHelper.GetButtonText(EventType.Monitor),
+                            Icon = EventHelper.GetEventIcon(EventType.Monitor),
                             Date = item.NotificationDate,
-                            EventType = EventType.MonitorAlert,
+                            EventType = EventType.Monitor,
                             IsUnseen = item.IsUnseen,
                         });
                     }
@@ -197,10 +193,10 @@ namespace ObveDex.Maui.ViewModels
                             Title = item.Title,
                             FirstText = item.StartTime,
                             SecondText = item.EndTime,
-                            ButtonText = EventHelper.GetButtonText(EventType.OperationalInformation),
-                            Icon = EventHelper.GetEventIcon(EventType.OperationalInformation),
+                            ButtonText = EventHelper.GetButtonText(EventType.OperatingInfo),
+                            Icon = EventHelper.GetEventIcon(EventType.OperatingInfo),
                             Date = item.Created,
-                            EventType = EventType.OperationalInformation,
+                            EventType = EventType.OperatingInfo,
                             IsOperatingInfo = true,
                             IsUnseen = item.IsUnseen
                         });
@@ -220,10 +216,10 @@ namespace ObveDex.Maui.ViewModels
                             Title = item.Title,
                             FirstText = item.Subtitle,
                             SecondText = item.Content,
-                            ButtonText = EventHelper.GetButtonText(EventType.EnergyAdvise),
-                            Icon = EventHelper.GetEventIcon(EventType.EnergyAdvise),
+                            ButtonText = EventHelper.GetButtonText(EventType.EnergyAdvice),
+                            Icon = EventHelper.GetEventIcon(EventType.EnergyAdvice),
                             Date = item.ActivatedAt,
-                            EventType = EventType.EnergyAdvise,
+                            EventType = EventType.EnergyAdvice,
                             IsUnseen = item.IsUnseen,
                         });
                     }
@@ -359,13 +355,13 @@ namespace ObveDex.Maui.ViewModels
 
                 switch (eventItemViewModel.EventType)
                 {
-                    case EventType.OperationalInformation:
+                    case EventType.OperatingInfo:
                         await MainThread.InvokeOnMainThreadAsync(async () =>
                         {
                             await Shell.Current.GoToAsync("//OperatingInformationPage");
                         });
                         break;
-                    case EventType.MonitorAlert:
+                    case EventType.Monitor:
                         await MainThread.InvokeOnMainThreadAsync(async () =>
                         {
                             // NB: If the app is run on IOS, we need to go the ConsumptionPage first for it to navigate correctly, expected OS behavior
@@ -395,7 +391,7 @@ namespace ObveDex.Maui.ViewModels
                             }
                         });
                         break;
-                    case EventType.EnergyAdvise:
+                    case EventType.EnergyAdvice:
                         await MainThread.InvokeOnMainThreadAsync(async () =>
                         {
                             // We need to go to the ConsumptionPage first for it to navigate correctly
@@ -460,11 +456,11 @@ namespace ObveDex.Maui.ViewModels
                 }
                 else if (OperatinginformationSelected)
                 {
-                    rawEvents = eventGroup.Events.Where(x => x.EventType.Equals(EventType.OperationalInformation)).ToList();
+                    rawEvents = eventGroup.Events.Where(x => x.EventType.Equals(EventType.OperatingInfo)).ToList();
                 }
                 else if (MonitorSelected)
                 {
-                    rawEvents = eventGroup.Events.Where(x => x.EventType.Equals(EventType.MonitorAlert)).ToList();
+                    rawEvents = eventGroup.Events.Where(x => x.EventType.Equals(EventType.Monitor)).ToList();
                 }
                 else if (InsightsSelected)
                 {
@@ -472,7 +468,7 @@ namespace ObveDex.Maui.ViewModels
                 }
                 else if (EnergyAdviceSelected)
                 {
-                    rawEvents = eventGroup.Events.Where(x => x.EventType.Equals(EventType.EnergyAdvise)).ToList();
+                    rawEvents = eventGroup.Events.Where(x => x.EventType.Equals(EventType.EnergyAdvice)).ToList();
                 }
 
                 // Do not add event if no events exists by filter

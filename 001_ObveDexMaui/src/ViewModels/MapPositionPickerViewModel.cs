@@ -2,7 +2,6 @@ using System.Windows.Input;
 using Microsoft.Maui.Maps;
 using ObveDex.Core;
 using ObveDex.Maui.Controls;
-using ObveDex.Maui.Pages;
 
 namespace ObveDex.Maui.ViewModels;
 

@@ -5,7 +5,6 @@ using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core;
 using ObveDex.Maui.Controls;
-using ObveDex.Maui.Pages;
 using ObveDex.Maui.Services;
 using ObveDex.Core.Models.AppItems.MapItems;
 
@@ -66,7 +65,7 @@ public class MapViewModel : BaseViewModel
             }
             catch (Exception e)
             {
-                Logger.LogException(ex: e, sender: GetType().ToString());
+                Logger.LogException(ex: e, className: GetType().ToString());
             }
         }
         catch (Exception e)
@@ -85,14 +84,13 @@ public class MapViewModel : BaseViewModel
     {
         try
         {
-            await RefreshMapService.Start(async showConnectionAlert =>
+            var response = await _settingService.GetUpdateIntervalAsync();
+            MarkersRefreshed = (response?.MarkersRefreshTime ?? 0).ToString();
+            MapRefreshed = (response?.MapRefreshTime ?? 0).ToString();
+            RefreshMapService.Start(response?.MarkersRefreshTime ?? 60, async () =>
             {
                 await RefreshMarkersAsync(showConnectionAlert);
                 await RefreshMapAsync(showConnectionAlert);
-                var response = await _mapService.GetRefreshIntervalAsync(showConnectionAlert);
-                MarkersRefreshed = (response?.MarkersRefreshed ?? 0).ToString();
-                MapRefreshed = (response?.MapitemsRefreshed ?? 0).ToString();
-                return new TimeSpan(0,0,(response?.MarkersRefreshed ?? 60));
             });
             
             Logger.LogEvent("Refresh map service started", GetType().ToString());
@@ -279,7 +277,7 @@ public class MapViewModel : BaseViewModel
                             polygon.StrokeWidth = .5f;
                         }
 
-                        if (item.Status == PlacemarkStatus.Orange)
+                        if (item.Status == PlacemarkStatus.Error)
                         {
                             polygon.StrokeColor = Color.FromArgb("#F4633A");
                             polygon.FillColor = Color.FromArgb("#44F4633A");
@@ -371,7 +369,7 @@ public class MapViewModel : BaseViewModel
                 }
                 catch (Exception e)
                 {
-                    Logger.LogException(ex: e, sender: GetType().ToString());
+                    Logger.LogException(ex: e, className: GetType().ToString());
                 }
             }
 
@@ -397,14 +395,14 @@ public class MapViewModel : BaseViewModel
             }
             catch (Exception e)
             {
-                Logger.LogException(ex: e, sender: GetType().ToString());
+                Logger.LogException(ex: e, className: GetType().ToString());
             }
 
             isMapInitialized = true;
         }
         catch (Exception e)
         {
-            Logger.LogException(ex: e, sender: GetType().ToString());
+            Logger.LogException(ex: e, className: GetType().ToString());
         }
     }
 
@@ -428,7 +426,7 @@ public class MapViewModel : BaseViewModel
 
     private async Task<MapDataItem> GetMapDataAsync(bool showConnectionAlert)
     {
-        if (!Utils.IsConnectedToInternet())
+        if (!NetStatusHelper.IsConnected)
         {
             if (showConnectionAlert)
                 ShowAlert("Du har ingen uppkoppling online med din telefon.", "Ingen uppkoppling");
@@ -436,7 +434,7 @@ public class MapViewModel : BaseViewModel
             return new MapDataItem();
         }
 
-        var mapData = await _mapService.GetMapItemsAsync(showConnectionAlert);
+        var mapData = await _mapService.GetMapAsync();
 
         return mapData;
     }
@@ -451,7 +449,7 @@ public class MapViewModel : BaseViewModel
         }
         catch (Exception e)
         {
-            Logger.LogException(ex: e, sender: GetType().ToString());
+            Logger.LogException(ex: e, className: GetType().ToString());
             return false;
         }
 

@@ -1,7 +1,6 @@
 #region
 
 using CommunityToolkit.Maui.Views;
-using ZalnoNor.Common.Console;
 using MvvmHelpers;
 using ObveDex.Core.Exceptions;
 using ObveDex.Core.Interfaces.Services;
@@ -221,11 +220,11 @@ public class MonitorViewModel : BaseViewModel
                 {
                     //Öppna popup med info om att det är ett dygns fördröjning.
                     var popup = new StandardPopup(
-                        title: "Ett dygns fördröjning",
-                        message: "Bevakningen sker inte i realtid utan har minst ett dygns fördröjning. Det kan därför inte likställas med ett larm vid elavbrott eller annan typ av akut händelse. \n\nVid störningar kan det ibland saknas värden ett dygn och då visas dubbelt dagen efter.",
-                        okText: "Jag förstår",
+                        headline: "Ett dygns fördröjning",
+                        descriptiontext: "Bevakningen sker inte i realtid utan har minst ett dygns fördröjning. Det kan därför inte likställas med ett larm vid elavbrott eller annan typ av akut händelse. \n\nVid störningar kan det ibland saknas värden ett dygn och då visas dubbelt dagen efter.",
+                        acceptanceText: "Jag förstår",
                         cancelText: "Avbryt",
-                        showKnowButton: false);
+                        showOneButton: false);
 
                     var accepted = await Application.Current!.MainPage?.ShowPopupAsync(popup);
                     if(accepted == null)
@@ -245,11 +244,11 @@ public class MonitorViewModel : BaseViewModel
                 else if(model.Active && !IsPushEnabled)
                 {
                     var popup = new StandardPopup(
-                        title: "Tillåt notiser i inställningar.",
-                        message: Strings.Notifications_Pushsetting_Disabled,
-                        okText: "Gå till inställningar",
+                        headline: "Tillåt notiser i inställningar.",
+                        descriptiontext: Strings.Notifications_Pushsetting_Disabled,
+                        acceptanceText: "Gå till inställningar",
                         cancelText: "Avbryt",
-                        showKnowButton: false);
+                        showOneButton: false);
 
                     var accepted = await Application.Current!.MainPage?.ShowPopupAsync(popup);
                     if(accepted == null)
@@ -268,11 +267,11 @@ public class MonitorViewModel : BaseViewModel
                 else
                 {
                     var popup = new StandardPopup(
-                            title: "Stäng av bevakning",
-                            message: "När du stänger av bevakningen kommer du inte längre få notiser om din elförbrukning över- eller understiger dina gränsvärden.",
-                            okText: "Jag förstår",
+                            headline: "Stäng av bevakning",
+                            descriptiontext: "När du stänger av bevakningen kommer du inte längre få notiser om din elförbrukning över- eller understiger dina gränsvärden.",
+                            acceptanceText: "Jag förstår",
                             cancelText: "Avbryt",
-                            showKnowButton: false);
+                            showOneButton: false);
 
                     var accepted = await Application.Current!.MainPage?.ShowPopupAsync(popup);
 

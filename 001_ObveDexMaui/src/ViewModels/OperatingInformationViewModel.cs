@@ -1,10 +1,8 @@
 using CommunityToolkit.Mvvm.Messaging;
 using MvvmHelpers;
 using ObveDex.Core.Interfaces.Services;
-using ObveDex.Core.Managers;
 using ObveDex.Core.Services;
 using ObveDex.Maui.Helpers;
-using ObveDex.Maui.Views.VisibilityViews;
 using System.Windows.Input;
 
 namespace ObveDex.Maui.ViewModels
@@ -50,14 +48,14 @@ namespace ObveDex.Maui.ViewModels
         {
             try
             {
-                if(ConnectionManager.IsConnected.HasValue && ConnectionManager.IsConnected.Value)
+                if(NetStatusHelper.IsConnected)
                      await LoadEventInfoAsync(false, false, true, false);
 
                 base.OnInitialize();
             }
             catch (Exception ex)
             {
-                LogException(ex);
+                Logger.LogException(ex, GetType().ToString());
             }
         }
         
@@ -72,7 +70,7 @@ namespace ObveDex.Maui.ViewModels
             }
             catch (Exception ex)
             {
-                LogException(ex);
+                Logger.LogException(ex, GetType().ToString());
             }
         }
         
@@ -159,7 +157,7 @@ namespace ObveDex.Maui.ViewModels
                     IsCommandExecuting = true;
                     try
                     {
-                        await Shell.Current.GoToAsync(nameof(ErrorReports));
+                        await Shell.Current.GoToAsync("ErrorReports");
                     }
                     finally
                     {
@@ -262,12 +260,10 @@ namespace ObveDex.Maui.ViewModels
 
                         string[] args = param as string[];
                         bool showAlert = args?.FirstOrDefault() == "True";
-                        string msgTopic = string.Format("{0} ({1})", AccessToken.Instance.MessagingTopic, AccessToken.Instance.DeviceDbId);
-                        string[] topics = new string[] { msgTopic, "Platform:Android" }; 
 
                         IsRefreshing = true;
 
-                        if(ConnectionManager.IsConnected.HasValue && ConnectionManager.IsConnected.Value)
+                        if(NetStatusHelper.IsConnected)
                         {
                             IsOperatingInformationDisplayed = await LoadEventInfoAsync(true, false, true, false, showAlert); 
                         }

@@ -52,7 +52,7 @@ namespace ObveDex.Maui.ViewModels
 
             try
             {
-                if (SmartControlStatus.Equals(SIConnectStatusType.ConsentToUseRequired))
+                if (SmartControlStatus.Equals(SIConnectStatusType.NotApproved))
                 {
                     var popup = new StandardPopup("Godkännande av särskilda villkor", "Genom att ansluta dina enheter samtycker du till att nödvändiga personuppgifter delas med tredje part, i syfte att styra din elförbrukning.\n\nSärskilda avtalsvillkor vid försäljning av el till konsument, punkt 6.4 tillämpas även på dessa personuppgifter.", "Jag godkänner villkoren", "Avbryt");
                     var accepted = await Microsoft.Maui.Controls.Application.Current.MainPage?.ShowPopupAsync(popup);
@@ -62,7 +62,7 @@ namespace ObveDex.Maui.ViewModels
                     {
                         try
                         {
-                            var isSaved = await ExecuteRequestWithTryCatch(() => _smartControlService.SetServiceConsentviceAsync(SubscriptionService.CurrentSubscription.Services, true));
+                            var isSaved = await ExecuteRequestWithTryCatch(() => _smartControlService.SetServiceConsentviceAsync(SubscriptionService.CurrentSubscription.Services, true), true);
 
                             if (isSaved is false || isSaved is null)
                             {

@@ -87,8 +87,8 @@ public class SmartControlViewModel : BaseViewModel
 
 		var initalHeight = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density * 0.05;
 		var currentHeight = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density * 0.3;
-		DeviceCostWithSmartControl = costAndSavings.DeviceCostWithSmartControl;
-		DeviceCostWithoutSmartControl = costAndSavings.DeviceCostWithoutSmartControl;
+		DeviceCostWithSmartControl = costAndSavings.Cost;
+		DeviceCostWithoutSmartControl = costAndSavings.Cost + costAndSavings.Savings;
 
 		var savings = DeviceCostWithoutSmartControl - DeviceCostWithSmartControl;
 
@@ -244,7 +244,7 @@ public class SmartControlViewModel : BaseViewModel
 		{
 			await MainThread.InvokeOnMainThreadAsync(async () =>
 			{
-				await Shell.Current.GoToAsync(nameof(Views.AddDevicePage));
+				await Shell.Current.GoToAsync(nameof(AddDevicePage));
 			});
 		}
 		finally
@@ -266,7 +266,7 @@ public class SmartControlViewModel : BaseViewModel
 		{
 			await MainThread.InvokeOnMainThreadAsync(async () =>
 			{
-				await Shell.Current.GoToAsync(nameof(Views.SmartControlInfoPage));
+				await Shell.Current.GoToAsync(nameof(SmartControlInfoPage));
 			});
 		}
 		finally
