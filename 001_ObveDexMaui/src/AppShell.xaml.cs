@@ -91,6 +91,7 @@ public partial class AppShell : Shell
         Microsoft.Maui.Controls.Routing.RegisterRoute("MeasuredValuePage", typeof(MeasuredValuePage));
         Microsoft.Maui.Controls.Routing.RegisterRoute("SmartControlPage", typeof(SmartControlPage));
         Microsoft.Maui.Controls.Routing.RegisterRoute("AddDevicePage", typeof(AddDevicePage));
+        Microsoft.Maui.Controls.Routing.RegisterRoute("AddDeviceModelPage", typeof(AddDeviceModelPage));
         Microsoft.Maui.Controls.Routing.RegisterRoute("ServicesPage", typeof(ServicesPage));
         Microsoft.Maui.Controls.Routing.RegisterRoute("GraphSettingsPage", typeof(GraphSettingsPage));
         Microsoft.Maui.Controls.Routing.RegisterRoute("DeviceConfirmationPage", typeof(DeviceConfirmationPage));
