@@ -10,9 +10,12 @@ namespace Phone;
 public class UiThread : IDispatcher, IDispatcherProvider
 {
     readonly BlockingCollection<Action> queue = new();
+    readonly Context context;
     Thread thread;
     int operations;
     int working;
+
+    public UiThread() => context = new Context(this);
 
     /// <summary>Run after each piece of work on the UI thread.</summary>
     public event Action WorkDone;
@@ -57,7 +60,7 @@ public class UiThread : IDispatcher, IDispatcherProvider
     void Run(ManualResetEventSlim started)
     {
         thread = Thread.CurrentThread;
-        SynchronizationContext.SetSynchronizationContext(new Context(this));
+        SynchronizationContext.SetSynchronizationContext(context);
         started.Set();
         foreach (var action in queue.GetConsumingEnumerable())
         {
@@ -77,11 +80,24 @@ public class UiThread : IDispatcher, IDispatcherProvider
         }
     }
 
-    public void Stop() => queue.CompleteAdding();
-
-    /// <summary>Runs work on the UI thread and waits for it (from another thread).</summary>
+    /// <summary>Runs work on the UI thread and waits for it; before the UI thread starts, runs it here, its awaits
+    /// going on in the thread pool.</summary>
     public T Invoke<T>(Func<T> work)
     {
+        if (IsMainThread)
+        {
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                return work();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
         var done = new TaskCompletionSource<T>();
         Dispatch(() =>
         {
@@ -106,7 +122,22 @@ public class UiThread : IDispatcher, IDispatcherProvider
 
     class Context(UiThread ui) : SynchronizationContext
     {
-        public override void Post(SendOrPostCallback callback, object state) => ui.Dispatch(() => callback(state));
+        public override void Post(SendOrPostCallback callback, object state)
+        {
+            if (ui.IsRunning)
+            {
+                ui.Dispatch(() => callback(state));
+                return;
+            }
+
+            Interlocked.Increment(ref ui.working);
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                try { callback(state); }
+                catch (Exception e) { Console.WriteLine($"[unhandled] {e}"); }
+                finally { Interlocked.Decrement(ref ui.working); }
+            });
+        }
 
         public override void Send(SendOrPostCallback callback, object state)
         {

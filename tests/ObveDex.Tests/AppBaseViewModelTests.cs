@@ -31,8 +31,7 @@ public class AppBaseViewModelTests
     public async Task A_failed_request_shows_its_message_and_is_logged_unless_it_was_cancelled(Exception failure, string title, string message, bool logged)
     {
         AppPlatformSetup.Init();
-        AppPlatformSetup.Alerts.Clear();
-        AppPlatformSetup.LoggedExceptions.Clear();
+        AppPlatformSetup.CloseAlerts();
 
         Assert.Equal(0, await new RequestViewModel().Run(failure));
 

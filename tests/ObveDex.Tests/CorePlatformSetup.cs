@@ -1,9 +1,8 @@
 /*
- * Test-side stand-in for what the phone gives the core: MAUI Essentials' SecureStorage and
- * FileSystem (which throw on plain net10.0 until given an implementation through their internal
- * setters), a temporary SQLite database, and a backend reached through the named "Backend" client
- * of an IHttpClientFactory whose handler is a test function; the app's logger and push-topic
- * services do nothing.
+ * What the core's tests run on: the stand-in phone's platform (stubs/Phone: Essentials such as
+ * SecureStorage and FileSystem) over a temporary data folder, the app's SQLite database in it, and a
+ * backend reached through the named "Backend" client of an IHttpClientFactory whose handler is a test
+ * function; the app's logger and push-topic services do nothing.
  */
 using System.Net;
 using System.Reflection;
@@ -24,9 +23,8 @@ public static class CorePlatformSetup
     static CorePlatformSetup()
     {
         Environment.SetEnvironmentVariable("OBVEDEX_BACKEND_URL", "http://127.0.0.1:9");
-        typeof(SecureStorage).GetMethod("SetDefault", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, [new MemorySecureStorage()]);
-        typeof(FileSystem).GetMethod("SetCurrent", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, [new FolderFileSystem()]);
-        DatabaseRepository.Current.Init(Path.Combine(Folder, "ObveDexDB.db3"));
+        Phone.PhonePlatform.Init(Folder);
+        DatabaseRepository.Current.Init(Path.Combine(FileSystem.AppDataDirectory, "ObveDexDB.db3"));
         DatabaseRepository.Current.CreateTablesAsync([typeof(SubscriptionItem), typeof(UserItem), typeof(ServiceItem), typeof(OperatingInfoItem),
             typeof(MonitorItem), typeof(MonitorTriggedItem), typeof(EnergyAdviceItem)]).Wait();
     }
@@ -48,23 +46,6 @@ public static class CorePlatformSetup
         public Task UnsubscribeToTopicsAsync(IEnumerable<string> topics) => Task.CompletedTask;
         public Task<bool> SubscribeToTopicAsync(string topic) => Task.FromResult(true);
         public Task<bool> UnsubscribeToTopicAsync(string topic) => Task.FromResult(true);
-    }
-
-    private class MemorySecureStorage : ISecureStorage
-    {
-        private readonly Dictionary<string, string> values = [];
-        public Task<string> GetAsync(string key) => Task.FromResult(values.GetValueOrDefault(key));
-        public Task SetAsync(string key, string value) { values[key] = value; return Task.CompletedTask; }
-        public bool Remove(string key) => values.Remove(key);
-        public void RemoveAll() => values.Clear();
-    }
-
-    private class FolderFileSystem : IFileSystem
-    {
-        public string CacheDirectory => Folder;
-        public string AppDataDirectory => Folder;
-        public Task<Stream> OpenAppPackageFileAsync(string filename) => throw new FileNotFoundException(filename);
-        public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(false);
     }
 
     private class ClientFactory(HttpMessageHandler handler) : IHttpClientFactory
