@@ -34,10 +34,17 @@ public partial class AgreementMikroSubscribePage : ContentPageBase
 
     private void Close_Keyboard(object sender, EventArgs e)
     {
-        if (Platform.CurrentActivity.CurrentFocus != null)
+#if ANDROID
+        if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.CurrentFocus != null)
         { 
-            Platform.CurrentActivity?.HideKeyboard(Platform.CurrentActivity.CurrentFocus);
+            Microsoft.Maui.ApplicationModel.Platform.CurrentActivity?.HideKeyboard(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.CurrentFocus);
         }
+#else
+        foreach (var entry in LoginUserCredentialsFrame.Children.OfType<Entry>())
+        {
+            _ = entry.HideSoftInputAsync(CancellationToken.None);
+        }
+#endif
     }
 
     private void MobiltBankID_Clicked(object sender, EventArgs e)

@@ -1,4 +1,5 @@
 using Microsoft.Maui.Platform;
+using ObveDex.Core;
 using ObveDex.Core.Models;
 using ObveDex.Maui.ViewModels;
 using ObveDex.Maui.Views;
@@ -36,10 +37,17 @@ namespace ObveDex.Maui
 
         private void Close_Keyboard(object sender, EventArgs e)
         {
+#if ANDROID
             if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.CurrentFocus is not null)
             {
                 Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.HideKeyboard(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.CurrentFocus);
             }
+#else
+            foreach (var entry in LoginUserCredentialsFrame.Children.OfType<Entry>())
+            {
+                _ = entry.HideSoftInputAsync(CancellationToken.None);
+            }
+#endif
         }
 
         private void MobiltBankID_Clicked(object sender, EventArgs e)
@@ -59,5 +67,20 @@ namespace ObveDex.Maui
                 LoginUserCredentialsFrame.IsVisible = true;
             });
         }
+
+        #region *** Methods ***    
+        //--------------------------------------------------------------------------
+        void Grid_Tapped(System.Object sender, Microsoft.Maui.Controls.TappedEventArgs e)
+        {
+            var vm = (AddonItemViewModel)((Layout)sender).BindingContext;        
+
+            // Only act if Grid is enabled (an exception happend otherwise that cannot be catched!?!)
+            if (vm.IsFirstNonAddedAddon ||
+                vm.IsAddonSigned)
+            {
+                vm.ShowAddonInfoCommand.Execute(null);
+            }
+        }
+        #endregion
     }
 }

@@ -16,13 +16,13 @@ public class InvoiceDataTemplateSelector : DataTemplateSelector
             return null;
         switch (transporter.Status)
         {
-            case Core.Models.Enums.InvoiceStatus.None:
+            case Core.Models.Enums.InvoiceStatus.Paid:
                 return null;
             case Core.Models.Enums.InvoiceStatus.Expired:
                 return ExpiredInvoiceTemplate;
-            case Core.Models.Enums.InvoiceStatus.Unpaid:
+            case Core.Models.Enums.InvoiceStatus.New:
                 return NewInvoiceTemplate;
-            case Core.Models.Enums.InvoiceStatus.Partiallypaid:
+            case Core.Models.Enums.InvoiceStatus.PartlyPaid:
                 return PartlyPaidTemplate;
             default:
                 return null;

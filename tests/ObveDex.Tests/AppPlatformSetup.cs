@@ -32,6 +32,9 @@ public static class AppPlatformSetup
     {
         CorePlatformSetup.Init();
         DispatcherProvider.SetCurrent(new InlineDispatcherProvider());
+        // MainThread runs its work at once as well.
+        typeof(Microsoft.Maui.ApplicationModel.MainThread).GetMethod("SetCustomImplementation", BindingFlags.NonPublic | BindingFlags.Static)!
+            .Invoke(null, [(Func<bool>)(() => true), (Action<Action>)(action => action())]);
 
         var alertManager = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManager")!;
         var proxy = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, [])!.MakeGenericMethod(alertManager, typeof(AlertRecorder)).Invoke(null, null)!;

@@ -70,6 +70,12 @@ namespace ObveDex.Maui.Resources {
             }
         }
         
+        public static string Agreement_Change_Subscribtion_Action_SelectAgreementDetail_Hint {
+            get {
+                return ResourceManager.GetString("Agreement_Change_Subscribtion_Action_SelectAgreementDetail_Hint", resourceCulture);
+            }
+        }
+        
         public static string Agreement_Expiration_Date {
             get {
                 return ResourceManager.GetString("Agreement_Expiration_Date", resourceCulture);
@@ -79,6 +85,102 @@ namespace ObveDex.Maui.Resources {
         public static string Agreement_Information_Text_Two {
             get {
                 return ResourceManager.GetString("Agreement_Information_Text_Two", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_Accessibility_Back_Hint {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_Accessibility_Back_Hint", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_Action_Select_Moms_Accessibility {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_Action_Select_Moms_Accessibility", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_Action_Select_Without_Moms_Accessibility {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_Action_Select_Without_Moms_Accessibility", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_Payment_Accessibility {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_Payment_Accessibility", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_Payment_Accessibility_Hint {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_Payment_Accessibility_Hint", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_Payment_Description_Lable {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_Payment_Description_Lable", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_Payment_MonthlyAccessibility {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_Payment_MonthlyAccessibility", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_Payment_Select_Mikroprod_Header_Label {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_Payment_Select_Mikroprod_Header_Label", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_Period_Lable1 {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_Period_Lable1", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_Period_Lable2 {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_Period_Lable2", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_ProductCost_Label {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_ProductCost_Label", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_ProductCost_Label_Accessibility {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_ProductCost_Label_Accessibility", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_TermsBox_Accessibility {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_TermsBox_Accessibility", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_Mikrolan_TermsBox_Description_Text_Accessibility {
+            get {
+                return ResourceManager.GetString("Agreement_Mikrolan_TermsBox_Description_Text_Accessibility", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_MikroSubscribe_Header {
+            get {
+                return ResourceManager.GetString("Agreement_MikroSubscribe_Header", resourceCulture);
+            }
+        }
+        
+        public static string Agreement_MikroSubscribe_TermsBox_Hint {
+            get {
+                return ResourceManager.GetString("Agreement_MikroSubscribe_TermsBox_Hint", resourceCulture);
             }
         }
         

@@ -17,17 +17,14 @@ using ObveDex.Core.Models.Dtos.OfferDtos;
 using ObveDex.Core.Models.Enums;
 using ObveDex.Core.Services;
 using ObveDex.Maui.Helpers;
-using ObveDex.Maui.Helpers.GenericDataSources;
 using ObveDex.Maui.Resources;
 using ObveDex.Maui.Services;
-using ObveDex.Maui.Services.Statistics;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Http.Headers;
 using System.Windows.Input;
-using Syncfusion.Maui.Core.Internals;
 
 #pragma warning disable CS1998 // Async method lacks 'await' operators and will run synchronously
 
@@ -239,9 +236,9 @@ namespace ObveDex.Maui.ViewModels
                 SignAgreementItem.OfferId = OfferProduct.OfferId;
 
                 // The offer is signed against the first service of the selected subscription whose
-                // type is MikroProdSe; its source type, utility and subscription number identify
+                // type is PROD; its source type, utility and subscription number identify
                 // it to the service.
-                var subscriptionService = SelectedSubscription.Services.Where(s => s.SubscriptionType == SubscrType.MikroProdSe).FirstOrDefault();
+                var subscriptionService = SelectedSubscription.Services.Where(s => s.SubscriptionType == SubscrType.PROD).FirstOrDefault();
 
                 SignAgreementStatusItem result;
 
@@ -578,7 +575,7 @@ namespace ObveDex.Maui.ViewModels
 
                 // The QR payload is built from the auto-start token, the order reference and the
                 // order's ResponseDate, and comes back as a Base64 image string.
-                var qrCode = await ExecuteRequestWithTryCatch(() => _signService.GenerateSignQrCodeAsync(SignInfo.BankIdAutoStartToken, SignInfo.BankIdOrderRef, SignInfo.ResponseDate), doMaintenanceCheck: false);
+                var qrCode = await ExecuteRequestWithTryCatch(() => _signService.GenerateSignQrCodeAsync(SignInfo.BankIdAutoStartToken, SignInfo.BankIdOrderRef, SignInfo.ResponseDate), false, false);
 
                 // An empty result ends QR display and returns to the start page instead of keeping
                 // an old code on screen.
@@ -622,7 +619,7 @@ namespace ObveDex.Maui.ViewModels
             {
                 // Every poll goes out as its own request with the order reference from SignInfo,
                 // so a newer order started by the QR flow is the one polled.
-                var signResult = await ExecuteRequestWithTryCatch(() => _signService.CheckBankIdSignAsync(SignInfo.BankIdOrderRef), doMaintenanceCheck: false);
+                var signResult = await ExecuteRequestWithTryCatch(() => _signService.CheckBankIdSignAsync(SignInfo.BankIdOrderRef), false, false);
 
                 if (!String.IsNullOrEmpty(signResult.ErrCode))
                 {

@@ -297,7 +297,7 @@ public class AgreementMikroprodViewModel : BaseViewModel
                 // Cleared before the request, so the list shows nothing while the fetch runs and
                 // does not keep entries from an earlier load.
                 MikroprodAgreements = new ObservableCollection<MikroprodItemViewModel>();
-                Offers = await ExecuteRequestWithTryCatch(async () => await _offerService.GetOffersAsync(Services, Core.Models.Enums.SubscrType.Mikroprod), true, false);
+                Offers = await ExecuteRequestWithTryCatch(async () => await _offerService.GetOffersAsync(Services, Core.Models.Enums.SubscrType.PROD), true, false);
                 // Only the first offer is used. For example, with three offers returned, a single
                 // agreement item is built.
                 foreach (var offer in Offers.Take(1))

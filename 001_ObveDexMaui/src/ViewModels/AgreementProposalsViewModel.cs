@@ -8,7 +8,6 @@ using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models;
 using ObveDex.Maui.Resources;
 using Microsoft.Maui.ApplicationModel;
-using ObveDex.Maui.Extensions;
 using ObveDex.Core.Models.Enums;
 using Microsoft.Maui.Controls;
 
@@ -32,6 +31,8 @@ public class AgreementProposalsViewModel: BaseViewModel
     private AgreementItemViewModel _currentAgreement;
 
     private readonly IOfferService _offerService;
+
+    public Page ParentPage { get; set; }
 
     public AgreementProposalsViewModel(IOfferService offerService) : base()
     {
@@ -102,7 +103,7 @@ public class AgreementProposalsViewModel: BaseViewModel
         }
         catch (Exception ex)
         {
-            ShowExceptionDialog(ex, isOnAppearingException: true);
+            ShowExceptionDialog(ex, true);
         }
     }
 
@@ -120,7 +121,7 @@ public class AgreementProposalsViewModel: BaseViewModel
                 IsBusy = true;
                 ProposalAgreements = new();
 
-                var proposals = await ExecuteRequestWithTryCatch(() => _offerService.GetOffersAsync(Services, SubscrType.Consumption), true, false);
+                var proposals = await ExecuteRequestWithTryCatch(() => _offerService.GetOffersAsync(Services, SubscrType.EL), true, false);
 
                 foreach (OfferProductItem item in proposals)
                 {
@@ -205,7 +206,7 @@ public class AgreementProposalsViewModel: BaseViewModel
             }
             catch (Exception ex)
             {
-                ShowExceptionDialog(ex, isOnAppearingException: true);
+                ShowExceptionDialog(ex, true);
 
             }
             finally

@@ -19,14 +19,9 @@ using ObveDex.Core.Exceptions;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.Dtos.OfferDtos;
 using ObveDex.Core.Models.Enums;
-using ObveDex.Core.Responses;
 using ObveDex.Maui.Controls.CustomPopups;
 using ObveDex.Maui.Helpers;
-using ObveDex.Maui.ViewItems;
 using ObveDex.Maui.ViewModels;
-using ObveDex.Maui.ViewModels.ContentTemplates;
-using ObveDex.Maui.Views.ContentTemplates;
-using ObveDex.Maui.Views.Pages.Agreements;
 using ObveDex.Core.Interfaces.Services;
 
 namespace ObveDex.Maui.ViewModels;
@@ -1581,7 +1576,7 @@ public class AgreementSubscribeViewModel : BaseViewModel
             // Takes the first service of subscription type, with every service cast to
             // SimpleServiceItem. If none matches, reading its fields below throws and the
             // exception dialog is shown.
-            var subscriptionService = SelectedSubscription.Services.Where(s => ((SimpleServiceItem)s).SubscriptionType == SubscrType.Subscription).FirstOrDefault();
+            var subscriptionService = SelectedSubscription.Services.Where(s => ((SimpleServiceItem)s).SubscriptionType == SubscrType.EL).FirstOrDefault();
 
             var result = await ExecuteRequestWithTryCatch(() => _signService.SignOfferAsync(((SimpleServiceItem)subscriptionService).SourceType, ((SimpleServiceItem)subscriptionService).Utility, ((SimpleServiceItem)subscriptionService).SubscriptionNr, SignAgreementItem));
 
@@ -1610,12 +1605,12 @@ public class AgreementSubscribeViewModel : BaseViewModel
                 {
                     if (DeviceInfo.Platform == DevicePlatform.iOS)
                     {
-                        await Shell.Current.GoToAsync($"//{nameof(SettingsPage)}");
-                        await Shell.Current.GoToAsync($"{nameof(AgreementsPageInternal)}");
+                        await Shell.Current.GoToAsync("//SettingsPage");
+                        await Shell.Current.GoToAsync("AgreementsPageInternal");
                     }
                     else
                     {
-                        await Shell.Current.GoToAsync($"//{nameof(SettingsPage)}/{nameof(AgreementsPageInternal)}");
+                        await Shell.Current.GoToAsync("//SettingsPage/AgreementsPageInternal");
                     }
                 }
             }

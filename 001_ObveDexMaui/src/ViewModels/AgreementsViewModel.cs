@@ -1,3 +1,14 @@
+using System.Collections.ObjectModel;
+using System.Windows.Input;
+using CommunityToolkit.Maui.Views;
+using MvvmHelpers;
+using ObveDex.Core;
+using ObveDex.Core.Interfaces.Services;
+using ObveDex.Core.Models.AppItems;
+using ObveDex.Core.Models.Enums;
+using ObveDex.Maui.Controls.CustomPopups;
+using ObveDex.Maui.Resources;
+
 namespace ObveDex.Maui.ViewModels;
 
 public class AgreementsViewModel : BaseViewModel
@@ -140,7 +151,7 @@ public class AgreementsViewModel : BaseViewModel
                     await LoadData(subscription, false, true);
                 };
 
-                if (currentAgreementItemViewModel.SubscrType.Equals(SubscrType.Mikroprod))
+                if (currentAgreementItemViewModel.SubscrType.Equals(SubscrType.PROD))
                 {
                     Dictionary<string, object> navParam = new()
                         {
@@ -266,18 +277,18 @@ public class AgreementsViewModel : BaseViewModel
                     SubscrType = agreement.SubscriptionType,
                     Utility = agreement.Utility,
                     CanRenewAgreement = agreement.CanRenewAgreement
-                            && agreement.SubscriptionType.Equals(SubscrType.El),
+                            && agreement.SubscriptionType.Equals(SubscrType.EL),
                     CanRenewProdAgreement = agreement.CanRenewAgreement
-                            && agreement.SubscriptionType.Equals(SubscrType.Mikroprod) ,
+                            && agreement.SubscriptionType.Equals(SubscrType.PROD) ,
                     CanShowSpotPrices = agreement.CanShowSpotPrices,
                     DeliveryTypeName = agreement.DeliveryTypeName,
                     IsFutureAgreement = agreement.IsFutureAgreement,
                     IsFurtherMore = agreement.IsFurtherMore,
                     IsFurtherMoreEl = agreement.IsFurtherMore
-                                      && agreement.SubscriptionType.Equals(SubscrType.El)
+                                      && agreement.SubscriptionType.Equals(SubscrType.EL)
                                       && !string.IsNullOrWhiteSpace(agreement.CodeKey)
                                       && agreement.CodeKey.ToLower().IndexOf("b") > -1
-                                      && agreement.Utility.Equals(UtilityType.Elnat),
+                                      && agreement.Utility.Equals(UtilityType.EL),
                     Articles = agreement.ArticleItems == null || !agreement.ArticleItems.Any()
                         ? new ObservableCollection<ArticleItemViewModel>()
                         : new ObservableCollection<ArticleItemViewModel>(agreement.ArticleItems.Select(article => new ArticleItemViewModel
@@ -322,12 +333,12 @@ public class AgreementsViewModel : BaseViewModel
                     LatestVariablePriceDate = agreement.IsFurtherMore && agreement.LatestVariablePriceDate != null
                         ? $"{agreement.LatestVariablePriceDate.Value.Date.GetMonthName().ToLower()} {agreement.LatestVariablePriceDate.Value.Date:yyyy})"
                         : "-",
-                    IsFirstElAgreement = agreement.SubscriptionType.Equals(SubscrType.El) && !agreement.IsFutureAgreement && agreement.VariableCosts != null && agreement.VariableCosts.Any() && ++elAgreementCounter == 1,
-                    IsFirstElNatAgreement = agreement.SubscriptionType.Equals(SubscrType.El) && !agreement.IsFutureAgreement && 
+                    IsFirstElAgreement = agreement.SubscriptionType.Equals(SubscrType.EL) && !agreement.IsFutureAgreement && agreement.VariableCosts != null && agreement.VariableCosts.Any() && ++elAgreementCounter == 1,
+                    IsFirstElNatAgreement = agreement.SubscriptionType.Equals(SubscrType.EL) && !agreement.IsFutureAgreement && 
                                             (agreement.Title.ToLower().Contains("säkring") || agreement.Title.ToLower().Contains("elnät")) && ++elNatAgreementCounter == 1,
-                    IsFirstProdAgreement = agreement.SubscriptionType.Equals(SubscrType.Mikroprod) && !agreement.IsFutureAgreement && ++prodAgreementCounter == 1,
-                    IsFirstFjarrvarmeAgreement = agreement.SubscriptionType.Equals(SubscrType.Heat) && !agreement.IsFutureAgreement && ++fjarrvarmeAgreementCounter == 1,
-                    IsWithoutMikroProdAgreement = agreement.SubscriptionType.Equals(SubscrType.Mikroprod) && !agreement.IsFutureAgreement && agreement.Title.ToLower().Contains("utan") && agreement.CanRenewAgreement,
+                    IsFirstProdAgreement = agreement.SubscriptionType.Equals(SubscrType.PROD) && !agreement.IsFutureAgreement && ++prodAgreementCounter == 1,
+                    IsFirstFjarrvarmeAgreement = agreement.SubscriptionType.Equals(SubscrType.FV) && !agreement.IsFutureAgreement && ++fjarrvarmeAgreementCounter == 1,
+                    IsWithoutMikroProdAgreement = agreement.SubscriptionType.Equals(SubscrType.PROD) && !agreement.IsFutureAgreement && agreement.Title.ToLower().Contains("utan") && agreement.CanRenewAgreement,
                     VariableCostFormatted = agreement.VariableVatCostTotalWithDiscountFormatted + " ",
                     VariableArticleUnit = agreement.VariableCostEntity,
                     Icon = agreement.AgreementIconType
@@ -456,7 +467,7 @@ public class AgreementsViewModel : BaseViewModel
             signAgreementItem.SelectedProducts.Add(addonOffer.ProductId);
 
             var subscriptionService = SelectedSubscription.Services
-            .Where(s => s.SubscriptionType == SubscrType.El)
+            .Where(s => s.SubscriptionType == SubscrType.EL)
             .FirstOrDefault();
 
             var result = await ExecuteRequestWithTryCatch(() => _signService.SignAddOnOfferAsync(subscriptionService.SourceType, subscriptionService.Utility, subscriptionService.SubscriptionNr, signAgreementItem));

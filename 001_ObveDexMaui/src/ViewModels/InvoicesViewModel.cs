@@ -8,7 +8,6 @@ using ObveDex.Core.Exceptions;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.Enums;
-using ObveDex.Core.Utilities;
 using ObveDex.Maui.Controls.CustomPopups;
 using ObveDex.Maui.Helpers;
 
@@ -172,7 +171,7 @@ public class InvoicesViewModel : BaseViewModel, INotifyPropertyChanged
                     await LoadInvoicesAsync(subscriptionItem.Services, false, false);
             }
                         
-            var paidInvoices = invoices?.Where(x => x.Status == InvoiceStatus.Paid || x.Status == InvoiceStatus.CoveredByGlobalCredit);
+            var paidInvoices = invoices?.Where(x => x.Status == InvoiceStatus.Paid || x.Status == InvoiceStatus.Transferred);
             var newInvoices = invoices?.Where(x => x.Status == InvoiceStatus.New).TakeLast(1);
             var partlyPaidInvoices = invoices?.Where(x => x.Status == InvoiceStatus.PartlyPaid).TakeLast(1);
             var expiredInvoices = invoices?.Where(x => x.Status == InvoiceStatus.Expired).TakeLast(1);

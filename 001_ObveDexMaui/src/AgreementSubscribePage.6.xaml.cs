@@ -1,7 +1,0 @@
-using ObveDex.Maui.Views;
-
-namespace ObveDex.Maui;
-
-public partial class AgreementSubscribePage : ContentPageBase
-{
-}
