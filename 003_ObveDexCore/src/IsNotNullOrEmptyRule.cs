@@ -12,8 +12,5 @@ public class IsNotNullOrEmptyRule<T> : IValidationRule<T>
 
     public string ValidationMessage { get; set; }
 
-    public bool Check(T? value)
-    {
-        return !string.IsNullOrEmpty(value?.ToString());
-    }
+    public bool Check(T? value) => !string.IsNullOrEmpty(value?.ToString());
 }
