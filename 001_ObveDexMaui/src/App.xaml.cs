@@ -98,8 +98,9 @@ namespace ObveDex.Maui
         {
             MainThread.BeginInvokeOnMainThread(async () =>
             {
-                Current.MainPage = new AppShell();
-                await Shell.Current.GoToAsync("//Login");
+                var shell = new AppShell();
+                Current.MainPage = shell;
+                await shell.GoToAsync("//Login");
             });
         }
 

@@ -16,7 +16,7 @@ public static partial class Screen
     static readonly ConditionalWeakTable<ItemsView, List<(object Item, View Row)>> rows = new();
 
     public const string Help =
-        "Commands: tap <text> | type <field> <text> | pick <option> | tab <name> | back | screen | quit\n" +
+        "Commands: tap <text> | type <field> <text> | pick <option> | tab <name> | swipe [back] | back | screen | quit\n" +
         "  <field> is a field's placeholder, title or label, or its number; <text> may be part of what is shown.";
 
     /// <summary>The screen as text.</summary>
@@ -65,6 +65,8 @@ public static partial class Screen
                 return Type(rest);
             case "tab":
                 return Tab(rest);
+            case "swipe":
+                return Swipe(rest.Equals("back", StringComparison.OrdinalIgnoreCase) ? -1 : 1);
             case "back":
                 return PhonePlatform.Back() ? null : "(the app is at its start; back would close it)";
             default:
@@ -161,6 +163,17 @@ public static partial class Screen
         return refused;
     }
 
+    // A swipe on the first carousel shows its next item (or, back, its previous one).
+    static string Swipe(int step)
+    {
+        var carousel = Lines(PhonePlatform.TopPage).Select(line => line.Carousel).FirstOrDefault(carousel => carousel != null);
+        if (carousel == null)
+            return "Nothing on the screen swipes.";
+        var count = (carousel.ItemsSource ?? Array.Empty<object>()).Cast<object>().Count();
+        carousel.Position = Math.Clamp(carousel.Position + step, 0, count - 1);
+        return null;
+    }
+
     static string Tab(string name)
     {
         var tab = Best(Tabs(), tab => tab.Title, name);
@@ -184,7 +197,7 @@ public static partial class Screen
     }
 
     /// <summary>One line of the screen: what it reads, and what touching or typing into it reaches.</summary>
-    record Line(string Text, string Name, Action Tap, View Field = null, string[] Names = null, string Indent = "");
+    record Line(string Text, string Name, Action Tap, View Field = null, string[] Names = null, string Indent = "", CarouselView Carousel = null);
 
     static List<Line> Lines(Element element)
     {
@@ -258,7 +271,13 @@ public static partial class Screen
             Stepper stepper => (null, stepper.Value.ToString(CultureInfo.InvariantCulture)),
             _ => (null, null)
         };
-        name = Plain(name ?? Name(field, null) ?? label ?? "");
+        // A field inside a control of the app's (an outlined entry) goes by the control's placeholder.
+        var control = field.Parent;
+        while (control is not (null or ContentView or Page))
+            control = control.Parent;
+        if (string.IsNullOrEmpty(name) && control is ContentView)
+            name = control.GetType().GetProperty("Placeholder")?.GetValue(control) as string;
+        name = Plain(string.IsNullOrEmpty(name) ? label ?? Name(field, null) : name);
         var names = new[] { name, label, field.AutomationId, SemanticProperties.GetDescription(field), SemanticProperties.GetHint(field) }
             .Where(fieldName => !string.IsNullOrWhiteSpace(fieldName)).ToArray();
         lines.Add(new Line($"<{name}: {value}>", name, field.IsEnabled ? () => ((IView)field).IsFocused = true : null, field.IsEnabled ? field : null, names, indent));
@@ -274,7 +293,7 @@ public static partial class Screen
         var items = (view.ItemsSource ?? Array.Empty<object>()).Cast<object>().ToList();
         if (view is CarouselView carousel && items.Count > 0)
         {
-            lines.Add(new Line($"({Math.Clamp(carousel.Position, 0, items.Count - 1) + 1} of {items.Count})", null, null, Indent: indent));
+            lines.Add(new Line($"({Math.Clamp(carousel.Position, 0, items.Count - 1) + 1} of {items.Count}, swipe for the others)", null, null, Indent: indent, Carousel: carousel));
             items = [items[Math.Clamp(carousel.Position, 0, items.Count - 1)]];
         }
 

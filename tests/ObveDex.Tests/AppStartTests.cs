@@ -13,13 +13,14 @@ public class AppStartTests(BackendFixture backend)
         var screen = Phone();
 
         Assert.StartsWith("== LoginPage", screen);
-        Assert.Contains("<Användarnamn: >", screen);
+        Assert.Contains("[Logga in med användarnamn]", screen);
     }
 
     [Fact]
     public void A_customer_logs_in_with_username_and_password_and_sees_the_home_screen()
     {
-        var screen = Phone("type Användarnamn erik.j", "type Lösenord Vinter2024", "tap Logga in");
+        var screen = Phone("tap Logga in med användarnamn", "type Användarnamn anna.lindqvist", "type Lösenord Sommar2024", "tap Logga in",
+            "tap Villa Björkvägen", "swipe", "swipe", "swipe", "swipe", "tap Klar");
 
         Assert.StartsWith("== HomePage", screen);
         Assert.Contains("Tabs: [Hem]", screen);
