@@ -12,3 +12,6 @@ public partial class App
 {
     public static Task Logout() => throw new NotImplementedException("App.xaml.cs is not in the build yet");
 }
+
+// AgreementsPage comes with issue 7 (HomePageViewModel checks for it).
+public partial class AgreementsPage { }

@@ -9,6 +9,7 @@ public partial class HomePage : ContentPageBase
     public HomePage(HomePageViewModel viewModel)
     {
             InitializeComponent();
+        BindableLayout.SetItemTemplate(flexLayout, new DataTemplate(new WidgetTemplate().LoadDataTemplate));
         BindingContext = viewModel;
 
         viewModel.WidgetsReordered += OnWidgetsReordered;

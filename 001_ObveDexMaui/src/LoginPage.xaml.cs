@@ -1,7 +1,7 @@
-using Android.Views;
 using CommunityToolkit.Mvvm.Messaging;
-using Microsoft.Maui.Controls.Handlers.Compatibility;
+#if ANDROID
 using Microsoft.Maui.Platform;
+#endif
 using ObveDex.Core.Services;
 using ObveDex.Maui.ViewModels;
 using ObveDex.Maui.Views;
@@ -35,10 +35,14 @@ public partial class LoginPage : ContentPageBase
 
     private void Close_Keyboard(object sender, EventArgs e)
     {
-        if (Platform.CurrentActivity.CurrentFocus != null)
+#if ANDROID
+        if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.CurrentFocus != null)
         {
-            Platform.CurrentActivity.HideKeyboard(Platform.CurrentActivity.CurrentFocus);
+            Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.HideKeyboard(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.CurrentFocus);
         }
+#else
+        (sender as VisualElement)?.Unfocus();
+#endif
     }
 
     private void UsernameEntry_Completed(object sender, EventArgs e)

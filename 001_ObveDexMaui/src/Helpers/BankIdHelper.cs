@@ -55,7 +55,7 @@ public class BankIdHelper
         return false;
     }
 
-    public static void HandleBankIdLoginError(string errCodeOrProgressCode, string errCodeDescription)
+    public static void HandleBankIdLoginError(string errCodeOrProgressCode, string errCodeDescription = "")
     {
         switch (errCodeOrProgressCode)
         {

@@ -563,13 +563,13 @@ namespace ObveDex.Maui.ViewModels
             {
                 switch (Icon)
                 {
-                    case AgreementIconType.ELHANDEL:  return Application.Current.Resources["ElhandelIcon"].ToString();                     
-                    case AgreementIconType.PRODUKTION: return Application.Current.Resources["SolarPanelIcon"].ToString();
-                    case AgreementIconType.ELNAT: return Application.Current.Resources["ElnatIcon"].ToString();                        
-                    // FJARRVARME falls through to FJARRVARMENAT, so both types get the same
+                    case AgreementIconType.Elhandel:  return Application.Current.Resources["ElhandelIcon"].ToString();                     
+                    case AgreementIconType.ElhandelProduktion: return Application.Current.Resources["SolarPanelIcon"].ToString();
+                    case AgreementIconType.Elnat: return Application.Current.Resources["ElnatIcon"].ToString();                        
+                    // Fjarrvarme falls through to FjarrvarmeService, so both types get the same
                     // district-heating icon.
-                    case AgreementIconType.FJARRVARME:                        
-                    case AgreementIconType.FJARRVARMENAT: return Application.Current.Resources["FjarrvarmeIcon"].ToString();
+                    case AgreementIconType.Fjarrvarme:                        
+                    case AgreementIconType.FjarrvarmeService: return Application.Current.Resources["FjarrvarmeIcon"].ToString();
                     // Any other Icon value falls back to Title, which is lower-cased and searched
                     // for "produktion". A Title of "Solel Produktion" still gets the solar panel
                     // icon, and any other title gives an empty string.

@@ -89,7 +89,7 @@ namespace ObveDex.Maui.ViewModels
         {
         }
 
-        protected async Task<TResult> ExecuteRequestWithTryCatch<TResult>(Func<Task<TResult>> actionToExecute, bool showAlert, bool handleTimeout = false)
+        protected async Task<TResult> ExecuteRequestWithTryCatch<TResult>(Func<Task<TResult>> actionToExecute, bool showAlert = true, bool handleTimeout = false)
         {
             try
             {
@@ -122,7 +122,7 @@ namespace ObveDex.Maui.ViewModels
             }
         }
 
-        protected async Task ExecuteRequestWithTryCatch(Func<Task> actionToExecute, bool showAlert, bool handleTimeout = false)
+        protected async Task ExecuteRequestWithTryCatch(Func<Task> actionToExecute, bool showAlert = true, bool handleTimeout = false)
         {
             try
             {

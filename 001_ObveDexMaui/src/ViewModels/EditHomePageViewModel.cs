@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using MvvmHelpers;
 using ObveDex.Core;
-using ObveDex.Core.Catalogs;
 using ObveDex.Core.Exceptions;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.Enums;
@@ -278,16 +277,16 @@ public class EditHomePageViewModel : BaseViewModel
 
             switch (SmartInsightsStatus)
             {
-                case SIConnectStatusType.ApprovedWithData:
+                case SIConnectStatusType.Approved:
                     ApprovedSmartInsightsWithData = true;
                     break;
-                case SIConnectStatusType.ApprovedWithoutData:
+                case SIConnectStatusType.ApprovedNoData:
                     ApprovedSmartInsightsWithoutData = true;
                     break;
                 case SIConnectStatusType.NotApproved:
                     SmartInsightsNotApproved = true;
                     break;
-                case SIConnectStatusType.NotAvailable:
+                case SIConnectStatusType.NoService:
                     SmartInsightsNotAvailable = true;
                     break;
             }
@@ -398,7 +397,7 @@ public class EditHomePageViewModel : BaseViewModel
                 TextDescription = "Elförbrukning jämfört med liknande hushåll.",
                 ShowValue = true,
                 IsNotGray = ApprovedSmartInsightsWithData & ShowHomeProfile,
-                WidgetCategory = WidgetCategory.SimilarHomes
+                WidgetCategory = WidgetCategory.Helkoll
             },
             new EditWidgetItemViewModel()
             {
@@ -411,7 +410,7 @@ public class EditHomePageViewModel : BaseViewModel
                 TextDescription = "Elförbrukning jämfört med föregående månad.",
                 ShowValue = true,
                 IsNotGray = ApprovedSmartInsightsWithData & ShowHomeProfile,
-                WidgetCategory = WidgetCategory.SimilarHomes
+                WidgetCategory = WidgetCategory.Helkoll
             },
             new EditWidgetItemViewModel()
             {
@@ -424,7 +423,7 @@ public class EditHomePageViewModel : BaseViewModel
                 TextDescription = "Beräknad elförbrukning nuvarande månad.",
                 ShowValue = true,
                 IsNotGray = ApprovedSmartInsightsWithData & ShowHomeProfile,
-                WidgetCategory = WidgetCategory.SimilarHomes
+                WidgetCategory = WidgetCategory.Helkoll
             },
         ];
 
@@ -433,7 +432,7 @@ public class EditHomePageViewModel : BaseViewModel
             // Adding widgets based on added smart control devices.
             foreach (var item in CurrentSmartControlDevices)
             {
-                if (item.ProductType == ProductType.Vehicle)
+                if (item.ProductType == ProductType.Car)
                 {
                     editWidgetsList.Add(new EditWidgetItemViewModel()
                     {
@@ -449,7 +448,7 @@ public class EditHomePageViewModel : BaseViewModel
                         WidgetCategory = WidgetCategory.SmartControl
                     });
                 }
-                else if (item.ProductType == ProductType.ChargingStation)
+                else if (item.ProductType == ProductType.Charger)
                 {
                     editWidgetsList.Add(new EditWidgetItemViewModel()
                     {
@@ -541,7 +540,7 @@ public class EditHomePageViewModel : BaseViewModel
                 .Where(x => x.WidgetCategory.Equals(WidgetCategory.Common))
                 .ToList();
             ActiveWidgetsHelkoll = ActiveWidgets
-                .Where(x => x.WidgetCategory.Equals(WidgetCategory.SimilarHomes))
+                .Where(x => x.WidgetCategory.Equals(WidgetCategory.Helkoll))
                 .ToList();
             ActiveWidgetsSmartControl = ActiveWidgets
                 .Where(x => x.WidgetCategory.Equals(WidgetCategory.SmartControl))
@@ -571,7 +570,7 @@ public class EditHomePageViewModel : BaseViewModel
                 .Where(x => x.WidgetCategory.Equals(WidgetCategory.Common))
                 .ToList();
             InactiveWidgetsHelkoll = InactiveWidgets
-                .Where(x => x.WidgetCategory.Equals(WidgetCategory.SimilarHomes))
+                .Where(x => x.WidgetCategory.Equals(WidgetCategory.Helkoll))
                 .ToList();
             InactiveWidgetsSmartControl = InactiveWidgets
                 .Where(x => x.WidgetCategory.Equals(WidgetCategory.SmartControl))
@@ -586,7 +585,7 @@ public class EditHomePageViewModel : BaseViewModel
 
             // Menyerbjudande Helkoll!
             var latestInactiveItemHelkoll = InactiveWidgetsHelkoll
-                .LastOrDefault(x => x.WidgetCategory.Equals(WidgetCategory.SimilarHomes));
+                .LastOrDefault(x => x.WidgetCategory.Equals(WidgetCategory.Helkoll));
             if (latestInactiveItemHelkoll != null)
             {
                 if (SmartInsightsNotAvailable)

@@ -4,18 +4,13 @@ using Microsoft.Maui.Controls;
 using MvvmHelpers.Commands;
 using ObveDex.Core;
 using ObveDex.Core.Exceptions;
-using ObveDex.Core.Extensions;
 using ObveDex.Core.Interfaces.Services;
-using ObveDex.Core.Interfaces.ViewModels;
 using ObveDex.Core.Models.AppItems;
-using ObveDex.Core.Models.AppItems.SimpleServiceItems;
 using ObveDex.Core.Models.AppItems.SmartControlItems;
 using ObveDex.Core.Models.AppItems.SmartInsightsItems;
 using ObveDex.Core.Models.Enums;
 using ObveDex.Core.Services;
 using ObveDex.Maui.Helpers;
-using ObveDex.Maui.Views.Home;
-using ObveDex.Maui.Views.SmartControl;
 
 namespace ObveDex.Maui.ViewModels
 {
@@ -191,7 +186,7 @@ namespace ObveDex.Maui.ViewModels
                                                                           IsDayMeasured = !IsExternalSubscription || service.IsHourMeasured
                                                                       }));
 
-                if (ServiceItems?.Any(x => x.ServiceType == ServiceType.ElConsumption) == true)
+                if (ServiceItems?.Any(x => x.ServiceType == ServiceType.El) == true)
                 {
                     HasElConsumption = true;
                 }
@@ -201,7 +196,7 @@ namespace ObveDex.Maui.ViewModels
                     HasFjarrvarme = true;
                 }
 
-                if (ServiceItems?.Any(x => x.ServiceType == ServiceType.ElProduction) == true)
+                if (ServiceItems?.Any(x => x.ServiceType == ServiceType.Produktion) == true)
                 {
                     HasElProduction = true;
                 }
@@ -342,7 +337,7 @@ namespace ObveDex.Maui.ViewModels
             {
                 var status = await ExecuteRequestWithTryCatch(() => _smartControlService.GetServiceConnectStatusAsync(selectedSubscription.Services), showConnectionAlert, false);
 
-                IsSmartControlVisible = status != SIConnectStatusType.NoConnect;
+                IsSmartControlVisible = status != SIConnectStatusType.NoService;
 
                 if (IsSmartControlVisible)
                 {
@@ -358,7 +353,7 @@ namespace ObveDex.Maui.ViewModels
                         {
                             DeviceCostAndSavingsItem result;
 
-                            if (device.ProductType == ProductType.Ev)
+                            if (device.ProductType == ProductType.Car)
                             {
                                 if (!WidgetSettings.Contains(device.DeviceId + "widget"))
                                 {
@@ -375,7 +370,7 @@ namespace ObveDex.Maui.ViewModels
                                         ShowValue = true,
                                         IsVisible = true,
                                         Object = device,
-                                        PageName = PageName.HomePage
+                                        PageName = PageName.SmartControlPage
                                     });
                                 }
                             }
@@ -397,7 +392,7 @@ namespace ObveDex.Maui.ViewModels
                                         ShowValue = true,
                                         IsVisible = true,
                                         Object = device,
-                                        PageName = PageName.HomePage
+                                        PageName = PageName.SmartControlPage
                                     });
                                 }
                             }
@@ -430,7 +425,7 @@ namespace ObveDex.Maui.ViewModels
                                         ShowValue = true,
                                         IsVisible = true,
                                         Object = device,
-                                        PageName = PageName.HomePage
+                                        PageName = PageName.SmartControlPage
                                     });
                                 }
                             }
@@ -453,7 +448,7 @@ namespace ObveDex.Maui.ViewModels
                     Text = "Har ingen koppling.",
                     ShowValue = false,
                     IsVisible = true,
-                    PageName = PageName.None
+                    PageName = PageName.Error
                 });
             }
             catch (Exception ex)
@@ -484,7 +479,7 @@ namespace ObveDex.Maui.ViewModels
                         Text = "Prognos",
                         ShowValue = true,
                         IsVisible = true,
-                        PageName = PageName.ElAnalysisPage
+                        PageName = PageName.ConsumptionPage
                     });
                 }
             }
@@ -504,7 +499,7 @@ namespace ObveDex.Maui.ViewModels
                         LabelTextColor = Microsoft.Maui.Controls.Application.Current.DisabledColor(),
                         ShowValue = false,
                         IsVisible = true,
-                        PageName = PageName.ElAnalysisPage
+                        PageName = PageName.ConsumptionPage
                     });
                 }
             }

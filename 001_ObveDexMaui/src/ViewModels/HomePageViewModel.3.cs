@@ -39,7 +39,7 @@ namespace ObveDex.Maui.ViewModels
                         Text = "Liknande hus",
                         ShowValue = true,
                         IsVisible = true,
-                        PageName = PageName.Home
+                        PageName = PageName.ConsumptionPage
                     });
                 }
             }
@@ -59,7 +59,7 @@ namespace ObveDex.Maui.ViewModels
                         LabelTextColor = Application.Current.DisabledColor(),
                         ShowValue = false,
                         IsVisible = true,
-                        PageName = PageName.Home
+                        PageName = PageName.ConsumptionPage
                     });
                 }
             }
@@ -89,7 +89,7 @@ namespace ObveDex.Maui.ViewModels
                         Text = "Föregående",
                         ShowValue = true,
                         IsVisible = true,
-                        PageName = PageName.Home
+                        PageName = PageName.ConsumptionPage
                     });
                 }
             }
@@ -109,7 +109,7 @@ namespace ObveDex.Maui.ViewModels
                         LabelTextColor = Application.Current.DisabledColor(),
                         ShowValue = false,
                         IsVisible = true,
-                        PageName = PageName.Home
+                        PageName = PageName.ConsumptionPage
                     });
                 }
             }
@@ -273,16 +273,16 @@ namespace ObveDex.Maui.ViewModels
                             SubscrType = agreement.SubscriptionType,
                             Utility = agreement.Utility,
                             Icon = agreement.AgreementIconType,
-                            CanRenewAgreement = agreement.CanRenewAgreement && agreement.SubscriptionType.Equals(SubscrType.Electricity),
-                            CanRenewProdAgreement = agreement.CanRenewAgreement && agreement.SubscriptionType.Equals(SubscrType.ProductionAgreement),
+                            CanRenewAgreement = agreement.CanRenewAgreement && agreement.SubscriptionType.Equals(SubscrType.EL),
+                            CanRenewProdAgreement = agreement.CanRenewAgreement && agreement.SubscriptionType.Equals(SubscrType.PROD),
                             CanShowSpotPrices = agreement.CanShowSpotPrices,
                             IsFutureAgreement = agreement.IsFutureAgreement,
                             IsFurtherMore = agreement.IsFurtherMore,
                             IsFurtherMoreEl = agreement.IsFurtherMore
-                                               && agreement.SubscriptionType.Equals(SubscrType.Electricity)
+                                               && agreement.SubscriptionType.Equals(SubscrType.EL)
                                                && !string.IsNullOrWhiteSpace(agreement.CodeKey)
                                                && agreement.CodeKey.ToLower().IndexOf("b") > -1
-                                               && agreement.Utility.Equals(UtilityType.Electricity),
+                                               && agreement.Utility.Equals(UtilityType.EL),
                             Articles = agreement.ArticleItems == null || !agreement.ArticleItems.Any()
                                 ? new()
                                 : new(agreement.ArticleItems.Select(article =>
@@ -325,7 +325,7 @@ namespace ObveDex.Maui.ViewModels
                              : await LoadInvoicesAsync(subscriptionItem.Services, false, showConnectionAlert);
                 }
 
-                var paidInvoices = invoices?.Where(x => x.Status == InvoiceStatus.Paid || x.Status == InvoiceStatus.HistoricInvoices);
+                var paidInvoices = invoices?.Where(x => x.Status == InvoiceStatus.Paid || x.Status == InvoiceStatus.Transferred);
                 var newInvoices = invoices?.Where(x => x.Status == InvoiceStatus.New);
                 var partlyPaidInvoices = invoices?.Where(x => x.Status == InvoiceStatus.PartlyPaid);
                 var expiredInvoices = invoices?.Where(x => x.Status == InvoiceStatus.Expired);
@@ -422,7 +422,7 @@ namespace ObveDex.Maui.ViewModels
                         LabelTextColor = Application.Current.TextColor(),
                         ShowValue = HasInvoices,
                         IsVisible = true,
-                        PageName = PageName.Invoices
+                        PageName = PageName.InvoicesPage
                     });
                 }
             }

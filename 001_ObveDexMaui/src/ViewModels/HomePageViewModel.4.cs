@@ -1,11 +1,8 @@
 using System.Windows.Input;
 using ObveDex.Core;
-using ObveDex.Core.Extensions;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.AppItems;
-using ObveDex.Core.Models.Responses;
 using ObveDex.Maui.Controls.Charts;
-using ObveDex.Maui.Pages;
 using System.Linq;
 
 namespace ObveDex.Maui.ViewModels;

@@ -4,10 +4,7 @@ using ObveDex.Core.Interfaces;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.AppItems.SmartControlItems;
 using ObveDex.Core.Models.Enums;
-using ObveDex.Core.Models.Widgets;
-using ObveDex.Maui.Extensions;
 using ObveDex.Maui.Helpers;
-using ObveDex.Maui.Models;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 
@@ -30,7 +27,7 @@ public partial class HomePageViewModel : BaseViewModel
         {
             var pagePath = PathHelper.TransformAbsolutePathToRelative(Shell.Current.CurrentState.Location.OriginalString);
 
-            var selectedServicesPageTab = widget.PageName == PageName.ServicesHasHourAgreement ? 0 : widget.PageName == PageName.ServicesAnyAgreement ? 1 : 2;
+            var selectedServicesPageTab = widget.PageName == PageName.ServicesPageEl ? 0 : widget.PageName == PageName.ServicesPageFjarrvarme ? 1 : 2;
             var navParamServicesPage = new Dictionary<string, object>
             {
                 { "selectedTab", selectedServicesPageTab },
@@ -39,7 +36,7 @@ public partial class HomePageViewModel : BaseViewModel
             
             switch (widget.PageName)
             {
-                case PageName.SpotPriceOverview:
+                case PageName.SpotPricePage:
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
                         await Shell.Current.GoToAsync("Spotprices", new Dictionary<string, object>
@@ -50,7 +47,7 @@ public partial class HomePageViewModel : BaseViewModel
                     });
                     break;
 
-                case PageName.Invoice:
+                case PageName.InvoicesPage:
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
                         if (await IsExternalUser())
@@ -64,7 +61,7 @@ public partial class HomePageViewModel : BaseViewModel
                     });
                     break;
 
-                case PageName.SmartControl:
+                case PageName.SmartControlPage:
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
                         var navParam = new Dictionary<string, object>
@@ -76,7 +73,7 @@ public partial class HomePageViewModel : BaseViewModel
                     });
                     break;
 
-                case PageName.SmartControlSpotPriceOptimization:
+                case PageName.OnOffWidget:
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
                         DeviceItemViewModel device = (DeviceItemViewModel)widget.Object!;
@@ -113,7 +110,7 @@ public partial class HomePageViewModel : BaseViewModel
                     });
                     break;
 
-                case PageName.ForecastOverview:
+                case PageName.ConsumptionPage:
                     _homePageService.ShowForecastDate = widget.Id.Equals("forecastwidget");
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
@@ -128,7 +125,7 @@ public partial class HomePageViewModel : BaseViewModel
                     });
                     break;
 
-                case PageName.ServicesHasHourAgreement:
+                case PageName.ServicesPageEl:
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
                         if (DeviceInfo.Current.Platform == DevicePlatform.iOS)
@@ -158,7 +155,7 @@ public partial class HomePageViewModel : BaseViewModel
                     });
                     break;
 
-                case PageName.ServicesAnyAgreement:
+                case PageName.ServicesPageFjarrvarme:
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
                         if (DeviceInfo.Current.Platform == DevicePlatform.iOS)
@@ -188,7 +185,7 @@ public partial class HomePageViewModel : BaseViewModel
                     });
                     break;
 
-                case PageName.ServicesAnyCompany:
+                case PageName.ServicesPageProduction:
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
                         if (DeviceInfo.Current.Platform == DevicePlatform.iOS)

@@ -11,6 +11,16 @@ namespace ObveDex.Maui.ViewModels;
 
 public partial class HomePageViewModel : BaseViewModel
 {
+    private int ifh, ifk, ifl;
+    private string ifi, ifj, ifm, ifn, ifo, ifp, ifq, ifr, ift, ifu, igf, igh, igk, igw, igx;
+    private Color ifs;
+    private DateTime ifv;
+    private bool ifw, ifx, ify, ifz, iga, igb, igc, igi, igj, igl, igm, ign, igo, igp, igq, igr, igs, igt, igy, igz;
+    private double igd, ige, igg;
+    private SIConnectStatusType igu;
+    private int? igv;
+    private List<string> iha;
+
     public int CurrentMonth
     {
         get { return ifh; }

@@ -6,34 +6,25 @@ using MvvmHelpers;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.Enums;
-using ObveDex.Core.OldModels.Inventory;
-using ObveDex.Core.OldModels.Invoice;
-using ObveDex.Core.OldModels.Nominationpoint;
 using ObveDex.Maui.Handlers;
 using ObveDex.Maui.Services;
-using ObveDex.Maui.Pages;
-using ObveDex.Maui.Services.Factorys;
-using ObveDex.Maui.Controls.TabSelection;
-using ObveDex.Core.OldModels.Message;
-using ObveDex.Core.Enums;
 using ObveDex.Core.Services;
-using ObveDex.Maui.Services.Statics;
 using ObveDex.Maui.Controls.Charts;
-using ObveDex.Core.Models.Interfaces;
-using ObveDex.Maui.Controls.Popups;
-using ObveDex.Maui.Services.Interfaces;
 using CommunityToolkit.Maui.Views;
 using System.Web;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Messaging.Messages;
 using Plugin.Firebase.CloudMessaging;
-using ObveDex.Core.Authentication;
 using System.Xml.Schema;
 
 namespace ObveDex.Maui.ViewModels;
 
 public partial class HomePageViewModel : BaseViewModel
 {
+    public List<ChartItem> ConsumptionsMonthly_date { get; private set; }
+    public List<ChartItem> ConsumptionsLastMonth_date { get; private set; }
+    public List<ChartItem> ConsumptionsLastYear_date { get; private set; }
+
     public async Task FetchGroupedServicesData(SubscriptionItem selectedSubscription, bool showConnectionAlert = false)
     {
         List<ChartItem> consumptionsMonthly_date = null;
@@ -44,21 +35,21 @@ public partial class HomePageViewModel : BaseViewModel
             ServiceItems.Where(a => a.IsSelected).Select(b => b.ServiceType).Contains(x.ServiceType)
         ));
 
-        var consumptionsMonthly = await ExecuteRequestWithTryCatch(() => _consumptionService.GetServicesConsumptionsAsync(selectedSubscription, Core.Models.Enums.PeriodType.Monthly, DateTime.Today, serviceItemsToFetch.Select(x => x.ServiceType), isCompareActive ? CompareDate : null), showConnectionAlert);
+        var consumptionsMonthly = await ExecuteRequestWithTryCatch(() => _consumptionService.GetServicesConsumptionsAsync(selectedSubscription, Core.Models.Enums.PeriodType.Month, DateTime.Today, serviceItemsToFetch.Select(x => x.ServiceType), isCompareActive ? CompareDate : null), showConnectionAlert);
 
-        var consumptionsLastMonth = await ExecuteRequestWithTryCatch(() => _consumptionService.GetServicesConsumptionsAsync(selectedSubscription, Core.Models.Enums.PeriodType.Monthly, DateTime.Today.AddYears(-1), serviceItemsToFetch.Select(x => x.ServiceType), isCompareActive ? CompareDate.AddYears(-1) : null), showConnectionAlert);
+        var consumptionsLastMonth = await ExecuteRequestWithTryCatch(() => _consumptionService.GetServicesConsumptionsAsync(selectedSubscription, Core.Models.Enums.PeriodType.Month, DateTime.Today.AddYears(-1), serviceItemsToFetch.Select(x => x.ServiceType), isCompareActive ? CompareDate.AddYears(-1) : null), showConnectionAlert);
 
-        var consumptionsLastYear = await ExecuteRequestWithTryCatch(() => _consumptionService.GetServicesConsumptionsAsync(selectedSubscription, Core.Models.Enums.PeriodType.Yearly, DateTime.Today, serviceItemsToFetch.Select(x => x.ServiceType), isCompareActive ? CompareDate : null), showConnectionAlert);
+        var consumptionsLastYear = await ExecuteRequestWithTryCatch(() => _consumptionService.GetServicesConsumptionsAsync(selectedSubscription, Core.Models.Enums.PeriodType.Year, DateTime.Today, serviceItemsToFetch.Select(x => x.ServiceType), isCompareActive ? CompareDate : null), showConnectionAlert);
 
         if(consumptionsMonthly is not null)
             consumptionsMonthly_date = consumptionsMonthly.Where(x => !x.IsCompare).Select(x =>
                     new ChartItem
                     {
-                        Label = x.Date.ToString(),
-                        Value = (float)x.Consumption,
+                        Label = x.RequestedDate.ToString(),
+                        Value = (float)(x.ConsumptionValue ?? 0),
                         ByServiceType = new Dictionary<ServiceType, float>
                         {
-                            { x.ServiceType, (float)x.Consumption }
+                            { x.ServiceType, (float)(x.ConsumptionValue ?? 0) }
                         },
                         ValueUnit = x.Unit
                     }
@@ -68,11 +59,11 @@ public partial class HomePageViewModel : BaseViewModel
             consumptionsLastMonth_date = consumptionsLastMonth.Where(x => !x.IsCompare).Select(x =>
                     new ChartItem
                     {
-                        Label = x.Date.ToString(),
-                        Value = (float)x.Consumption,
+                        Label = x.RequestedDate.ToString(),
+                        Value = (float)(x.ConsumptionValue ?? 0),
                         ByServiceType = new Dictionary<ServiceType, float>
                         {
-                            { x.ServiceType, (float)x.Consumption }
+                            { x.ServiceType, (float)(x.ConsumptionValue ?? 0) }
                         },
                         ValueUnit = x.Unit
                     }
@@ -82,11 +73,11 @@ public partial class HomePageViewModel : BaseViewModel
             consumptionsLastYear_date = consumptionsLastYear.Where(x => !x.IsCompare).Select(x =>
                     new ChartItem
                     {
-                        Label = x.Date.ToString(),
-                        Value = (float)x.Consumption,
+                        Label = x.RequestedDate.ToString(),
+                        Value = (float)(x.ConsumptionValue ?? 0),
                         ByServiceType = new Dictionary<ServiceType, float>
                         {
-                            { x.ServiceType, (float)x.Consumption }
+                            { x.ServiceType, (float)(x.ConsumptionValue ?? 0) }
                         },
                         ValueUnit = x.Unit
                     }
@@ -122,7 +113,7 @@ public partial class HomePageViewModel : BaseViewModel
                         ShowValue = compareElHourVariablePriceItem.Compare.HasValue,
                         LabelTextColor = Application.Current.TextColor(),
                         IsVisible = true,
-                        PageName = Core.Models.Enums.PageName.Home
+                        PageName = Core.Models.Enums.PageName.ConsumptionPage
                     });
                 }
             }
@@ -142,7 +133,7 @@ public partial class HomePageViewModel : BaseViewModel
                         ShowValue = false,
                         LabelTextColor = Application.Current.DisabledColor(),
                         IsVisible = true,
-                        PageName = Core.Models.Enums.PageName.Home
+                        PageName = Core.Models.Enums.PageName.ConsumptionPage
                     });
                 }
             }
@@ -163,7 +154,7 @@ public partial class HomePageViewModel : BaseViewModel
                     ShowValue = false,
                     LabelTextColor = Application.Current.DisabledColor(),
                     IsVisible = true,
-                    PageName = Core.Models.Enums.PageName.Home
+                    PageName = Core.Models.Enums.PageName.ConsumptionPage
                 });
             }
 

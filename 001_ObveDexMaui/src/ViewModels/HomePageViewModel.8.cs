@@ -3,9 +3,6 @@ using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.AppItems.SmartInsightsItems;
 using ObveDex.Core.Models.Enums;
 using ObveDex.Core.Services;
-using ObveDex.Maui.ViewModels.BaseModels;
-using CommunityToolkit.Mvvm.ComponentModel;
-using ObveDex.Maui.Controls;
 
 namespace ObveDex.Maui.ViewModels;
 
@@ -17,88 +14,14 @@ public partial class HomePageViewModel : BaseViewModel
         {
             SetServiceType(selectedSubscription);
 
-            List<ChartItem> chartItemsElectricity = [];
-            List<ChartItem> chartItemsDistricHeating = [];
-            List<ChartItem> chartItemsProduction = [];
+            // This year's months, last year's months and this month's days of every service.
+            var serviceTypes = ServiceItems.Select(x => x.ServiceType).ToList();
 
-            var serviceItemsToFetch = selectedSubscription.Services.Where(serviceItem => true);
+            var thisYearResult = await ExecuteRequestWithTryCatch(() => _consumptionService.GetServicesConsumptionsAsync(selectedSubscription, PeriodType.Month, DateTime.Today, serviceTypes), showConnectionAlert);
+            var lastYearResult = await ExecuteRequestWithTryCatch(() => _consumptionService.GetServicesConsumptionsAsync(selectedSubscription, PeriodType.Month, DateTime.Today.AddYears(-1), serviceTypes), showConnectionAlert);
+            var thisMonthDaysResult = await ExecuteRequestWithTryCatch(() => _consumptionService.GetServicesConsumptionsAsync(selectedSubscription, PeriodType.Day, DateTime.Today, serviceTypes), showConnectionAlert);
 
-            var electricityConsumptionResult = await ExecuteRequestWithTryCatch(() => ObveDexService.FetchLatestConsumptionDataAsync(selectedSubscription.GroupId, PeriodType.Month), showConnectionAlert);
-            var districHeatingResult = await ExecuteRequestWithTryCatch(() => ObveDexService.FetchLatestConsumptionDataAsync(selectedSubscription.GroupId, PeriodType.Month, (ServiceType.Fjarrvarme).ToString()));
-            var prodictionResult = await ExecuteRequestWithTryCatch(() => ObveDexService.FetchLatestConsumptionDataAsync(selectedSubscription.GroupId, PeriodType.Month, (ServiceType.Production).ToString()));
-
-
-            var consumptionDataElectricity = electricityConsumptionResult;
-            var consumptionDataDistrictHeating = districHeatingResult;
-            var consumptionDataProduction = prodictionResult;
-
-            foreach (var service in ServiceItems)
-            {
-                var electricityConsumption = consumptionDataElectricity?.FirstOrDefault(x => x.ServiceType == service.ServiceType);
-                chartItemsElectricity.Add(new ChartItem
-                {
-                    Id = (int)service.ServiceType,
-                    IsVisible = service.IsSelected,
-                    Items = electricityConsumption?.Consumption?.Any() == true ?
-                        [.. electricityConsumption.Consumption.Select(consumptionItem => new ChartValueItem
-                        {
-                            Label = consumptionItem.Date.GetLabelName(PeriodType.Month),
-                            Tag = consumptionItem.Date.GetTag(PeriodType.Month),
-                            Date = consumptionItem.Date,
-                            Value = (float)consumptionItem.Value,
-                            HiddenValue = consumptionItem.MeterNumber,
-                            UseRoundValue = false,
-                            MissingValue = consumptionItem.MissingValue
-                        })] :
-                        []
-                });
-            }
-
-            foreach (var service in ServiceItems)
-            {
-                var distriHeatingConsumption = consumptionDataDistrictHeating?.FirstOrDefault(x => x.ServiceType == service.ServiceType);
-                chartItemsDistricHeating.Add(new ChartItem
-                {
-                    Id = (int)service.ServiceType,
-                    IsVisible = service.IsSelected,
-                    Items = distriHeatingConsumption?.Consumption?.Any() == true ?
-                        [.. distriHeatingConsumption.Consumption.Select(consumptionItem => new ChartValueItem
-                        {
-                            Label = consumptionItem.Date.GetLabelName(PeriodType.Month),
-                            Tag = consumptionItem.Date.GetTag(PeriodType.Month),
-                            Date = consumptionItem.Date,
-                            Value = (float)consumptionItem.Value,
-                            HiddenValue = consumptionItem.MeterNumber,
-                            UseRoundValue = false,
-                            MissingValue = consumptionItem.MissingValue
-                        })] :
-                        []
-                });
-            }
-
-            foreach (var service in ServiceItems)
-            {
-                var productionConsumption = consumptionDataProduction?.FirstOrDefault(x => x.ServiceType == service.ServiceType);
-                chartItemsProduction.Add(new ChartItem
-                {
-                    Id = (int)service.ServiceType,
-                    IsVisible = service.IsSelected,
-                    Items = productionConsumption?.Consumption?.Any() == true ?
-                        [.. productionConsumption.Consumption.Select(consumptionItem => new ChartValueItem
-                        {
-                            Label = consumptionItem.Date.GetLabelName(PeriodType.Month),
-                            Tag = consumptionItem.Date.GetTag(PeriodType.Month),
-                            Date = consumptionItem.Date,
-                            Value = (float)consumptionItem.Value,
-                            HiddenValue = consumptionItem.MeterNumber,
-                            UseRoundValue = false,
-                            MissingValue = consumptionItem.MissingValue
-                        })] :
-                        []
-                });
-            }
-
-            SetConsumptionValues(chartItemsElectricity, chartItemsDistricHeating, chartItemsProduction);
+            SetConsumptionValues(ToChartItems(thisYearResult, PeriodType.Month), ToChartItems(lastYearResult, PeriodType.Month), ToChartItems(thisMonthDaysResult, PeriodType.Day));
 
             if (!WidgetSettings.Contains("consumptionwidget") && HasElConsumption)
             {
@@ -114,7 +37,7 @@ public partial class HomePageViewModel : BaseViewModel
                     LabelTextColor = ElConsumption > -1 ? ApplicationExtension.TextColor(Microsoft.Maui.Controls.Application.Current) : ApplicationExtension.DisabledColor(Microsoft.Maui.Controls.Application.Current),
                     ShowValue = ElConsumption > -1 ? true : false,
                     IsVisible = true,
-                    PageName = PageName.ElforbrukningWidgetPage
+                    PageName = PageName.ServicesPageEl
                 });
             }
 
@@ -132,7 +55,7 @@ public partial class HomePageViewModel : BaseViewModel
                     LabelTextColor = Fjarrvarme > -1 ? ApplicationExtension.TextColor(Microsoft.Maui.Controls.Application.Current) : ApplicationExtension.DisabledColor(Microsoft.Maui.Controls.Application.Current),
                     ShowValue = Fjarrvarme > -1 ? true : false,
                     IsVisible = true,
-                    PageName = PageName.FjarrvarmeWidgetPage
+                    PageName = PageName.ServicesPageFjarrvarme
                 });
             }
 
@@ -150,7 +73,7 @@ public partial class HomePageViewModel : BaseViewModel
                     ShowValue = ElProduction > -1 ? true : false,
                     LabelTextColor = ElProduction > -1 ? ApplicationExtension.TextColor(Microsoft.Maui.Controls.Application.Current) : ApplicationExtension.DisabledColor(Microsoft.Maui.Controls.Application.Current),
                     IsVisible = true,
-                    PageName = PageName.ProduktionWidgetPage
+                    PageName = PageName.ServicesPageProduction
                 });
             }
         }
@@ -160,81 +83,75 @@ public partial class HomePageViewModel : BaseViewModel
         }
     }
 
-    private async Task FetchSpotHourPriceAsync(SubscriptionItem selectedSubscription, bool refreshCache, bool showConnectionAlert = false)
+    /// <summary>
+    /// One chart item per service, in ServiceItems' order (the order SetConsumptionValues indexes).
+    /// </summary>
+    private List<ChartItem> ToChartItems(IList<ConsumptionData> consumptionData, PeriodType periodType)
     {
-        var result = await ExecuteRequestWithTryCatch(async () =>
-        {
-            return await ObveDexService.FetchSpotPricesAsync((ApiType)selectedSubscription.Site?.SiteApiType, selectedSubscription.Site.GridSupplierName, selectedSubscription.Site.GridArea, CurrencyType.SEK.ToString(), refreshCache);
-        }, showConnectionAlert);
+        var chartItems = new List<ChartItem>();
 
-        if (result?.SpotHourPricesToday?.Count > 0)
+        foreach (var service in ServiceItems)
         {
-            CalculateSpotPricePerHour(
-              ObveDexService.GetCurrentSpotHour(result.SpotHourPricesToday)!,
-              ObveDexService.GetNextSpotHour(result.SpotHourPricesToday)!,
-              GetSelectedGridFee(selectedSubscription.GridFee.HourlyRates),
-              selectedSubscription.PersonalSettings!.PriceFormula!,
-              selectedSubscription.PersonalSettings.TaxFormula!
-              );
-
-            FetchSpotHourValues(result.SpotHourPricesToday!);
+            var consumption = consumptionData?.FirstOrDefault(x => x.ServiceType == service.ServiceType && !x.IsCompare);
+            chartItems.Add(new ChartItem
+            {
+                Id = (int)service.ServiceType,
+                IsVisible = service.IsSelected,
+                Items = consumption?.Consumption?.Any() == true ?
+                    [.. consumption.Consumption.Select(consumptionItem => new ChartValueItem
+                    {
+                        Label = consumptionItem.Date.GetLabelName(periodType),
+                        Tag = consumptionItem.Date.GetTag(periodType),
+                        Date = consumptionItem.Date,
+                        Value = (float)consumptionItem.Value,
+                        HiddenValue = consumptionItem.MeterNumber,
+                        UseRoundValue = false,
+                        MissingValue = consumptionItem.MissingValue
+                    })] :
+                    []
+            });
         }
+
+        return chartItems;
     }
 
-    private async Task FetchSIDataAsync(SubscriptionItem selectedSubscription, bool showConnectionAlert = false)
+    /// <summary>
+    /// Today's, yesterday's and tomorrow's hour prices of the facility's price area (the spot-price
+    /// page gets them from the widget), and the spot-price widget with the current hour's price.
+    /// </summary>
+    private async Task FetchSpotHourPriceAsync(SubscriptionItem selectedSubscription, bool refreshCache, bool showConnectionAlert = false)
     {
-        var siConnectStatus = await ExecuteRequestWithTryCatch(() => ObveDexService.FetchSIConnectStatus(selectedSubscription.GroupId));
-
-        if (siConnectStatus is SIConnectStatusType.Connected || siConnectStatus is SIConnectStatusType.Done)
+        if (refreshCache)
         {
-            var currentMonth = DateTime.Now.Month;
-            var lastMonth = DateTime.Now.AddMonths(-1).Month;
-            var dayOfYear = DateTime.Now.DayOfYear;
+            await ExecuteRequestWithTryCatch(() => _spotPricesService.SyncNordPoolSpotPricesAsync(), showConnectionAlert);
+        }
 
-            var electricityConsumption = await ExecuteRequestWithTryCatch(() => ObveDexService.FetchEstimatedYearLoad(selectedSubscription.GroupId), showConnectionAlert);
-            var compareCurrentMonth = await ExecuteRequestWithTryCatch(() => ObveDexService.FetchCompareForecastSimilarHomes(selectedSubscription.GroupId, currentMonth), showConnectionAlert);
-            var compareLastMonth = await ExecuteRequestWithTryCatch(() => ObveDexService.FetchCompareForecastSimilarHomes(selectedSubscription.GroupId, lastMonth), showConnectionAlert);
+        SpotHourItems = await ExecuteRequestWithTryCatch(() => _spotPricesService.GetNordPoolSpotHourItemsAsync(selectedSubscription.ElAreaCode), showConnectionAlert);
 
-            if (electricityConsumption is not null)
+        var currentSpotHour = SpotHourItems?.FirstOrDefault(x => x.SpotDate.Date == DateTime.Today && x.SpotDate.Hour == DateTime.Now.Hour);
+        if (currentSpotHour != null)
+        {
+            CurrentSpotPrice = currentSpotHour.PriceFormatted?.Trim();
+            CurrentSpotPriceRounded = Math.Round(currentSpotHour.Price);
+            CurrentSpotPriceString = $"Timpris {currentSpotHour.SpotDate:HH}-{currentSpotHour.SpotDate.AddHours(1):HH}";
+        }
+
+        if (!WidgetSettings.Contains("spotpricewidget"))
+        {
+            WidgetsTemp.Add(new WidgetItemViewModel
             {
-                ElectricityConsumption = electricityConsumption;
-            }
-
-            if (compareCurrentMonth is not null)
-            {
-                CompareCurrentMonth = compareCurrentMonth;
-                HasCompareCurrentMonthHomes = !(compareCurrentMonth.National is null &&
-                                                compareCurrentMonth.City is null &&
-                                                compareCurrentMonth.Region is null &&
-                                                compareCurrentMonth.GridOwner is null);
-            }
-
-            if (compareLastMonth is not null)
-            {
-                CompareLastMonth = compareLastMonth;
-                HasCompareLastMonthHomes = !(compareLastMonth.National is null &&
-                                             compareLastMonth.City is null &&
-                                             compareLastMonth.Region is null &&
-                                             compareLastMonth.GridOwner is null);
-            }
-
-            if (!WidgetSettings.Contains("forecastwidget"))
-            {
-                WidgetsTemp.Add(new WidgetItemViewModel
-                {
-                    Id = "forecastwidget",
-                    GroupId = selectedSubscription.GroupId,
-                    Value = $"{(int)(electricityConsumption?.Value ?? 0)}",
-                    Color = ApplicationExtension.PrimaryColor(Microsoft.Maui.Controls.Application.Current),
-                    Icon = Microsoft.Maui.Controls.Application.Current!.Resources["WarehouseIcon"]!.ToString()!,
-                    Text = "ESTIMATED_ANUAL",
-                    LabelTextColor = ApplicationExtension.TextColor(Microsoft.Maui.Controls.Application.Current),
-                    Unit = "kWh",
-                    ShowValue = true,
-                    IsVisible = true,
-                    PageName = PageName.ForecastWidgetPage
-                });
-            }
+                Id = "spotpricewidget",
+                GroupId = selectedSubscription.GroupId,
+                Value = currentSpotHour != null ? CurrentSpotPrice : "",
+                Unit = currentSpotHour != null ? "öre" : "",
+                Icon = Microsoft.Maui.Controls.Application.Current!.Resources["CoinsIcon"]!.ToString()!,
+                Color = currentSpotHour != null ? ApplicationExtension.PrimaryColor(Microsoft.Maui.Controls.Application.Current) : ApplicationExtension.DisabledColor(Microsoft.Maui.Controls.Application.Current),
+                Text = currentSpotHour != null ? CurrentSpotPriceString : "Inväntar timpris",
+                LabelTextColor = currentSpotHour != null ? ApplicationExtension.TextColor(Microsoft.Maui.Controls.Application.Current) : ApplicationExtension.DisabledColor(Microsoft.Maui.Controls.Application.Current),
+                ShowValue = currentSpotHour != null,
+                IsVisible = true,
+                PageName = PageName.SpotPricePage
+            });
         }
     }
 }

@@ -2,12 +2,9 @@ using Microsoft.Maui.Graphics;
 using MvvmHelpers;
 using ObveDex.Core.Models.Enums;
 using ObveDex.Core.Models.AppItems;
-using ObveDex.Core.Models.Crypto;
 using ObveDex.Core.Exceptions;
-using ObveDex.Core.Models.Widgets;
 using ObveDex.Core.Models.AppItems.SmartInsightsItems;
 using ObveDex.Core.Services;
-using ObveDex.Core.Enums;
 using ObveDex.Maui.Controls;
 
 namespace ObveDex.Maui.ViewModels
@@ -20,7 +17,7 @@ namespace ObveDex.Maui.ViewModels
         {
             try
             {
-                SmartInsightsStatus = await ExecuteRequestWithTryCatch(() => _smartInsightsServerCommunication.Connect(), showConnectionAlert, false);
+                SmartInsightsStatus = await ExecuteRequestWithTryCatch(() => _smartInsightsService.GetServiceConnectStatusAsync(selectedSubscription.Services), showConnectionAlert, false);
 
                 ApprovedSmartInsightsWithData = false;
                 ApprovedSmartInsightsWithoutData = false;
@@ -31,16 +28,16 @@ namespace ObveDex.Maui.ViewModels
                 SIConnectStatusType siStatus = SmartInsightsStatus;
                 switch (siStatus)
                 {
-                    case SIConnectStatusType.HasAccessWithData:
+                    case SIConnectStatusType.Approved:
                         ApprovedSmartInsightsWithData = true;
                         break;
-                    case SIConnectStatusType.HastAccessButNoData:
+                    case SIConnectStatusType.ApprovedNoData:
                         ApprovedSmartInsightsWithoutData = true;
                         break;
-                    case SIConnectStatusType.NoAccess:
+                    case SIConnectStatusType.NotApproved:
                         SmartInsightsNotApproved = true;
                         break;
-                    case SIConnectStatusType.NotAvailable:
+                    case SIConnectStatusType.NoService:
                         SmartInsightsNotAvailable = true;
                         break;
                 }
@@ -51,7 +48,7 @@ namespace ObveDex.Maui.ViewModels
                     return;
                 }
 
-                HomeProfileCompletion = await ExecuteRequestWithTryCatch(() => _smartInsightsServerCommunication.GetProfileCompletionPercentage(), false, false);
+                HomeProfileCompletion = await ExecuteRequestWithTryCatch(() => _smartInsightsService.CompletionHomeProfileAsync(selectedSubscription.Services), false, false);
                 if (HomeProfileCompletion != null && HomeProfileCompletion <= 10)
                 {
                     ShowHomeProfile = true;
@@ -71,15 +68,15 @@ namespace ObveDex.Maui.ViewModels
 
                 DateTime currentFromDate = new DateTime(currentYear, currentMonth, 1);
                 DateTime currentToDate = currentFromDate.AddMonths(1);
-                var compareForecastSimilarHomeItem = await ExecuteRequestWithTryCatch(() => _smartInsightsServerCommunication.GetCompareForecastSimilarHomeItemAsynic(1), false, false);
+                var compareForecastSimilarHomeItem = await ExecuteRequestWithTryCatch(() => _smartInsightsService.GetCompareForecastSimilarHomeAsync(selectedSubscription.Services, viewFromDate, viewToDate), false, false);
                 CompareForecastSimilarHomeItem consumptionStatistics = compareForecastSimilarHomeItem;
                 LoadComparePreviousMonthWidget(selectedSubscription, consumptionStatistics);
                 LoadCompareHouseHoldWidget(selectedSubscription, consumptionStatistics);
 
                 if (viewFromDate != currentFromDate)
                 {
-                    CompareForecastSimilarHomeItem consumptionForForecast = await ExecuteRequestWithTryCatch(() => _smartInsightsServerCommunication.GetCompareForecastSimilarHomeItemAsynic(0), false, false);
-                    ConsumptionValueItem consumptionValueItem = consumptionForForecast?.Forecast?.FirstOrDefault(consVal => (consVal.LocalDateTime <= DateTime.Now && consVal.LocalDateTime >= DateTime.Now.AddDays(-2) && consVal.Value is not null) || (consVal.LocalDateTime >= DateTime.Now && consVal.LocalDateTime <= DateTime.Now.AddDays(1) && consVal.Value is not null));
+                    CompareForecastSimilarHomeItem consumptionForForecast = await ExecuteRequestWithTryCatch(() => _smartInsightsService.GetCompareForecastSimilarHomeAsync(selectedSubscription.Services, currentFromDate, currentToDate), false, false);
+                    ConsumptionValueItem consumptionValueItem = consumptionForForecast?.Forecast?.FirstOrDefault(consVal => (consVal.From <= DateTime.Now && consVal.From >= DateTime.Now.AddDays(-2) && consVal.Value is not null) || (consVal.From >= DateTime.Now && consVal.From <= DateTime.Now.AddDays(1) && consVal.Value is not null));
                     if (consumptionValueItem?.Value is not null)
                     {
                         LoadForecastWidget(selectedSubscription, consumptionForForecast);
@@ -97,11 +94,11 @@ namespace ObveDex.Maui.ViewModels
             }
             catch (SmartInsightsServerNotRespondingException)
             {
-                if (!WidgetSettings.Contains(Widget.forecastwidget.ToString()))
+                if (!WidgetSettings.Contains("forecastwidget"))
                 {
                     WidgetsTemp.Add(new WidgetItemViewModel
                     {
-                        Id = Widget.forecastwidget.ToString(),
+                        Id = "forecastwidget",
                         GroupId = selectedSubscription.GroupId,
                         Value = "",
                         Unit = "",
@@ -113,11 +110,11 @@ namespace ObveDex.Maui.ViewModels
                         IsVisible = true
                     });
                 }
-                if (!WidgetSettings.Contains(Widget.similarhomeswidget.ToString()))
+                if (!WidgetSettings.Contains("similarhomeswidget"))
                 {
                     WidgetsTemp.Add(new WidgetItemViewModel
                     {
-                        Id = Widget.similarhomeswidget.ToString(),
+                        Id = "similarhomeswidget",
                         GroupId = selectedSubscription.GroupId,
                         Value = "",
                         Unit = "",
@@ -129,11 +126,11 @@ namespace ObveDex.Maui.ViewModels
                         IsVisible = true
                     });
                 }
-                if (!WidgetSettings.Contains(Widget.previousmonthswidget.ToString()))
+                if (!WidgetSettings.Contains("previousmonthswidget"))
                 {
                     WidgetsTemp.Add(new WidgetItemViewModel
                     {
-                        Id = Widget.previousmonthswidget.ToString(),
+                        Id = "previousmonthswidget",
                         GroupId = selectedSubscription.GroupId,
                         Value = "",
                         Unit = "",

@@ -7,12 +7,8 @@ using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.AppItems.SmartControlItems;
 using ObveDex.Core.Models.AppItems.SmartInsightsItems;
 using ObveDex.Core.Models.Enums;
-using ObveDex.Core.Models.HardCoded;
-using ObveDex.Core.Models.Requests;
-using ObveDex.Core.Utils;
 using ObveDex.Maui.Handlers;
 using ObveDex.Maui.Helpers;
-using ObveDex.Maui.Resources.Strings;
 using System.Windows.Input;
 
 namespace ObveDex.Maui.ViewModels
@@ -263,6 +259,52 @@ namespace ObveDex.Maui.ViewModels
             {
                 Logger.LogException(ex, GetType().ToString());
             }
+        }
+
+        /// <summary>
+        /// Loads everything the home page shows for the current facility: the greeting, the weather,
+        /// the agreements (which decide HasHourAgreement), every widget that is not hidden (loading
+        /// placeholders first, in the stored order), and the events. A forced load also asks the
+        /// services to refresh their caches.
+        /// </summary>
+        private async Task LoadAllDataAsync(bool force)
+        {
+            var selectedSubscription = SubscriptionService.CurrentSubscription;
+            if (selectedSubscription == null || selectedSubscription == SubscriptionService.EmptySubscription)
+                return;
+
+            IsBusyLoadingInitWidgets = true;
+            try
+            {
+                await ShowOnboarding();
+                CalculateGreatingPhrase();
+
+                WidgetSettings = await ExecuteRequestWithTryCatch(() => _homePageService.GetWidgetSettings(selectedSubscription.GroupId), false) ?? new List<string>();
+                SetServiceType(selectedSubscription);
+                await CreateLoadingWidgets(selectedSubscription);
+                WidgetsTemp.Clear();
+
+                await LoadWeatherData(selectedSubscription, false);
+                await LoadAgreementDataAsync(selectedSubscription, force, false);
+                HasHourAgreement = CurrentAgreements.Any(x => x.CanShowSpotPrices);
+
+                await FetchSpotHourPriceAsync(selectedSubscription, force, true);
+                await FetchConsumptionData(selectedSubscription, false);
+                await LoadInvoiceDataAsync(selectedSubscription, force, false);
+                await UpdateSmartInsights(selectedSubscription, false);
+                await FetchCompareElHourvariableWidgetData(selectedSubscription, false);
+                await LoadSmartControlDataAsync(selectedSubscription, false);
+
+                GetSubscriptionWidgets(selectedSubscription);
+                await OrderWidgets(selectedSubscription);
+                HasWidgets = Widgets.Any();
+            }
+            finally
+            {
+                IsBusyLoadingInitWidgets = false;
+            }
+
+            await LoadEventsData(force, false);
         }
 
         private async Task UpdateServerDisturbancesUI()

@@ -38,12 +38,12 @@ namespace ObveDex.Maui.ViewModels
         {
             get
             {
-                if (Status == InvoiceStatus.PartlyClosed)
+                if (Status == InvoiceStatus.PartlyPaid)
                 {
                     return "Delbetald";
                 }
 
-                if (Status == InvoiceStatus.Transfered)
+                if (Status == InvoiceStatus.Transferred)
                 {
                     return "Kredit";
                 }
@@ -53,7 +53,7 @@ namespace ObveDex.Maui.ViewModels
                     return "Ny";
                 }
 
-                if (Status == InvoiceStatus.Unpaid)
+                if (Status == InvoiceStatus.Expired)
                 {
                     return "Obetald";
                 }
@@ -66,7 +66,7 @@ namespace ObveDex.Maui.ViewModels
         {
             get
             {
-                if (Status == InvoiceStatus.Unpaid)
+                if (Status == InvoiceStatus.Expired)
                 {
                     return true;
                 }
@@ -211,6 +211,8 @@ namespace ObveDex.Maui.ViewModels
 
         public string StatusAccessibility => "Fakturans status är. " + StatusTranslated;
 
+        public string DisplayAmount => Amount.ToString().Length > 3 ? Amount.ToString().Insert(1, " ") : Amount.ToString();
+
         public string DisplayBalance
         {
             get => Balance.ToString().Length > 3 ? Balance.ToString().Insert(1, " ") : Balance.ToString();
@@ -256,13 +258,13 @@ namespace ObveDex.Maui.ViewModels
             get => Status switch
             {
                 InvoiceStatus.New => Strings.New_Invoices,
-                InvoiceStatus.PartlyClosed => Strings.Partly_Paid_Invoices,
-                InvoiceStatus.Unpaid => Strings.Unpaid_Invoices,
+                InvoiceStatus.PartlyPaid => Strings.Partly_Paid_Invoices,
+                InvoiceStatus.Expired => Strings.Unpaid_Invoices,
                 _ => "",
             };
         }
 
-        public string IsPaidIcon => Status == InvoiceStatus.Transfered ? Application.Current.Resources["ExchangeIcon"].ToString() : Application.Current.Resources["CheckIconCircle"].ToString();
+        public string IsPaidIcon => Status == InvoiceStatus.Transferred ? Application.Current.Resources["ExchangeIcon"].ToString() : Application.Current.Resources["CheckIconCircle"].ToString();
 
         public string IconColor => Amount >= 0 ? "#49C5B1" : "#6F6F70";
 
@@ -282,6 +284,6 @@ namespace ObveDex.Maui.ViewModels
 
         public string PaidInvoiceHelpText => string.Format(HelpTextStrings.PaidInvoiceHelpText, ExpiryDate, PaidOrTransferredHelpText, Amount);
 
-        public string PaidOrTransferredHelpText => Status == InvoiceStatus.Transfered ? HelpTextStrings.Transferred : HelpTextStrings.Paid;
+        public string PaidOrTransferredHelpText => Status == InvoiceStatus.Transferred ? HelpTextStrings.Transferred : HelpTextStrings.Paid;
     }
 }

@@ -168,7 +168,7 @@ public partial class LoginViewModel : BaseViewModel
                 }
                 catch (Exception ex)
                 {
-                    Helpers.Logger.LogException(ex, GetType()?.Name);
+                    Logger.LogException(ex, GetType()?.Name);
                 }
             }
 
@@ -410,7 +410,7 @@ public partial class LoginViewModel : BaseViewModel
                 }
                 catch (Exception ex)
                 {
-                    Helpers.Logger.LogException(ex, GetType()?.Name);
+                    Logger.LogException(ex, GetType()?.Name);
                 }
 
                 if (isLoggedIn)
@@ -506,6 +506,96 @@ public partial class LoginViewModel : BaseViewModel
         });
     
     /// <summary>
+    /// Starts a BankID order and keeps it in AuthObject. In the QR view (BankID on another device)
+    /// it draws the first QR code; the QR loop redraws it and completes the order. Otherwise it opens
+    /// the BankID app on this phone with the autostart token and polls the order through
+    /// InitializeLoginFlowStep2 until the login is done, the order is cancelled or the polls run out.
+    /// </summary>
+    private async Task InitializeLoginFlow()
+    {
+        LoopCanBeAborted = false;
+        try
+        {
+            AuthObject = await ExecuteRequestWithTryCatch(() => _loginBankIdService.AutostartAuthBankIdAsync(), false, false);
+            if (AuthObject == null)
+            {
+                ShowLoginStartPage();
+                return;
+            }
+
+            if (!string.IsNullOrEmpty(AuthObject.ErrCode) || !string.IsNullOrEmpty(AuthObject.ErrCodeDescription))
+            {
+                BankIdHelper.HandleBankIdLoginError(AuthObject.ErrCode, AuthObject.ErrCodeDescription);
+            }
+
+            if (string.IsNullOrEmpty(AuthObject.BankIdOrderRef) || string.IsNullOrEmpty(AuthObject.BankIdAutoStartToken))
+            {
+                BankIdHelper.HandleBankIdLoginError("Tekniskt fel vid BankID inloggning",
+                    "BankIdOrderRef och/eller AutostartToken är tomt.");
+            }
+
+            if (IsQrCodeVisible)
+            {
+                await InitializeLoginWithQrCodeFlow();
+                return;
+            }
+
+            var bankIdWasOpened = await BankIdHelper.TryOpenBankIdAsync(BankIdHelper.GetBankIdUrl(AuthObject.BankIdAutoStartToken));
+            if (!bankIdWasOpened)
+            {
+                ShowBankIdNotFoundView();
+                return;
+            }
+
+            var retryCount = 1;
+            var periodicTimer = new PeriodicTimer(BankIdHelper.GetCheckLoopTimeSpan());
+            var cts = new CancellationTokenSource();
+
+            try
+            {
+                while (await periodicTimer.WaitForNextTickAsync(cts.Token))
+                {
+                    if (retryCount < BankIdHelper.CheckLoopMaximumRetrys)
+                    {
+                        await InitializeLoginFlowStep2();
+                    }
+
+                    retryCount++;
+
+                    if (LoopCanBeAborted)
+                    {
+                        cts.Cancel();
+                    }
+
+                    if (retryCount > BankIdHelper.CheckLoopMaximumRetrys)
+                    {
+                        try
+                        {
+                            await _loginBankIdService.CancelBankIdRequest();
+                        }
+                        catch (OperationCanceledException)
+                        {
+                        }
+
+                        ShowLoginStartPage();
+                        cts.Cancel();
+                    }
+                }
+            }
+            catch (OperationCanceledException)
+            {
+                // The loop has ended: logged in, cancelled by the user or timed out.
+            }
+        }
+        catch (Exception ex)
+        {
+            LoopCanBeAborted = true;
+            ShowLoginStartPage();
+            ShowExceptionDialog(ex, true);
+        }
+    }
+
+    /// <summary>
     /// Checks the BankID authentication status and completes the login for the selected user.
     /// </summary>
     private async Task InitializeLoginFlowStep2()
@@ -568,7 +658,7 @@ public partial class LoginViewModel : BaseViewModel
                         }
                         catch (Exception ex)
                         {
-                            Helpers.Logger.LogException(ex, GetType()?.Name);
+                            Logger.LogException(ex, GetType()?.Name);
                         }
 
                         SubscribeToNotifications();
@@ -610,7 +700,7 @@ public partial class LoginViewModel : BaseViewModel
                         }
                         catch (Exception ex)
                         {
-                            Helpers.Logger.LogException(ex, GetType()?.Name);
+                            Logger.LogException(ex, GetType()?.Name);
                         }
                     }
                 }
@@ -637,7 +727,7 @@ public partial class LoginViewModel : BaseViewModel
             }
             catch (Exception ex)
             {
-                Helpers.Logger.LogException(ex, GetType()?.Name);
+                Logger.LogException(ex, GetType()?.Name);
             }
 
             if (!IsQrCodeVisible && !IsBankIdAppNotFoundVisible &&
@@ -660,7 +750,7 @@ public partial class LoginViewModel : BaseViewModel
             }
             catch (Exception fex)
             {
-                Helpers.Logger.LogException(fex, GetType()?.Name);
+                Logger.LogException(fex, GetType()?.Name);
             }
 
             LoopCanBeAborted = true;
@@ -757,7 +847,7 @@ public partial class LoginViewModel : BaseViewModel
                     }
                     catch (Exception ex)
                     {
-                        Helpers.Logger.LogException(ex, GetType()?.Name);
+                        Logger.LogException(ex, GetType()?.Name);
                     }
 
                     SubscribeToNotifications();
@@ -799,7 +889,7 @@ public partial class LoginViewModel : BaseViewModel
                     }
                     catch (Exception ex)
                     {
-                        Helpers.Logger.LogException(ex, GetType()?.Name);
+                        Logger.LogException(ex, GetType()?.Name);
                     }
                 }
             }
@@ -825,7 +915,7 @@ public partial class LoginViewModel : BaseViewModel
             }
             catch (Exception ex)
             {
-                Helpers.Logger.LogException(ex, GetType()?.Name);
+                Logger.LogException(ex, GetType()?.Name);
             }
 
             if (!IsQrCodeVisible && !IsBankIdAppNotFoundVisible &&
@@ -835,7 +925,7 @@ public partial class LoginViewModel : BaseViewModel
                 ShowLoginStartPage();
             }
         }
-        catch (LoginFailedException lfex) when (lfex.ErrorCode.Equals(ErrorCodeType.CustomerNumberInvalid))
+        catch (LoginFailedException lfex) when (lfex.ErrorCode.Equals(ErrorCodeType.ObjectNotFound))
         {
             //Ignore
         }
@@ -852,7 +942,7 @@ public partial class LoginViewModel : BaseViewModel
             }
             catch (Exception fex)
             {
-                Helpers.Logger.LogException(fex, GetType()?.Name);
+                Logger.LogException(fex, GetType()?.Name);
             }
 
             LoopCanBeAborted = true;
@@ -947,7 +1037,7 @@ public partial class LoginViewModel : BaseViewModel
                 {
                     await InitializeLoginWithQrCodeFlow();
 
-                    if (retryCount % 30 == 0)
+                    if (retryCount % 3 == 0)
                         await InitializeLoginWithQrCodeFlowStep2();
                 }
 

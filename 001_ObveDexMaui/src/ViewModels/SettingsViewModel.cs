@@ -6,6 +6,7 @@ using ObveDex.Core.Models;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Services;
 using ObveDex.Core.Models.Enums;
+using ObveDex.Maui.Helpers;
 
 namespace ObveDex.Maui.ViewModels;
 
@@ -18,7 +19,7 @@ public class SettingsViewModel : BaseViewModel
 
     public SettingsViewModel()
     {
-        Version = $"{AppInfo.VersionString} ({AppInfo.BuildString}) {Command.Settings.AppVersion}";
+        Version = $"{AppInfo.VersionString} ({AppInfo.BuildString}) {DevAssets.GetReleaseFlagString()}";
     }
 
     public override void OnAppearing()
@@ -94,7 +95,7 @@ public class SettingsViewModel : BaseViewModel
             HasLocalNetArea = await GetLocalAreaValue();
             IsAgreementsVisible = HasLocalNetArea && !SubscriptionService.CurrentSubscription.IsInactiveSubscription;
         }
-        catch (RequestException requestException) when (requestException.ErrorCode.Equals(ErrorCodeType.NoSubscription))
+        catch (RequestException requestException) when (requestException.ErrorCode.Equals(ErrorCodeType.ObjectNotFound))
         {
         }
         catch (Exception e)
@@ -182,7 +183,7 @@ public class SettingsViewModel : BaseViewModel
             IsCommandExecuting = true;
             try
             {
-                await Shell.Current.GoToAsync(nameof(AgreementsPageInternal));            
+                await Shell.Current.GoToAsync("AgreementsPageInternal");            
             }
             finally
             {

@@ -7,7 +7,6 @@ using ObveDex.Core;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Services;
-using ObveDex.Core.Utils;
 using ObveDex.Maui.Helpers;
 
 namespace ObveDex.Maui.ViewModels

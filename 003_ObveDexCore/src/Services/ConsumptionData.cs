@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using ObveDex.Core.Models.AppItems;
@@ -20,5 +21,22 @@ namespace ObveDex.Core.Services
         public PeriodType RequestedPeriod { get; set; }
 
         public bool IsCompare { get; set; }
+
+        /// <summary>
+        /// The value of the point that holds RequestedDate at the requested resolution (its month for
+        /// monthly points), or null when the list has none.
+        /// </summary>
+        public double? ConsumptionValue => Consumption?.FirstOrDefault(x => RequestedPeriod switch
+        {
+            PeriodType.Year => x.Date.Year == RequestedDate.Year,
+            PeriodType.Month => x.Date.Year == RequestedDate.Year && x.Date.Month == RequestedDate.Month,
+            PeriodType.Day => x.Date.Date == RequestedDate.Date,
+            _ => x.Date.Date == RequestedDate.Date && x.Date.Hour == RequestedDate.Hour
+        })?.Value;
+
+        /// <summary>
+        /// Every service's readings (electricity, district heating and production) come in kWh.
+        /// </summary>
+        public string Unit => "kWh";
     }
 }

@@ -270,7 +270,7 @@ namespace ObveDex.Core.Services
         }
         private List<ConsumptionItem>? HandleMissingDates(List<ConsumptionItem> consumptionItems, PeriodType periodType, DateTime date)
         {
-            if (periodType == PeriodType.Year || consumptionItems.Any())
+            if (periodType == PeriodType.Year || !consumptionItems.Any())
                 return consumptionItems.OrderBy(x => x.Date).ToList();
 
             if (periodType == PeriodType.Hour)
