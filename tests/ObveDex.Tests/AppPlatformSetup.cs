@@ -32,12 +32,16 @@ public static class AppPlatformSetup
     {
         CorePlatformSetup.Init();
         DispatcherProvider.SetCurrent(new InlineDispatcherProvider());
+        typeof(Microsoft.Maui.ApplicationModel.MainThread).GetMethod("SetCustomImplementation", BindingFlags.NonPublic | BindingFlags.Static)!
+            .Invoke(null, [new Func<bool>(() => true), new Action<Action>(action => action())]);
+        typeof(Microsoft.Maui.ApplicationModel.AppInfo).GetMethod("SetCurrent", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, [NoAnswer.For<Microsoft.Maui.ApplicationModel.IAppInfo>()]);
 
         var alertManager = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManager")!;
         var proxy = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, [])!.MakeGenericMethod(alertManager, typeof(AlertRecorder)).Invoke(null, null)!;
         var services = new ServiceCollection()
             .AddSingleton(alertManager, proxy)
             .AddSingleton<ILoggerService, RecordingLogger>()
+            .AddSingleton<ObveDex.Maui.Analytics.IFirebaseAnalyticsService>(NoAnswer.For<ObveDex.Maui.Analytics.IFirebaseAnalyticsService>())
             .AddSingleton<ISubscriptionService>(new SubscriptionService(new CorePlatformSetup.Topics(), null, CorePlatformSetup.Backend((_, _) => (System.Net.HttpStatusCode.OK, "[]"))))
             .BuildServiceProvider();
 
@@ -89,6 +93,25 @@ public static class AppPlatformSetup
     {
         public void LogException(Exception ex, string className) => LoggedExceptions.Add(ex);
         public void LogEvent(string name, string className) { }
+    }
+
+    /// <summary>
+    /// An interface's stand-in that answers every call with nothing: "1.0" for text (the app version),
+    /// a finished task for a task, the default for anything else.
+    /// </summary>
+    public class NoAnswer : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo targetMethod, object[] args)
+        {
+            var type = targetMethod.ReturnType;
+            if (type == typeof(string)) return "1.0";
+            if (type == typeof(Task)) return Task.CompletedTask;
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
+                return typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(type.GetGenericArguments()).Invoke(null, [null]);
+            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+        }
+
+        public static T For<T>() => DispatchProxy.Create<T, NoAnswer>();
     }
 
     public class AlertRecorder : DispatchProxy
