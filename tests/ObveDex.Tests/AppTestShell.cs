@@ -15,6 +15,7 @@ public sealed class AppTestShell : IDisposable
     private static readonly string[] PushedRoutes = ["Subscriptions", "Spotprices", "SmartControlPage", "ServicesPage", "OnboardingPage", "AgreementsPageInternal"];
     private readonly Window window = AppPlatformSetup.MainPage.Window;
     private readonly Page previous;
+    private readonly Microsoft.Maui.IViewHandler previousHandler;
     private readonly List<string> registered = [];
     public Shell Shell { get; } = new();
 
@@ -38,6 +39,7 @@ public sealed class AppTestShell : IDisposable
         if (!window.IsActivated)
             ((Microsoft.Maui.IWindow)window).Activated();
         previous = window.Page;
+        previousHandler = previous.Handler;
         window.Page = Shell;
     }
 
@@ -63,6 +65,7 @@ public sealed class AppTestShell : IDisposable
     public void Dispose()
     {
         window.Page = previous;
+        previous.Handler ??= previousHandler;
         registered.ForEach(Microsoft.Maui.Controls.Routing.UnRegisterRoute);
     }
 }

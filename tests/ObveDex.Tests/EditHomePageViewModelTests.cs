@@ -25,7 +25,7 @@ public class EditHomePageViewModelTests
     }
 
     static EditHomePageViewModel ViewModel(WidgetSettings settings) =>
-        new(settings, AppPlatformSetup.NoAnswer.For<ISmartInsightsService>()) { SubscriptionService = new FakeSubscriptions(new SubscriptionItem { GroupId = "G1" }) };
+        new(settings, AppServiceFake<ISmartInsightsService>.Create()) { SubscriptionService = new FakeSubscriptions(new SubscriptionItem { GroupId = "G1" }) };
 
     static string Ids(List<EditWidgetItemViewModel> widgets) => string.Join(",", widgets?.Select(x => x.Id ?? x.TextTitle) ?? []);
 

@@ -10,10 +10,10 @@ namespace ObveDex.Tests;
 public class HomePageViewModelTests
 {
     static HomePageViewModel ViewModel(params SubscriptionItem[] facilities) =>
-        new(AppPlatformSetup.NoAnswer.For<IOperatingInfoService>(), AppPlatformSetup.NoAnswer.For<IWeatherService>(), AppPlatformSetup.NoAnswer.For<ISpotPricesService>(),
-            AppPlatformSetup.NoAnswer.For<IConsumptionService>(), AppPlatformSetup.NoAnswer.For<IInvoiceService>(), AppPlatformSetup.NoAnswer.For<IAgreementService>(),
-            AppPlatformSetup.NoAnswer.For<ISmartControlService>(), AppPlatformSetup.NoAnswer.For<IServerDisturbanceService>(), AppPlatformSetup.NoAnswer.For<ISmartInsightsService>(),
-            AppPlatformSetup.NoAnswer.For<IHomePageService>(), AppPlatformSetup.NoAnswer.For<IAppSettingsService>(), AppPlatformSetup.NoAnswer.For<IConsumptionElService>())
+        new(AppServiceFake<IOperatingInfoService>.Create(), AppServiceFake<IWeatherService>.Create(), AppServiceFake<ISpotPricesService>.Create(),
+            AppServiceFake<IConsumptionService>.Create(), AppServiceFake<IInvoiceService>.Create(), AppServiceFake<IAgreementService>.Create(),
+            AppServiceFake<ISmartControlService>.Create(), AppServiceFake<IServerDisturbanceService>.Create(), AppServiceFake<ISmartInsightsService>.Create(),
+            AppServiceFake<IHomePageService>.Create(), AppServiceFake<IAppSettingsService>.Create(), AppServiceFake<IConsumptionElService>.Create())
         { SubscriptionService = new FakeSubscriptions(facilities) };
 
     /// <summary>A year of monthly points: this month's value, or (null) no month read at all.</summary>

@@ -15,8 +15,8 @@ public class LoginViewModelTests
     }
 
     static LoginViewModel ViewModel(Login login, params SubscriptionItem[] facilities) =>
-        new(login, AppPlatformSetup.NoAnswer.For<ILoginBankIdService>(), AppPlatformSetup.NoAnswer.For<IRefreshDstService>(),
-            AppPlatformSetup.NoAnswer.For<IServerDisturbanceService>()) { SubscriptionService = new FakeSubscriptions(facilities) };
+        new(login, AppServiceFake<ILoginBankIdService>.Create(), AppServiceFake<IRefreshDstService>.Create(),
+            AppServiceFake<IServerDisturbanceService>.Create()) { SubscriptionService = new FakeSubscriptions(facilities) };
 
     [Theory]
     [InlineData("", "hemligt", false, true)]

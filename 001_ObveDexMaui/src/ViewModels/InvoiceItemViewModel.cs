@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ObveDex.Core.Models.Enums;
 using ObveDex.Maui.Resources;
 
@@ -211,7 +212,7 @@ namespace ObveDex.Maui.ViewModels
 
         public string StatusAccessibility => "Fakturans status är. " + StatusTranslated;
 
-        public string DisplayAmount => Amount.ToString().Length > 3 ? Amount.ToString().Insert(1, " ") : Amount.ToString();
+        public string DisplayAmount => Amount.ToString("N2", CultureInfo.GetCultureInfo("sv-SE"));
 
         public string DisplayBalance
         {
