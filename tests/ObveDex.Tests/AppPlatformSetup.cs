@@ -4,6 +4,7 @@
  * once on the caller's thread); the alerts the app shows stay open on the phone until closed here.
  */
 using Microsoft.AppCenter.Crashes;
+using Microsoft.Maui.Controls;
 using ObveDex.Maui;
 using Phone;
 
@@ -20,6 +21,9 @@ public static class AppPlatformSetup
     }
 
     public static void Init() { }
+
+    /// <summary>The window's page: the app's shell.</summary>
+    public static Page MainPage => PhonePlatform.Window.Page;
 
     /// <summary>The alerts open on the phone, as title and message.</summary>
     public static List<(string Title, string Message)> Alerts => PhonePlatform.Dialogs.Select(dialog => (dialog.Title, dialog.Message)).ToList();

@@ -28,7 +28,7 @@ public class AppServiceFake<T> : DispatchProxy where T : class
         Calls.Add((method.Name, args));
         var result = answer?.Invoke(method.Name, args);
         if (!typeof(Task).IsAssignableFrom(method.ReturnType) || result is Task)
-            return result;
+            return result ?? (method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null);
         if (!method.ReturnType.IsGenericType)
             return Task.CompletedTask;
         var type = method.ReturnType.GetGenericArguments()[0];
