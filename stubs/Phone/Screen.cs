@@ -331,7 +331,6 @@ public static partial class Screen
             var row = template?.CreateContent() switch
             {
                 View content => content,
-                ViewCell cell => cell.View,
                 _ => new Label { Text = $"{item}" }
             };
             row.BindingContext = item;

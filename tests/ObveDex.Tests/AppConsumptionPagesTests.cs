@@ -1,6 +1,4 @@
 using System.Net;
-using System.Reflection;
-using Microsoft.Maui.Devices;
 using Microsoft.Maui.Controls;
 using ObveDex.Core;
 using ObveDex.Core.Models.AppItems;
@@ -16,19 +14,8 @@ public class AppConsumptionPagesTests
 {
     static readonly IHttpClientFactory Offline = CorePlatformSetup.Backend((_, _) => (HttpStatusCode.InternalServerError, "{}"));
 
-    public AppConsumptionPagesTests()
-    {
-        AppPlatformSetup.Init();
-        // The graph's height is a share of the screen, which a phone-sized display gives.
-        typeof(DeviceDisplay).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, [new PhoneDisplay()]);
-    }
-
-    class PhoneDisplay : IDeviceDisplay
-    {
-        public bool KeepScreenOn { get; set; }
-        public DisplayInfo MainDisplayInfo => new(1080, 2340, 2.75, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
-        public event EventHandler<DisplayInfoChangedEventArgs> MainDisplayInfoChanged { add { } remove { } }
-    }
+    // The graph's height is a share of the screen, which the phone's display gives.
+    public AppConsumptionPagesTests() => AppPlatformSetup.Init();
 
     public static TheoryData<string> Pages => new() { "Consumption", "Services", "GraphSettings", "MeasuredValue", "MoreAboutHourPrice", "HomeProfile", "EnergyAdvisor", "SpotPrice" };
 

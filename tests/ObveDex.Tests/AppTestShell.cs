@@ -16,7 +16,8 @@ public sealed class AppTestShell : IDisposable
     private readonly Window window = AppPlatformSetup.MainPage.Window;
     private readonly Page previous;
     private readonly Microsoft.Maui.IViewHandler previousHandler;
-    private readonly List<string> registered = [];
+    private readonly System.Collections.IDictionary routes = (System.Collections.IDictionary)typeof(Microsoft.Maui.Controls.Routing).GetField("s_routes", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
+    private readonly Dictionary<string, object> replaced = [];
     public Shell Shell { get; } = new();
 
     public AppTestShell()
@@ -26,12 +27,16 @@ public sealed class AppTestShell : IDisposable
         Add("HomeInternal", "HomePage", "ConsumptionPage", "OperatingInformationPage", "InvoicesPage", "SettingsPage");
         Add("HomeExternal", "HomePageExternal", "ConsumptionPageExternal", "AgreementsPage", "InvoicesPageExternal", "SettingsPageExternal");
         Add("NoTabBar", "HomePageNoTabBar");
-        // Routes that a test of the real shell registered stay as they are.
-        var routes = (System.Collections.IDictionary)typeof(Microsoft.Maui.Controls.Routing).GetField("s_routes", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
-        foreach (var route in PushedRoutes.Where(route => !routes.Contains(route)))
+        // The pushed routes lead to blank pages while a test navigates; the app shell's routes come back after.
+        foreach (var route in PushedRoutes)
         {
+            if (routes.Contains(route))
+            {
+                replaced[route] = routes[route];
+                Microsoft.Maui.Controls.Routing.UnRegisterRoute(route);
+            }
+
             Microsoft.Maui.Controls.Routing.RegisterRoute(route, typeof(ContentPage));
-            registered.Add(route);
         }
 
         if (!Application.Current.Windows.Contains(window))
@@ -66,7 +71,10 @@ public sealed class AppTestShell : IDisposable
     {
         window.Page = previous;
         previous.Handler ??= previousHandler;
-        registered.ForEach(Microsoft.Maui.Controls.Routing.UnRegisterRoute);
+        foreach (var route in PushedRoutes)
+            Microsoft.Maui.Controls.Routing.UnRegisterRoute(route);
+        foreach (var (route, factory) in replaced)
+            routes[route] = factory;
     }
 }
 

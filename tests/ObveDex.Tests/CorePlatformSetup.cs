@@ -5,7 +5,6 @@
  * function; the app's logger and push-topic services do nothing.
  */
 using System.Net;
-using System.Reflection;
 using System.Text;
 using Microsoft.Maui.Storage;
 using ObveDex.Core;
