@@ -1,5 +1,6 @@
 // Stands in for the phone's side of MAUI Essentials: what the device answers when the app asks for preferences,
-// secure storage, files, the network, the screen, the device and app, and for opening addresses, sharing and dialling.
+// secure storage, files, the network, the screen, the device and app, its position and photos, and for opening
+// addresses and dialling.
 // Stored values live in files under the phone's data folder; what would leave the app is printed.
 using System.ComponentModel;
 using System.Globalization;
@@ -7,8 +8,9 @@ using System.Reflection;
 using System.Text.Json;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
-using Microsoft.Maui.ApplicationModel.DataTransfer;
 using Microsoft.Maui.Devices;
+using Microsoft.Maui.Devices.Sensors;
+using Microsoft.Maui.Media;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 
@@ -25,9 +27,10 @@ static class Essentials
         Set(typeof(Connectivity), "SetCurrent", new PhoneConnectivity());
         Set(typeof(Launcher), "SetDefault", new PrintingLauncher());
         Set(typeof(Browser), "SetDefault", new PrintingBrowser());
-        Set(typeof(Share), "SetDefault", new PrintingShare());
         Set(typeof(PhoneDialer), "SetDefault", new PrintingDialer());
         Set(typeof(HapticFeedback), "SetDefault", new SilentHapticFeedback());
+        Set(typeof(Geolocation), "SetDefault", new PhoneGeolocation());
+        Set(typeof(MediaPicker), "SetDefault", new NoCameraMediaPicker());
         Set(typeof(DeviceDisplay), "SetCurrent", new PhoneDisplay());
         Set(typeof(DeviceInfo), "SetCurrent", new PhoneDeviceInfo());
         Set(typeof(AppInfo), "SetCurrent", new PhoneAppInfo());
@@ -169,16 +172,6 @@ static class Essentials
         public Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options) => Print($"[browser] opens {uri}");
     }
 
-    class PrintingShare : IShare
-    {
-        public Task RequestAsync(ShareTextRequest request) => Print($"[share] {request.Title} {request.Text} {request.Uri}".TrimEnd());
-
-        public Task RequestAsync(ShareFileRequest request) => Print($"[share] {request.Title} {request.File.FullPath}");
-
-        public Task RequestAsync(ShareMultipleFilesRequest request) =>
-            Print($"[share] {request.Title} {string.Join(", ", request.Files.Select(file => file.FullPath))}");
-    }
-
     class PrintingDialer : IPhoneDialer
     {
         public bool IsSupported => true;
@@ -193,6 +186,48 @@ static class Essentials
         public void Perform(HapticFeedbackType type = HapticFeedbackType.Click)
         {
         }
+    }
+
+    // The phone stands in central Skellefteå.
+    class PhoneGeolocation : IGeolocation
+    {
+        static readonly Location Here = new(64.7507, 20.9528);
+
+        public Task<Location> GetLastKnownLocationAsync() => Task.FromResult(Here);
+
+        public Task<Location> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken) => Task.FromResult(Here);
+
+        public bool IsListeningForeground => false;
+
+        public bool IsEnabled => true;
+
+        public Task<bool> StartListeningForegroundAsync(GeolocationListeningRequest request) => Task.FromResult(false);
+
+        public void StopListeningForeground()
+        {
+        }
+
+        public event EventHandler<GeolocationLocationChangedEventArgs> LocationChanged { add { } remove { } }
+
+        public event EventHandler<GeolocationListeningFailedEventArgs> ListeningFailed { add { } remove { } }
+    }
+
+    // The phone has no camera, and picking a photo finds none (as when the person cancels).
+    class NoCameraMediaPicker : IMediaPicker
+    {
+        public bool IsCaptureSupported => false;
+
+        public Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+
+        public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => throw new FeatureNotSupportedException("The phone has no camera.");
+
+        public Task<List<FileResult>> PickPhotosAsync(MediaPickerOptions options = null) => Task.FromResult(new List<FileResult>());
+
+        public Task<FileResult> PickVideoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+
+        public Task<List<FileResult>> PickVideosAsync(MediaPickerOptions options = null) => Task.FromResult(new List<FileResult>());
+
+        public Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => throw new FeatureNotSupportedException("The phone has no camera.");
     }
 
     // A phone's portrait screen of 1080 x 2340 pixels at 2.75 pixels per point.
