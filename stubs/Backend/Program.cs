@@ -76,7 +76,8 @@ Order NewOrder(string personalNumber)
 }
 Order FindOrder(JsonObject r) => store.Orders.GetValueOrDefault(Str(r["bankIdOrderRef"]) ?? "");
 object StartInfo(Order o) => new { ErrCode = (string)null, ErrCodeDescription = (string)null, BankIdAutoStartToken = o.AutoStartToken, BankIdOrderRef = o.Ref, ResponseDate = Iso(o.Created) };
-// The person identifies on the first check after the order starts (or while a completion call waits).
+// The person identifies on the first check after the order starts (or within three seconds of a completion call, time to
+// scan the code shown on another device).
 bool Progress(Order o) => o.Complete |= !o.Cancelled && ++o.Checks > 1;
 List<object> Users(Order o) => store.Customers.Where(c => Str(c["PersonalNumber"]) == o.PersonalNumber)
     .Select(c => (object)new { UserId = (int)Num(c["UserId"]), UserFullname = Str(c["UserFullname"]), UserName = Str(c["Username"]), BankIdOrderRef = o.Ref }).ToList();
@@ -84,7 +85,7 @@ async Task<object> Completion(JsonObject r, Func<Order, object> answer)
 {
     Order order;
     lock (store) order = FindOrder(r) ?? throw new ApiError(ApiError.ObjectNotFound, "Unknown BankID order");
-    await Task.Delay(1000);
+    await Task.Delay(3000);
     lock (store)
     {
         if (order.Cancelled) throw new ApiError(ApiError.Cancelled, "The BankID order was cancelled");

@@ -155,6 +155,16 @@ public static class PhonePlatform
         return ((IWindow)Window).BackButtonClicked();
     }
 
+    /// <summary>Sends the app to sleep and back, as when the person leaves it and opens it again: the window stops
+    /// and resumes, and the app gets OnSleep and OnResume.</summary>
+    public static void SleepAndResume()
+    {
+        var window = (IWindow)Window;
+        window.Deactivated();
+        window.Stopped();
+        window.Resumed();
+        window.Activated();
+    }
 
     static List<Page> ModalStack()
     {

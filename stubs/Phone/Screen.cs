@@ -1,6 +1,6 @@
-// Stands in for the phone's screen and touch: shows the page on top as text (title, tabs, labels, fields,
+// Stands in for the phone's screen and touch: shows the page on top as text (title, tabs, labels, fields, pictures,
 // switches, buttons, list rows built from their item templates, an open popup, alert or action sheet) and
-// carries out what a person does on it: tap, type, pick, switch tab, press back. Runs on the UI thread.
+// carries out what a person does on it: tap, type, pick, switch tab, press back, leave the app and come back. Runs on the UI thread.
 using System.Collections;
 using System.Globalization;
 using System.Net;
@@ -16,7 +16,7 @@ public static partial class Screen
     static readonly ConditionalWeakTable<ItemsView, List<(object Item, View Row)>> rows = new();
 
     public const string Help =
-        "Commands: tap <text> | type <field> <text> | pick <option> | tab <name> | swipe [back] | back | screen | quit\n" +
+        "Commands: tap <text> | type <field> <text> | pick <option> | tab <name> | swipe [back] | back | resume | screen | quit\n" +
         "  <field> is a field's placeholder, title or label, or its number; <text> may be part of what is shown.";
 
     /// <summary>The screen as text.</summary>
@@ -69,6 +69,9 @@ public static partial class Screen
                 return Swipe(rest.Equals("back", StringComparison.OrdinalIgnoreCase) ? -1 : 1);
             case "back":
                 return PhonePlatform.Back() ? null : "(the app is at its start; back would close it)";
+            case "resume":
+                PhonePlatform.SleepAndResume();
+                return null;
             default:
                 return Help;
         }
@@ -243,6 +246,9 @@ public static partial class Screen
                 return;
             case ItemsView items:
                 AddRows(lines, indent, items);
+                return;
+            case Image { Source: { IsEmpty: false } and not FileImageSource }:
+                lines.Add(new Line("(picture)", null, null, Indent: indent));
                 return;
             case Image or BoxView or Microsoft.Maui.Controls.Shapes.Shape or ProgressBar or IndicatorView:
                 return;

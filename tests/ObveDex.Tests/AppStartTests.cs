@@ -26,6 +26,16 @@ public class AppStartTests(BackendFixture backend)
         Assert.Contains("Tabs: [Hem]", screen);
     }
 
+    [Fact]
+    public void An_electricity_contract_customer_goes_straight_to_the_tabs_and_logs_out_from_the_account_tab()
+    {
+        var screen = Phone("tap Logga in med användarnamn", "type Användarnamn erik.j", "type Lösenord Vinter2024", "tap Logga in",
+            "swipe", "swipe", "swipe", "swipe", "tap Klar", "tab Konto", "tap Logga ut");
+
+        Assert.StartsWith("== LoginPage", screen);
+        Assert.Contains("[Logga in med användarnamn]", screen);
+    }
+
     // Runs the phone with fresh data, types the commands and returns the last screen it shows.
     string Phone(params string[] commands)
     {

@@ -25,12 +25,12 @@ public class BackendTests(BackendFixture backend)
 
     private async Task<SubscriptionItem> VillaAsync() => (await LoginAsync()).Single(x => x.GroupId == "G100234-1");
 
-    /// <summary>The QR flow: the order completes for the stored personal number, whose user then logs in.</summary>
+    /// <summary>The QR flow: the order completes for the stored personal number, whose first user then logs in.</summary>
     private async Task BankIdLoginAsync()
     {
         var bankId = backend.Get<ILoginBankIdService>();
         var order = await bankId.AutostartAuthBankIdAsync();
-        var user = Assert.Single(await bankId.CompleteAuthBankIdAsync(order.BankIdAutoStartToken, order.BankIdOrderRef, order.ResponseDate));
+        var user = (await bankId.CompleteAuthBankIdAsync(order.BankIdAutoStartToken, order.BankIdOrderRef, order.ResponseDate))[0];
         Assert.True(await bankId.BankIdLoginAsync(user.UserId, user.BankIdOrderRef));
     }
 

@@ -507,13 +507,14 @@ public partial class LoginViewModel : BaseViewModel
     
     /// <summary>
     /// Starts a BankID order and keeps it in AuthObject. In the QR view (BankID on another device)
-    /// it draws the first QR code; the QR loop redraws it and completes the order. Otherwise it opens
+    /// it draws the first QR code and waits for the order to complete while the QR loop redraws the code. Otherwise it opens
     /// the BankID app on this phone with the autostart token and polls the order through
     /// InitializeLoginFlowStep2 until the login is done, the order is cancelled or the polls run out.
     /// </summary>
     private async Task InitializeLoginFlow()
     {
         LoopCanBeAborted = false;
+        BankIdCancelled = false;
         try
         {
             AuthObject = await ExecuteRequestWithTryCatch(() => _loginBankIdService.AutostartAuthBankIdAsync(), false, false);
@@ -537,6 +538,7 @@ public partial class LoginViewModel : BaseViewModel
             if (IsQrCodeVisible)
             {
                 await InitializeLoginWithQrCodeFlow();
+                await InitializeLoginWithQrCodeFlowStep2();
                 return;
             }
 
@@ -550,10 +552,12 @@ public partial class LoginViewModel : BaseViewModel
             var retryCount = 1;
             var periodicTimer = new PeriodicTimer(BankIdHelper.GetCheckLoopTimeSpan());
             var cts = new CancellationTokenSource();
+            var order = AuthObject;
 
             try
             {
-                while (await periodicTimer.WaitForNextTickAsync(cts.Token))
+                // A new order (the login started again after a cancel) ends this loop.
+                while (await periodicTimer.WaitForNextTickAsync(cts.Token) && AuthObject == order)
                 {
                     if (retryCount < BankIdHelper.CheckLoopMaximumRetrys)
                     {
@@ -820,6 +824,12 @@ public partial class LoginViewModel : BaseViewModel
         try
         {
             var userList = await ExecuteRequestWithTryCatch(() => _loginBankIdService.CompleteAuthBankIdAsync(AuthObject.BankIdAutoStartToken, AuthObject.BankIdOrderRef, AuthObject.ResponseDate), false, false);
+            if (userList == null)
+            {
+                ShowLoginStartPage();
+                return;
+            }
+
             ShowBusyWaitingForBankIdView(); //Go to Logging in with BankID view
 
             if (userList is not null && userList.Count > 0)
@@ -1037,7 +1047,7 @@ public partial class LoginViewModel : BaseViewModel
                 {
                     await InitializeLoginWithQrCodeFlow();
 
-                    if (retryCount % 3 == 0)
+                    if (retryCount % 30 == 0)
                         await InitializeLoginWithQrCodeFlowStep2();
                 }
 

@@ -20,6 +20,14 @@ public class SettingsViewModel : BaseViewModel
     public SettingsViewModel()
     {
         Version = $"{AppInfo.VersionString} ({AppInfo.BuildString}) {DevAssets.GetReleaseFlagString()}";
+        SubscriptionService.CurrentSubscriptionChanged += SubscriptionService_CurrentSubscriptionChanged;
+    }
+
+    private Task SubscriptionService_CurrentSubscriptionChanged(object sender, SubscriptionItem e)
+    {
+        TriggerUpdateOfSubscriptionRelatedProperties();
+        IsAgreementsVisible = HasLocalNetArea && !SubscriptionService.CurrentSubscription.IsInactiveSubscription;
+        return Task.CompletedTask;
     }
 
     public override void OnAppearing()

@@ -70,7 +70,7 @@ public class DatabaseRepository
 
     public Task UpdateAsync<T>(T item)
     {
-        return connection.UpdateAsync(item);
+        return connection.UpdateAsync(item, typeof(T));
     }
 
     public async Task InsertOrReplaceWithChildrenAsync<T>(T item)

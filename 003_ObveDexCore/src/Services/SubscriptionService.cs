@@ -35,6 +35,9 @@ public class SubscriptionService : BaseService, ISubscriptionService
 			localSubscriptions = await LoadAllSubscriptionsWithServices();
 		}
 
+		// After a start on a stored login nothing has synced yet: the stored list is the last sync's.
+		if (SubscriptionsFromLastSync?.Count == 0) SubscriptionsFromLastSync = localSubscriptions;
+
 		return localSubscriptions;
 	}
 
