@@ -8,8 +8,10 @@ namespace ObveDex.Tests;
 
 /// <summary>The account tab: its links out of the app, and logging out.</summary>
 [Collection("Backend")]
-public class AppAccountTests(BackendFixture backend)
+public class AppAccountTests
 {
+    public AppAccountTests(BackendFixture backend) => AppJobs.Start();
+
     [Fact]
     public async Task The_account_links_open_their_pages_in_the_browser()
     {

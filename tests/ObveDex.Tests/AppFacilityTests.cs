@@ -10,8 +10,10 @@ namespace ObveDex.Tests;
 
 /// <summary>Choosing the facility: from the list after login and from the header picker on the tabs.</summary>
 [Collection("Backend")]
-public class AppFacilityTests(BackendFixture backend)
+public class AppFacilityTests
 {
+    public AppFacilityTests(BackendFixture backend) => AppJobs.Start();
+
     [Fact]
     public async Task A_facility_picked_in_the_header_is_the_one_every_tab_shows()
     {

@@ -1,8 +1,10 @@
+using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using ObveDex.Core;
 using ObveDex.Core.Interfaces.Services;
+using ObveDex.Core.Services;
 using ObveDex.Maui;
 using ObveDex.Maui.ViewModels;
 using Phone;
@@ -12,8 +14,10 @@ namespace ObveDex.Tests;
 /// <summary>Logging in from the login screen (password, BankID on this phone or on another device) and the next start,
 /// through the app's own view models and services against the backend stand-in.</summary>
 [Collection("Backend")]
-public class AppLoginTests(BackendFixture backend)
+public class AppLoginTests
 {
+    public AppLoginTests(BackendFixture backend) => AppJobs.Start();
+
     [Theory]
     [InlineData("anna.lindqvist", "Sommar2024", "//Login/LoginPage/Subscriptions", null)] // several facilities: choose one
     [InlineData("erik.j", "Vinter2024", "//HomeExternal/HomePageExternal", null)] // one facility outside the own grid
@@ -22,7 +26,6 @@ public class AppLoginTests(BackendFixture backend)
     {
         var app = (Shell)AppPlatformSetup.MainPage;
         using var shell = new AppTestShell();
-        AppPlatformSetup.CloseAlerts();
         var login = AppJobs.Get<LoginViewModel>();
         login.Username.Value = username;
         login.Password.Value = password;
@@ -93,9 +96,9 @@ public class AppLoginTests(BackendFixture backend)
     }
 
     [Theory]
-    [InlineData(false, null)] // the session is renewed and the customer stays
-    [InlineData(true, "Tiden har gått ut")] // the session has ended on the server
-    public async Task On_resume_a_BankID_session_is_renewed_or_ends_with_a_message(bool ended, string alert)
+    [InlineData(false)] // the session is renewed and the customer stays
+    [InlineData(true)] // the session has ended on the server
+    public async Task On_resume_a_BankID_session_is_renewed_or_ends_with_a_message(bool ended)
     {
         using var shell = new AppTestShell();
         var bankId = AppJobs.Get<ILoginBankIdService>();
@@ -105,14 +108,14 @@ public class AppLoginTests(BackendFixture backend)
         await bankId.BankIdLoginAsync(users[0].UserId, order.BankIdOrderRef);
         if (ended)
             await SecureRepository.Current.SaveAsync("Token", "okänd");
-        AppPlatformSetup.CloseAlerts();
+
+        var expired = ("Tiden har gått ut", "Din sessions har gått ut. Var god försök om igen.");
 
         PhonePlatform.SleepAndResume();
-        await AppJobs.Until(() => AppPlatformSetup.Alerts.Count > 0, ended ? 10 : 2);
+        await AppJobs.Until(() => AppPlatformSetup.Alerts.Contains(expired) && SecureRepository.Current.LoadAsync<string>("Token").Result == null, ended ? 10 : 2);
 
-        Assert.Equal(alert, AppPlatformSetup.Alerts.Select(shown => shown.Title).SingleOrDefault());
+        Assert.Equal(ended, AppPlatformSetup.Alerts.Contains(expired));
         Assert.Equal(ended, await SecureRepository.Current.LoadAsync<string>("Token") == null);
-        AppPlatformSetup.CloseAlerts();
     }
 
     [Fact]
@@ -131,6 +134,14 @@ public class AppLoginTests(BackendFixture backend)
 /// <summary>The app's own services and view models, and waiting for what the app does in the background.</summary>
 static class AppJobs
 {
+    /// <summary>Each test starts with no alert open, and with no view model of an earlier test following the facility.</summary>
+    public static void Start()
+    {
+        AppPlatformSetup.CloseAlerts();
+        typeof(SubscriptionService).GetField(nameof(SubscriptionService.CurrentSubscriptionChanged), BindingFlags.NonPublic | BindingFlags.Instance)!
+            .SetValue(Get<ISubscriptionService>(), null);
+    }
+
     public static T Get<T>()
     {
         AppPlatformSetup.Init();

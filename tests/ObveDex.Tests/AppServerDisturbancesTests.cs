@@ -4,8 +4,10 @@ namespace ObveDex.Tests;
 
 /// <summary>The server-disturbance banner and the page of messages it opens, from the backend stand-in.</summary>
 [Collection("Backend")]
-public class AppServerDisturbancesTests(BackendFixture backend)
+public class AppServerDisturbancesTests
 {
+    public AppServerDisturbancesTests(BackendFixture backend) => AppJobs.Start();
+
     [Fact]
     public async Task The_banner_names_the_first_message_and_its_page_lists_the_current_ones()
     {

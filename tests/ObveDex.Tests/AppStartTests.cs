@@ -27,10 +27,10 @@ public class AppStartTests(BackendFixture backend)
     }
 
     [Fact]
-    public void An_electricity_contract_customer_goes_straight_to_the_tabs_and_logs_out_from_the_account_tab()
+    public void A_customer_logs_out_from_the_account_tab_back_to_the_login_screen()
     {
-        var screen = Phone("tap Logga in med användarnamn", "type Användarnamn erik.j", "type Lösenord Vinter2024", "tap Logga in",
-            "swipe", "swipe", "swipe", "swipe", "tap Klar", "tab Konto", "tap Logga ut");
+        var screen = Phone("tap Logga in med användarnamn", "type Användarnamn anna.lindqvist", "type Lösenord Sommar2024", "tap Logga in",
+            "tap Villa Björkvägen", "swipe", "swipe", "swipe", "swipe", "tap Klar", "tab Konto", "tap Logga ut");
 
         Assert.StartsWith("== LoginPage", screen);
         Assert.Contains("[Logga in med användarnamn]", screen);

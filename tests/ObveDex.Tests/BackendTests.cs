@@ -68,8 +68,9 @@ public class BackendTests(BackendFixture backend)
         Assert.Equal("PNG", Encoding.ASCII.GetString(qrCode, 1, 3));
 
         Assert.Equal(0, (await bankId.CheckAuthBankIdAsync(order.BankIdOrderRef)).LoginInStatus);
-        var user = Assert.Single((await bankId.CheckAuthBankIdAsync(order.BankIdOrderRef)).Users);
-        Assert.Equal("Anna Lindqvist", user.UserFullname);
+        var users = (await bankId.CheckAuthBankIdAsync(order.BankIdOrderRef)).Users;
+        Assert.Equal(["Anna Lindqvist", "Lindqvist Konsult AB"], users.Select(user => user.UserFullname));
+        var user = users[0];
 
         Assert.True(await bankId.BankIdLoginAsync(user.UserId, order.BankIdOrderRef));
         Assert.Equal(LoginMethod.BankId, Assert.Single(await DatabaseRepository.Current.LoadAllAsync<UserItem>()).LoginMethod);
