@@ -156,7 +156,8 @@ JsonObject OfferDto(JsonObject offer, JsonObject facility, JsonObject service)
     var startDates = (dto["StartDates"] ?? new JsonArray(Iso(Now.Date.AddDays(1)))).AsArray().Select(Date).ToList();
     var start = startDates.First();
     dto["StartDate"] = Iso(start);
-    dto["EndDate"] = Iso(Num(offer["ProductLength"]) > 0 ? start.AddMonths((int)Num(offer["ProductLength"])) : new DateTime(2099, 12, 31));
+    dto["EndDate"] = Iso(Num(offer["ProductLength"]) > 0 ? start.AddMonths((int)Num(offer["ProductLength"])).AddDays(-1) : new DateTime(2099, 12, 31));
+    dto["IsFurtherMore"] = Num(offer["ProductLength"]) <= 0;
     dto["ValidFrom"] = Iso(Now.Date);
     dto["ValidTo"] = Iso(Now.Date.AddDays(30));
     // The monthly estimate: the facility's yearly use at the variable price (plus the area's spot price for hour pricing) and the monthly fees.
@@ -231,6 +232,7 @@ object Sign(JsonObject r, bool addOn)
             ["SubscriptionNr"] = Str(service["SubscriptionNr"]), ["AgreementId"] = $"S-{store.NextId()}", ["Title"] = Str(product["ProductName"]),
             ["Produkt"] = Str(product["FriendlyName"]), ["AgreementType"] = Flag(product["AddOn"]) ? "Tillägg" : Str(product["ProductGroupName"]),
             ["AgreementBegin"] = Iso(date), ["AgreementEnd"] = Iso(length > 0 ? date.AddMonths(length).AddDays(-1) : new DateTime(2099, 12, 31)), ["AgrLengthMonth"] = length,
+            ["DeliveryTypeName"] = length > 0 ? "Tidsbestämt" : "Tillsvidare",
             ["Utility"] = (int)Num(service["Utility"]), ["SubscriptionType"] = (int)Num(service["SubscriptionType"]),
             ["AgreementIconType"] = Num(service["SubscriptionType"]) == 7 ? 5 : 1, ["Sort"] = Flag(product["AddOn"]) ? 5 : 1, ["CanRenewAgreement"] = !Flag(product["AddOn"]),
             ["VariableCosts"] = Clone(product["VariableCosts"] ?? product["Articles"]), ["MonthlyCosts"] = Clone(product["MonthlyCosts"]),

@@ -1,31 +1,42 @@
-// Stands in for CommunityToolkit.Maui's Popup and its page extensions: a popup shows as a modal page until Close(result).
+// Stands in for CommunityToolkit.Maui's Popup and its page extensions: a popup shows above the app's pages until
+// Close(result), in a page of its own that the phone shows on top; like the toolkit's platform dialog, it leaves the
+// page below shown (no navigation, no Disappearing or Appearing).
 namespace CommunityToolkit.Maui.Views;
 
 public class Popup : ContentView
 {
-    INavigation navigation;
+    static readonly List<Page> shown = [];
     ContentPage host;
     TaskCompletionSource<object> closed;
 
     public Size Size { get; set; }
 
-    internal async Task<object> ShowAsync(Page page)
+    /// <summary>The pages of the popups now shown, the latest last.</summary>
+    public static IReadOnlyList<Page> Shown
     {
-        navigation = page.Navigation;
+        get
+        {
+            lock (shown)
+                return shown.ToList();
+        }
+    }
+
+    internal Task<object> ShowAsync(Page page)
+    {
         closed = new TaskCompletionSource<object>();
-        var result = closed.Task;
         if (!Size.IsZero)
         {
             WidthRequest = Size.Width;
             HeightRequest = Size.Height;
         }
 
-        host = new PopupPage(this);
-        await navigation.PushModalAsync(host, false);
-        return await result;
+        host = new PopupPage(this) { Parent = (Element)page.Window ?? page };
+        lock (shown)
+            shown.Add(host);
+        return closed.Task;
     }
 
-    public async void Close(object result = null)
+    public void Close(object result = null)
     {
         var page = host;
         var done = closed;
@@ -34,19 +45,13 @@ public class Popup : ContentView
         if (page == null)
             return;
 
-        try
-        {
-            if (navigation.ModalStack.LastOrDefault() == page)
-                await navigation.PopModalAsync(false);
-        }
-        finally
-        {
-            page.Content = null;
-            done.TrySetResult(result);
-        }
+        lock (shown)
+            shown.Remove(page);
+        page.Content = null;
+        done.TrySetResult(result);
     }
 
-    // The modal page that hosts a shown popup; the back button dismisses it without a result.
+    // The page that holds a shown popup; the back button dismisses it without a result.
     class PopupPage : ContentPage
     {
         readonly Popup popup;

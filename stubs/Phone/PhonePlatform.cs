@@ -156,10 +156,11 @@ public static class PhonePlatform
     }
 
 
+    // The modal pages, then the pages of the open popups above them.
     static List<Page> ModalStack()
     {
         var stack = Window.Page.Navigation.ModalStack;
-        return (stack.Count > 0 ? stack : Window.Navigation.ModalStack).Where(page => page != null).ToList();
+        return (stack.Count > 0 ? stack : Window.Navigation.ModalStack).Where(page => page != null).Concat(CommunityToolkit.Maui.Views.Popup.Shown).ToList();
     }
 
     // The Shell's shown page is the top of the shown section's stack, else its content (made when first shown).

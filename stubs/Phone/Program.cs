@@ -19,6 +19,6 @@ while (Console.ReadLine() is { } command && command.Trim() != "quit")
     var answer = ui.Invoke(() => Screen.Run(command));
     if (answer != null)
         Console.WriteLine(answer);
-    ui.WaitUntilSettled(PhonePlatform.Settle);
+    ui.WaitUntilSettled(PhonePlatform.Settle, () => PhonePlatform.Dialogs.Count > 0 || CommunityToolkit.Maui.Views.Popup.Shown.Count > 0);
     Console.WriteLine(ui.Invoke(Screen.Show));
 }

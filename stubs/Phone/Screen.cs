@@ -16,8 +16,9 @@ public static partial class Screen
     static readonly ConditionalWeakTable<ItemsView, List<(object Item, View Row)>> rows = new();
 
     public const string Help =
-        "Commands: tap <text> | type <field> <text> | pick <option> | tab <name> | swipe [back] | back | screen | quit\n" +
-        "  <field> is a field's placeholder, title or label, or its number; <text> may be part of what is shown.";
+        "Commands: tap <text> [#n] | type <field> <text> | pick <option> | tab <name> | swipe [back|down] | back | screen | quit\n" +
+        "  <field> is a field's placeholder, title or label, or its number; <text> may be part of what is shown;\n" +
+        "  #n taps the n-th of several that read the same; swipe down pulls a list to refresh it.";
 
     /// <summary>The screen as text.</summary>
     public static string Show()
@@ -66,7 +67,7 @@ public static partial class Screen
             case "tab":
                 return Tab(rest);
             case "swipe":
-                return Swipe(rest.Equals("back", StringComparison.OrdinalIgnoreCase) ? -1 : 1);
+                return rest.Equals("down", StringComparison.OrdinalIgnoreCase) ? Pull() : Swipe(rest.Equals("back", StringComparison.OrdinalIgnoreCase) ? -1 : 1);
             case "back":
                 return PhonePlatform.Back() ? null : "(the app is at its start; back would close it)";
             default:
@@ -97,7 +98,10 @@ public static partial class Screen
             }
         }
 
-        var target = Best(lines.Where(line => line.Tap != null), line => line.Name, text);
+        var nth = Regex.Match(text, @"^(.*\S)\s+#(\d+)$");
+        var target = nth.Success
+            ? Matches(lines.Where(line => line.Tap != null), line => line.Name, text = nth.Groups[1].Value).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1)
+            : Best(lines.Where(line => line.Tap != null), line => line.Name, text);
         if (target == null)
             return Best(lines, line => line.Name, text) == null ? $"Nothing on the screen reads \"{text}\"." : $"\"{text}\" does nothing when tapped.";
         target.Tap();
@@ -174,6 +178,19 @@ public static partial class Screen
         return null;
     }
 
+    // A finger pulling the page down starts its refresh view's refresh, as the platform does.
+    static string Pull()
+    {
+        var refresh = Descendants(PhonePlatform.TopPage).OfType<RefreshView>().FirstOrDefault(view => view.IsVisible && view.IsEnabled);
+        if (refresh == null)
+            return "Nothing on the screen refreshes.";
+        refresh.IsRefreshing = true;
+        return null;
+    }
+
+    static IEnumerable<Element> Descendants(Element element) =>
+        element == null ? [] : ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(child => Descendants(child).Prepend(child));
+
     static string Tab(string name)
     {
         var tab = Best(Tabs(), tab => tab.Title, name);
@@ -189,11 +206,14 @@ public static partial class Screen
     static string Describe(Page page) => string.IsNullOrWhiteSpace(page.Title) ? page.GetType().Name : $"{page.GetType().Name}: {page.Title}";
 
     // The one whose name is the text, else the first whose name holds it.
-    static T Best<T>(IEnumerable<T> items, Func<T, string> name, string text) where T : class
+    static T Best<T>(IEnumerable<T> items, Func<T, string> name, string text) where T : class => Matches(items, name, text).FirstOrDefault();
+
+    // Those whose name is the text, else those whose name holds it, in the order shown.
+    static List<T> Matches<T>(IEnumerable<T> items, Func<T, string> name, string text) where T : class
     {
         var list = items.Where(item => !string.IsNullOrWhiteSpace(name(item))).ToList();
-        return list.FirstOrDefault(item => string.Equals(name(item).Trim(), text, StringComparison.CurrentCultureIgnoreCase))
-            ?? list.FirstOrDefault(item => name(item).Contains(text, StringComparison.CurrentCultureIgnoreCase));
+        var exact = list.Where(item => string.Equals(name(item).Trim(), text, StringComparison.CurrentCultureIgnoreCase)).ToList();
+        return exact.Count > 0 ? exact : list.Where(item => name(item).Contains(text, StringComparison.CurrentCultureIgnoreCase)).ToList();
     }
 
     /// <summary>One line of the screen: what it reads, and what touching or typing into it reaches.</summary>
@@ -209,7 +229,7 @@ public static partial class Screen
 
     static void Walk(Element element, List<Line> lines, string indent)
     {
-        if (element is VisualElement { IsVisible: false })
+        if (element is VisualElement { IsVisible: false } or VisualElement { Opacity: <= 0 })
             return;
         switch (element)
         {

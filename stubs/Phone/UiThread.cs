@@ -107,13 +107,17 @@ public class UiThread : IDispatcher, IDispatcherProvider
         return done.Task.GetAwaiter().GetResult();
     }
 
-    /// <summary>Waits until no work is queued and no async void work is in flight for a moment, or until limit.</summary>
-    public void WaitUntilSettled(TimeSpan limit)
+    /// <summary>Waits until no work is queued and no async void work is in flight for a moment, or until limit; while
+    /// the app asks the person something (asking), work in flight that has queued nothing for two seconds waits for the answer.</summary>
+    public void WaitUntilSettled(TimeSpan limit, Func<bool> asking = null)
     {
         var clock = Stopwatch.StartNew();
         var quiet = Stopwatch.StartNew();
-        while (clock.Elapsed < limit && quiet.ElapsedMilliseconds < 150)
+        var idle = Stopwatch.StartNew();
+        while (clock.Elapsed < limit && quiet.ElapsedMilliseconds < 150 && !(idle.ElapsedMilliseconds >= 2000 && asking?.Invoke() == true))
         {
+            if (Volatile.Read(ref working) > 0)
+                idle.Restart();
             if (Volatile.Read(ref working) > 0 || Volatile.Read(ref operations) > 0)
                 quiet.Restart();
             Thread.Sleep(10);

@@ -66,7 +66,7 @@ public class AppAgreementsTests
         var addOns = viewModel.CurrentAgreements[0].Addons;
 
         viewModel.ShowAddonPopup.Execute(addOns[1]);
-        var popup = (StandardPopup)((ContentPage)AppPlatformSetup.MainPage.Navigation.ModalStack.Last()).Content;
+        var popup = (StandardPopup)((ContentPage)CommunityToolkit.Maui.Views.Popup.Shown.Last()).Content;
         ((StandardPopupViewModel)popup.BindingContext).AcceptCommand.Execute(null);
 
         Assert.Equal(("EL1", "A", 9002, 92), (sign.SubscriptionNr, sign.Signed.CurrentAgreementId, sign.Signed.OfferId, sign.Signed.SelectedProducts.Single()));

@@ -10,7 +10,7 @@ public class AppStartTests(BackendFixture backend)
     [Fact]
     public void The_program_starts_on_the_login_screen()
     {
-        var screen = Phone();
+        var screen = Phone(backend);
 
         Assert.StartsWith("== LoginPage", screen);
         Assert.Contains("[Logga in med användarnamn]", screen);
@@ -19,15 +19,15 @@ public class AppStartTests(BackendFixture backend)
     [Fact]
     public void A_customer_logs_in_with_username_and_password_and_sees_the_home_screen()
     {
-        var screen = Phone("tap Logga in med användarnamn", "type Användarnamn anna.lindqvist", "type Lösenord Sommar2024", "tap Logga in",
+        var screen = Phone(backend, "tap Logga in med användarnamn", "type Användarnamn anna.lindqvist", "type Lösenord Sommar2024", "tap Logga in",
             "tap Villa Björkvägen", "swipe", "swipe", "swipe", "swipe", "tap Klar");
 
         Assert.StartsWith("== HomePage", screen);
         Assert.Contains("Tabs: [Hem]", screen);
     }
 
-    // Runs the phone with fresh data, types the commands and returns the last screen it shows.
-    string Phone(params string[] commands)
+    // Runs the phone with fresh data against the backend, types the commands and returns the last screen it shows.
+    internal static string Phone(BackendFixture backend, params string[] commands)
     {
         var bin = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
         var root = bin.Parent.Parent.Parent.Parent.Parent.FullName;

@@ -148,7 +148,7 @@ public class AgreementsViewModel : BaseViewModel
 
                 Action<SubscriptionItem> callback = async subscription =>
                 {
-                    await LoadData(subscription, false, true);
+                    await LoadData(subscription, true, true);
                 };
 
                 if (currentAgreementItemViewModel.SubscrType.Equals(SubscrType.PROD))
