@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.Messaging;
 using ObveDex.Core;
 using ObveDex.Core.Interfaces.Services;
+using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Services;
 using ObveDex.Maui.ViewModels;
 
@@ -48,7 +49,7 @@ public class AppAccountTests
         WeakReferenceMessenger.Default.Register<ClearLoginForm>(this, (_, _) => cleared = true);
 
         AppJobs.Get<SettingsViewModel>().LogOutCommand.Execute(null);
-        await AppJobs.Until(() => cleared && SecureRepository.Current.LoadAsync<string>("Token").Result == null);
+        await AppJobs.Until(() => cleared && DatabaseRepository.Current.LoadAllAsync<SubscriptionItem>().Result.Count == 0);
 
         WeakReferenceMessenger.Default.Unregister<ClearLoginForm>(this);
         Assert.True(cleared);

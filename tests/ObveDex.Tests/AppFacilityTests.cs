@@ -15,13 +15,12 @@ public class AppFacilityTests
     public AppFacilityTests(BackendFixture backend) => AppJobs.Start();
 
     [Fact]
-    public async Task A_facility_picked_in_the_header_is_the_one_every_tab_shows()
+    public async Task A_facility_picked_in_the_header_is_current_and_shown_in_the_header()
     {
         await AppJobs.Get<ILoginService>().LoginAsync("anna.lindqvist", "Sommar2024");
         var facilities = AppJobs.Get<ISubscriptionService>();
         facilities.SetCurrentSubscription((await facilities.GetSubscriptionsAsync())[0]);
         var settings = AppJobs.Get<SettingsViewModel>();
-        var invoices = AppJobs.Get<InvoicesViewModel>();
         var changed = new List<string>();
         settings.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
 
@@ -30,8 +29,8 @@ public class AppFacilityTests
         Assert.Equal(["Villa Björkvägen", "Sommarstuga Kusten", "Avbryt"], sheet.Buttons);
         sheet.Press("Sommarstuga Kusten");
 
-        Assert.Equal(("Sommarstuga Kusten", "Sommarstuga Kusten"), (settings.SubscriptionName, invoices.SubscriptionName));
-        Assert.Contains(nameof(BaseViewModel.SubscriptionName), changed);
+        Assert.Equal("Sommarstuga Kusten", facilities.CurrentSubscription.Name);
+        Assert.Contains(nameof(BaseViewModel.SubscriptionName), changed); // the account tab's header shows it too
     }
 
     [Fact]

@@ -106,13 +106,13 @@ public class AppLoginTests
         await bankId.CheckAuthBankIdAsync(order.BankIdOrderRef);
         var users = (await bankId.CheckAuthBankIdAsync(order.BankIdOrderRef)).Users;
         await bankId.BankIdLoginAsync(users[0].UserId, order.BankIdOrderRef);
+        AppJobs.Get<ISubscriptionService>().SetCurrentSubscription(null); // no facility chosen yet: no events to fetch
         if (ended)
             await SecureRepository.Current.SaveAsync("Token", "okänd");
-
         var expired = ("Tiden har gått ut", "Din sessions har gått ut. Var god försök om igen.");
 
         PhonePlatform.SleepAndResume();
-        await AppJobs.Until(() => AppPlatformSetup.Alerts.Contains(expired) && SecureRepository.Current.LoadAsync<string>("Token").Result == null, ended ? 10 : 2);
+        await AppJobs.Until(() => AppPlatformSetup.Alerts.Contains(expired), ended ? 10 : 2); // shown once logged out
 
         Assert.Equal(ended, AppPlatformSetup.Alerts.Contains(expired));
         Assert.Equal(ended, await SecureRepository.Current.LoadAsync<string>("Token") == null);

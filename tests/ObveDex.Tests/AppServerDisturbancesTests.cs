@@ -16,7 +16,7 @@ public class AppServerDisturbancesTests
 
         login.OnAppearing();
         page.OnAppearing();
-        await AppJobs.Until(() => login.ServerDisturbancesText != null && page.Messages.Count > 0);
+        await AppJobs.Until(() => login.ServerDisturbancesText != null && page.Messages.Count > 0 && login.UnseenCount != null && page.UnseenCount != null);
 
         Assert.True(login.DoesServerDisturbancesExist);
         Assert.Equal("Planerat underhåll (+1)", login.ServerDisturbancesText);
