@@ -57,6 +57,7 @@ public partial class HomeProfilePage : ObveDex.Maui.Views.ContentPageBase
         var picker = new Picker();
         picker.SetBinding(VisualElement.IsVisibleProperty, nameof(HomeProfileOptionItemViewModel.ShowSingleSelect));
         picker.SetBinding(Picker.ItemsSourceProperty, nameof(HomeProfileOptionItemViewModel.PossibleValues));
+        picker.ItemDisplayBinding = new Binding(nameof(PossibleValueItemViewModel.Name));
         picker.SetBinding(Picker.TitleProperty, nameof(HomeProfileOptionItemViewModel.Name));
         picker.SetBinding(Picker.SelectedIndexProperty, nameof(HomeProfileOptionItemViewModel.SelectedPropertyItem));
         picker.Behaviors.Add(CreateUpdateBehavior(nameof(Picker.SelectedIndexChanged), "."));

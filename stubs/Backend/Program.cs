@@ -508,7 +508,7 @@ int ConnectStatus(JsonObject r, string group)
 {
     var customer = Customer(r);
     var found = Services(customer).FirstOrDefault(x => Str(x.Service["SubscriptionNr"]) == Str(r["subscriptionNr"]) && Num(x.Service["SubscriptionType"]) == 1);
-    if (found.Service == null) return 0;
+    if (found.Service == null || !Flag(customer["Show" + group])) return 0;
     if (!Flag(customer["Consents"][group][Str(r["subscriptionNr"])])) return 1;
     return Flag(found.Service["IsHourMeasured"]) ? 3 : 2;
 }
@@ -580,7 +580,7 @@ Post("/smartinsights/energyusagecategories", (r, _) =>
 {
     var answers = CompleteAnswers(r);
     var (from, to) = (ShortDate(r["FromDate"]), ShortDate(r["ToDate"]));
-    var total = Series.Between(Insights(r).Service, from, to);
+    var total = Series.Between(Insights(r).Service, from, to.AddDays(-1));
     var categories = Objects(data["EnergyCategories"]).Where(c => c["Key"] == null || Str(answers[Str(c["Key"])]) == Str(c["Value"])).ToList();
     var shares = categories.Sum(c => Num(c["Share"]));
     return new
@@ -595,12 +595,17 @@ Post("/smartinsights/compforecastsimilarhomes", (r, _) =>
     var service = Insights(r).Service;
     var (from, to) = (ShortDate(r["FromDate"]), ShortDate(r["ToDate"]));
     double? Percent(double? value, double? other) => value.HasValue && other is > 0 ? Math.Round((value.Value - other.Value) / other.Value * 100, 1) : null;
-    var current = Series.Between(service, from, to);
-    var previous = Series.Between(service, from.AddMonths(-1), to.AddMonths(-1));
+    // The period runs up to ToDate, which it does not include.
+    var current = Series.Between(service, from, to.AddDays(-1));
+    var previous = Series.Between(service, from.AddMonths(-1), to.AddMonths(-1).AddDays(-1));
     var similar = Math.Round(current * Num(data["SimilarHomesFactor"]), 1);
-    var housing = Objects(data["HomeProfile"]["Properties"][0]["PossibleValues"]).FirstOrDefault(v => Str(v["Value"]) == Str(answers["housingType"]));
+    var housing = Objects(data["HomeProfile"]["Properties"][0]["PossibleValues"]).FirstOrDefault(v => Str(v["Value"]) == Str(answers["house_type"]));
     var monthStart = new DateTime(from.Year, from.Month, 1);
     double? MonthValue(DateTime m) => Series.Month(service, m.Year, m.Month);
+    int DaysRead(DateTime m) => Enumerable.Range(0, DateTime.DaysInMonth(m.Year, m.Month)).Count(d => Series.Day(service, m.AddDays(d)) != null);
+    // A month still being read is compared with the same days of the other month.
+    double? Compared(DateTime m, DateTime other) => DaysRead(m) is var read && read == DateTime.DaysInMonth(m.Year, m.Month) ? MonthValue(other)
+        : read > 0 ? Series.Between(service, other, other.AddDays(read - 1)) : null;
     return new
     {
         CurrentMonth = new
@@ -609,15 +614,19 @@ Post("/smartinsights/compforecastsimilarhomes", (r, _) =>
             Previous = new { Value = (double?)Math.Round(previous, 1), From = from.AddMonths(-1), To = (DateTime?)to.AddMonths(-1) },
             SimilarHomes = new { Value = (double?)similar, From = from, To = (DateTime?)to },
             CompPrevMonthPerc = Percent(current, previous), CompSimilarHomesPerc = Percent(current, similar),
-            SimilarHomesFilter = $"{Str(housing?["Name"])}, {Num(answers["livingArea"])} m², {Num(answers["occupants"])} personer"
+            SimilarHomesFilter = $"{Str(housing?["Name"])}, {Num(answers["living_area"])} m², {Num(answers["persons"])} personer"
         },
-        PrevMonths = Enumerable.Range(1, 6).Select(i => monthStart.AddMonths(-i)).Select(m => new
+        PrevMonths = Enumerable.Range(0, 13).Select(i => monthStart.AddMonths(-i)).Select(m => new
         {
-            Value = MonthValue(m), From = m, CompPrevMonthPerc = Percent(MonthValue(m), MonthValue(m.AddMonths(-1))), CompPrevYearPerc = Percent(MonthValue(m), MonthValue(m.AddYears(-1)))
+            Value = MonthValue(m), From = m, CompPrevMonthPerc = Percent(MonthValue(m), Compared(m, m.AddMonths(-1))), CompPrevYearPerc = Percent(MonthValue(m), Compared(m, m.AddYears(-1)))
         }).ToList(),
-        Forecast = Enumerable.Range(0, Math.Max(0, (monthStart.AddMonths(1) - Now.Date).Days)).Select(d => Now.Date.AddDays(d))
-            .Select(d => new { Value = (double?)Num(service["DailyKwhByMonth"][d.Month - 1]), From = d, To = (DateTime?)d.AddDays(1) }).ToList(),
-        Resolution = "Day"
+        // The month's forecast: what is read so far and the month's daily kWh for each day left.
+        Forecast = (monthStart.AddMonths(1) > Now ? new[] { monthStart } : []).Select(m => new
+        {
+            Value = (double?)Math.Round((MonthValue(m) ?? 0) + Num(service["DailyKwhByMonth"][m.Month - 1]) * (DateTime.DaysInMonth(m.Year, m.Month) - DaysRead(m))),
+            From = m, To = (DateTime?)m.AddMonths(1)
+        }).ToList(),
+        Resolution = "Month"
     };
 });
 
@@ -631,6 +640,8 @@ JsonObject Advice(JsonObject customer, string subscriptionNr, JsonObject advice)
 }
 Post("/smartinsights/energyadvisor", (r, _) =>
 {
+    // A customer without smart insights has no advice.
+    if (!Flag(Customer(r)["ShowSmartInsights"])) return new { Advices = new List<JsonObject>() };
     var (customer, _, _) = Insights(r);
     return new { Advices = Objects(data["EnergyAdvice"]).OrderByDescending(a => Num(a["Relevance"])).Select(a => Advice(customer, Str(r["SubscriptionNr"]), a)).ToList() };
 });

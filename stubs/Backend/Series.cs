@@ -47,15 +47,17 @@ public static class Series
     public static IEnumerable<object> Readings(JsonObject service, string period, JsonObject request)
     {
         var hourMeasured = Flag(service["IsHourMeasured"]);
+        // A meter read only once a month gives a month when it has closed; a daily-read one sums the days so far.
+        var monthlyRead = !hourMeasured && !Flag(service["ShowDay"]);
         int Int(string key) => (int)Num(request[key]);
         var points = period switch
         {
             "hours" when hourMeasured => Enumerable.Range(0, 24).Select(h => Date(request["day"]).Date.AddHours(h)).Select(t => (t, Hour(service, t))),
             "days" when hourMeasured || Flag(service["ShowDay"]) => Enumerable.Range(1, DateTime.DaysInMonth(Int("year"), Int("month")))
                 .Select(d => new DateTime(Int("year"), Int("month"), d)).Select(t => (t, Day(service, t))),
-            "months" => Enumerable.Range(1, 12).Select(m => (new DateTime(Int("year"), m, 1), Month(service, Int("year"), m, !hourMeasured))),
+            "months" => Enumerable.Range(1, 12).Select(m => (new DateTime(Int("year"), m, 1), Month(service, Int("year"), m, monthlyRead))),
             "years" => Enumerable.Range(Date(service["DeliveredFrom"]).Year, Now.Year - Date(service["DeliveredFrom"]).Year + 1)
-                .Select(y => (new DateTime(y, 1, 1), Year(service, y, !hourMeasured))),
+                .Select(y => (new DateTime(y, 1, 1), Year(service, y, monthlyRead))),
             _ => []
         };
         return points.Where(p => p.Item2.HasValue).Select(p => new

@@ -1,4 +1,6 @@
 // Stands in for CommunityToolkit.Maui's Popup and its page extensions: a popup shows as a modal page until Close(result).
+using System.Reflection;
+
 namespace CommunityToolkit.Maui.Views;
 
 public class Popup : ContentView
@@ -9,9 +11,12 @@ public class Popup : ContentView
 
     public Size Size { get; set; }
 
+    Window window;
+
     internal async Task<object> ShowAsync(Page page)
     {
-        navigation = page.Navigation;
+        window = page.Window;
+        navigation = window?.Navigation ?? page.Navigation;
         closed = new TaskCompletionSource<object>();
         var result = closed.Task;
         if (!Size.IsZero)
@@ -21,7 +26,7 @@ public class Popup : ContentView
         }
 
         host = new PopupPage(this);
-        await navigation.PushModalAsync(host, false);
+        await Quietly(window, "IsPushingModalStack", () => navigation.PushModalAsync(host, false));
         return await result;
     }
 
@@ -37,12 +42,29 @@ public class Popup : ContentView
         try
         {
             if (navigation.ModalStack.LastOrDefault() == page)
-                await navigation.PopModalAsync(false);
+                await Quietly(window, "IsPoppingModalStack", () => navigation.PopModalAsync(false));
         }
         finally
         {
             page.Content = null;
             done.TrySetResult(result);
+        }
+    }
+
+    // On a device a popup is a dialog over its page, which neither disappears nor appears again: the popup's page
+    // goes on the window's modal stack as the Shell pushes and pops its own modals, without the page's lifecycle.
+    static async Task Quietly(Window window, string flag, Func<Task> change)
+    {
+        var section = (window?.Page as Shell)?.CurrentItem?.CurrentItem;
+        var property = section == null ? null : typeof(ShellSection).GetProperty(flag, BindingFlags.Instance | BindingFlags.NonPublic);
+        property?.SetValue(section, true);
+        try
+        {
+            await change();
+        }
+        finally
+        {
+            property?.SetValue(section, false);
         }
     }
 

@@ -20,5 +20,10 @@ while (Console.ReadLine() is { } command && command.Trim() != "quit")
     if (answer != null)
         Console.WriteLine(answer);
     ui.WaitUntilSettled(PhonePlatform.Settle);
+    while (ui.Invoke(() => Screen.NextStep) is { } step)
+    {
+        ui.Invoke(() => { step(); return true; });
+        ui.WaitUntilSettled(PhonePlatform.Settle);
+    }
     Console.WriteLine(ui.Invoke(Screen.Show));
 }

@@ -16,7 +16,7 @@ public static partial class Screen
     static readonly ConditionalWeakTable<ItemsView, List<(object Item, View Row)>> rows = new();
 
     public const string Help =
-        "Commands: tap <text> | type <field> <text> | pick <option> | tab <name> | swipe [back] | back | screen | quit\n" +
+        "Commands: tap <text> | type <field> <text> | pick <option> | tab <name> | swipe [back|down] | drag <text> to <text> | back | screen | quit\n" +
         "  <field> is a field's placeholder, title or label, or its number; <text> may be part of what is shown.";
 
     /// <summary>The screen as text.</summary>
@@ -65,8 +65,12 @@ public static partial class Screen
                 return Type(rest);
             case "tab":
                 return Tab(rest);
+            case "swipe" when rest.Equals("down", StringComparison.OrdinalIgnoreCase):
+                return PullToRefresh();
             case "swipe":
                 return Swipe(rest.Equals("back", StringComparison.OrdinalIgnoreCase) ? -1 : 1);
+            case "drag":
+                return Drag(rest);
             case "back":
                 return PhonePlatform.Back() ? null : "(the app is at its start; back would close it)";
             default:
@@ -173,6 +177,59 @@ public static partial class Screen
         carousel.Position = Math.Clamp(carousel.Position + step, 0, count - 1);
         return null;
     }
+
+    // A swipe down at the top of a page that refreshes starts its refresh.
+    static string PullToRefresh()
+    {
+        if (Descendants(PhonePlatform.TopPage).OfType<RefreshView>().FirstOrDefault(view => view.IsEnabled) is not { } refresh)
+            return "Nothing on the screen refreshes.";
+        refresh.IsRefreshing = true;
+        return null;
+    }
+
+    /// <summary>The rest of a gesture, once the app has settled after its first part.</summary>
+    public static Action NextStep { get; private set; }
+
+    // A finger held on one element (drag starts), moved over another (drag over) and, once the app has settled,
+    // let go where that one was (drop on what shows there now).
+    static string Drag(string arguments)
+    {
+        var names = arguments.Split(" to ", 2, StringSplitOptions.TrimEntries);
+        var source = names.Length == 2 ? Holder<DragGestureRecognizer>(names[0]) : null;
+        var target = names.Length == 2 ? Holder<DropGestureRecognizer>(names[1]) : null;
+        if (source == null || target == null)
+            return "drag <text> to <text>: the first must be something to drag, the second something to drop on.";
+        var data = ((DragStartingEventArgs)SendDragStarting.Invoke(source.GestureRecognizers.OfType<DragGestureRecognizer>().First(), [source, null, null])).Data;
+        target.GestureRecognizers.OfType<DropGestureRecognizer>().First().SendDragOver(new DragEventArgs(data));
+        var (layout, index) = (target.Parent as Layout, (target.Parent as Layout)?.Children.IndexOf(target) ?? -1);
+        NextStep = () =>
+        {
+            NextStep = null;
+            var under = index >= 0 && index < layout.Children.Count ? Holder<DropGestureRecognizer>((Element)layout.Children[index]) : target;
+            SendDrop.Invoke(under.GestureRecognizers.OfType<DropGestureRecognizer>().First(), [new DropEventArgs(data.View)]);
+        };
+        return null;
+    }
+
+    // The element with that gesture that holds the text, or the element itself when it has one.
+    static View Holder<T>(string text) where T : GestureRecognizer =>
+        Descendants(PhonePlatform.TopPage).OfType<Label>().Where(label => LabelText(label).Contains(text, StringComparison.CurrentCultureIgnoreCase))
+            .Select(label => Holder<T>(label)).FirstOrDefault(view => view != null);
+
+    static View Holder<T>(Element element) where T : GestureRecognizer
+    {
+        for (var current = element; current is not (null or Page); current = current.Parent)
+            if (current is View view && view.GestureRecognizers.OfType<T>().Any())
+                return view;
+        return null;
+    }
+
+    static IEnumerable<Element> Descendants(Element element) =>
+        element == null || element is VisualElement { IsVisible: false } ? []
+            : ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(child => Descendants(child).Prepend(child));
+
+    static readonly MethodInfo SendDragStarting = typeof(DragGestureRecognizer).GetMethod("SendDragStarting", BindingFlags.Instance | BindingFlags.NonPublic)!;
+    static readonly MethodInfo SendDrop = typeof(DropGestureRecognizer).GetMethod("SendDrop", BindingFlags.Instance | BindingFlags.NonPublic)!;
 
     static string Tab(string name)
     {

@@ -22,7 +22,8 @@ public class SKCanvasView : View
 
     public void InvalidateSurface()
     {
-        var width = Width > 0 ? Width : WidthRequest;
+        // Without a layout pass (the phone lays nothing out) a view is as wide as the screen.
+        var width = Width > 0 ? Width : WidthRequest > 0 ? WidthRequest : DeviceDisplay.MainDisplayInfo.Width / Math.Max(DeviceDisplay.MainDisplayInfo.Density, 1);
         var height = Height > 0 ? Height : HeightRequest;
         if (painting || width <= 0 || height <= 0)
             return;

@@ -279,17 +279,17 @@ public class BackendTests(BackendFixture backend)
         var villa = await VillaAsync();
         var insights = backend.Get<ISmartInsightsService>();
         var profile = await insights.GetHomeProfileAsync(villa.Services);
-        Assert.Equal("house", profile.Properties.Single(x => x.Key == "housingType").ValueString);
+        Assert.Equal("house", profile.Properties.Single(x => x.Key == "house_type").ValueString);
         Assert.Equal(73, await insights.CompletionHomeProfileAsync(villa.Services)); // 8 of 11 answered
 
         profile.Extras.Single(x => x.Key == "sauna").ValueString = "yes";
         await insights.UpdateHomeProfileAsync(villa.Services, profile);
         var lastMonth = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1);
-        var categories = await insights.GetEnergyCategoriesAsync(villa.Services, lastMonth, lastMonth.AddMonths(1).AddDays(-1));
-        var compare = await insights.GetCompareForecastSimilarHomeAsync(villa.Services, lastMonth, lastMonth.AddMonths(1).AddDays(-1));
+        var categories = await insights.GetEnergyCategoriesAsync(villa.Services, lastMonth, lastMonth.AddMonths(1));
+        var compare = await insights.GetCompareForecastSimilarHomeAsync(villa.Services, lastMonth, lastMonth.AddMonths(1));
 
         double[] dailyKwh = [48, 45, 38, 30, 22, 18, 17, 18, 23, 30, 38, 46];
-        Assert.Contains("Bastu", categories.Select(x => x.Category));
+        Assert.Contains("other", categories.Select(x => x.Category));
         Assert.Equal(100, categories.Sum(x => x.Percentage), 0);
         Assert.Equal(dailyKwh[lastMonth.Month - 1] * DateTime.DaysInMonth(lastMonth.Year, lastMonth.Month), categories.Sum(x => x.Value), 0);
         Assert.Equal(compare.CurrentMonth.Current.Value.Value * 0.92, compare.CurrentMonth.SimilarHomes.Value.Value, 1);

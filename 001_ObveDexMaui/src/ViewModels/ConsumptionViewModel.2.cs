@@ -1729,6 +1729,20 @@ namespace ObveDex.Maui.ViewModels
                         fromDate,
                         toDate),
                     showConnectionAlert, false);
+
+                // As the home screen's hour-price widget: the share saved with hour price, green when positive.
+                ShowHourCompareLabel = consumptionAndPrice?.IsSatisfied == true && consumptionAndPrice.Compare.HasValue;
+                ShowCompareEmptyState = !ShowHourCompareLabel;
+                if (ShowHourCompareLabel)
+                {
+                    CompareHour = consumptionAndPrice.Compare.Value;
+                    CompareHourPiggyColor = CompareHour > 0 ? Application.Current.WidgetGreenColor() : Application.Current.PrimaryColor();
+                }
+                else
+                {
+                    CompareEmptyStateHeaderText = "Inväntar data för jämförelse.";
+                    CompareEmptyStateLabelText = "Jämförelsen visas när det finns timmätt förbrukning för perioden.";
+                }
             }
 
             catch (RequestException rex) when (rex.ErrorCode == ErrorCodeType.CommunicationError)

@@ -3038,10 +3038,10 @@ namespace ObveDex.Maui.ViewModels
             var keptPeriodType = SelectedPeriod?.PeriodType;
 
             loadingPeriods = true;
-            var hourPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Hour, PeriodType = PeriodType.Hour };
-            var dayPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Day, PeriodType = PeriodType.Day };
-            var monthPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Month, PeriodType = PeriodType.Month };
-            var yearPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Year, PeriodType = PeriodType.Year };
+            var hourPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Hour, PeriodType = PeriodType.Hour, IsVisible = true };
+            var dayPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Day, PeriodType = PeriodType.Day, IsVisible = true };
+            var monthPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Month, PeriodType = PeriodType.Month, IsVisible = true };
+            var yearPeriod = new PeriodItemViewModel { PeriodName = Resources.Strings.Gen_Year, PeriodType = PeriodType.Year, IsVisible = true };
 
             if (SelectedSubscription.ShowHour)
                 Periods = new ObservableRangeCollection<PeriodItemViewModel> { hourPeriod, dayPeriod, monthPeriod, yearPeriod };

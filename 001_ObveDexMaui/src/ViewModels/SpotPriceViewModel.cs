@@ -584,6 +584,7 @@ namespace ObveDex.Maui.ViewModels
 
             SelectedSpotDay = selectedItem;
             SelectedSpotDay.IsSelected = true;
+            ShowEmptyState = false;
 
             if (SelectedSpotDay.SpotDayType == SpotDayType.Yesterday)
             {

@@ -68,9 +68,10 @@ public class DatabaseRepository
         return connection.InsertOrReplaceAsync(item);
     }
 
+    /// <summary>Updates the item's row in T's table, also when the item is of a type derived from T.</summary>
     public Task UpdateAsync<T>(T item)
     {
-        return connection.UpdateAsync(item);
+        return connection.UpdateAsync(item, typeof(T));
     }
 
     public async Task InsertOrReplaceWithChildrenAsync<T>(T item)
