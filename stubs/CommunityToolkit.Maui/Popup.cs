@@ -1,36 +1,42 @@
-// Stands in for CommunityToolkit.Maui's Popup and its page extensions: a popup shows as a modal page until Close(result).
-using System.Reflection;
-
+// Stands in for CommunityToolkit.Maui's Popup and its page extensions: a popup shows above the app's pages until
+// Close(result), in a page of its own that the phone shows on top; like the toolkit's platform dialog, it leaves the
+// page below shown (no navigation, no Disappearing or Appearing).
 namespace CommunityToolkit.Maui.Views;
 
 public class Popup : ContentView
 {
-    INavigation navigation;
+    static readonly List<Page> shown = [];
     ContentPage host;
     TaskCompletionSource<object> closed;
 
     public Size Size { get; set; }
 
-    Window window;
-
-    internal async Task<object> ShowAsync(Page page)
+    /// <summary>The pages of the popups now shown, the latest last.</summary>
+    public static IReadOnlyList<Page> Shown
     {
-        window = page.Window;
-        navigation = window?.Navigation ?? page.Navigation;
+        get
+        {
+            lock (shown)
+                return shown.ToList();
+        }
+    }
+
+    internal Task<object> ShowAsync(Page page)
+    {
         closed = new TaskCompletionSource<object>();
-        var result = closed.Task;
         if (!Size.IsZero)
         {
             WidthRequest = Size.Width;
             HeightRequest = Size.Height;
         }
 
-        host = new PopupPage(this);
-        await Quietly(window, "IsPushingModalStack", () => navigation.PushModalAsync(host, false));
-        return await result;
+        host = new PopupPage(this) { Parent = (Element)page.Window ?? page };
+        lock (shown)
+            shown.Add(host);
+        return closed.Task;
     }
 
-    public async void Close(object result = null)
+    public void Close(object result = null)
     {
         var page = host;
         var done = closed;
@@ -39,36 +45,13 @@ public class Popup : ContentView
         if (page == null)
             return;
 
-        try
-        {
-            if (navigation.ModalStack.LastOrDefault() == page)
-                await Quietly(window, "IsPoppingModalStack", () => navigation.PopModalAsync(false));
-        }
-        finally
-        {
-            page.Content = null;
-            done.TrySetResult(result);
-        }
+        lock (shown)
+            shown.Remove(page);
+        page.Content = null;
+        done.TrySetResult(result);
     }
 
-    // On a device a popup is a dialog over its page, which neither disappears nor appears again: the popup's page
-    // goes on the window's modal stack as the Shell pushes and pops its own modals, without the page's lifecycle.
-    static async Task Quietly(Window window, string flag, Func<Task> change)
-    {
-        var section = (window?.Page as Shell)?.CurrentItem?.CurrentItem;
-        var property = section == null ? null : typeof(ShellSection).GetProperty(flag, BindingFlags.Instance | BindingFlags.NonPublic);
-        property?.SetValue(section, true);
-        try
-        {
-            await change();
-        }
-        finally
-        {
-            property?.SetValue(section, false);
-        }
-    }
-
-    // The modal page that hosts a shown popup; the back button dismisses it without a result.
+    // The page that holds a shown popup; the back button dismisses it without a result.
     class PopupPage : ContentPage
     {
         readonly Popup popup;

@@ -16,8 +16,9 @@ public static partial class Screen
     static readonly ConditionalWeakTable<ItemsView, List<(object Item, View Row)>> rows = new();
 
     public const string Help =
-        "Commands: tap <text> | type <field> <text> | pick <option> | tab <name> | swipe [back|down] | drag <text> to <text> | back | screen | quit\n" +
-        "  <field> is a field's placeholder, title or label, or its number; <text> may be part of what is shown.";
+        "Commands: tap <text> [#n] | type <field> <text> | pick <option> | tab <name> | swipe [back|down] | drag <text> to <text> | back | screen | quit\n" +
+        "  <field> is a field's placeholder, title or label, or its number; <text> may be part of what is shown;\n" +
+        "  #n taps the n-th of several that read the same; swipe down pulls a list to refresh it.";
 
     /// <summary>The screen as text.</summary>
     public static string Show()
@@ -65,10 +66,8 @@ public static partial class Screen
                 return Type(rest);
             case "tab":
                 return Tab(rest);
-            case "swipe" when rest.Equals("down", StringComparison.OrdinalIgnoreCase):
-                return PullToRefresh();
             case "swipe":
-                return Swipe(rest.Equals("back", StringComparison.OrdinalIgnoreCase) ? -1 : 1);
+                return rest.Equals("down", StringComparison.OrdinalIgnoreCase) ? Pull() : Swipe(rest.Equals("back", StringComparison.OrdinalIgnoreCase) ? -1 : 1);
             case "drag":
                 return Drag(rest);
             case "back":
@@ -101,7 +100,10 @@ public static partial class Screen
             }
         }
 
-        var target = Best(lines.Where(line => line.Tap != null), line => line.Name, text);
+        var nth = Regex.Match(text, @"^(.*\S)\s+#(\d+)$");
+        var target = nth.Success
+            ? Matches(lines.Where(line => line.Tap != null), line => line.Name, text = nth.Groups[1].Value).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1)
+            : Best(lines.Where(line => line.Tap != null), line => line.Name, text);
         if (target == null)
             return Best(lines, line => line.Name, text) == null ? $"Nothing on the screen reads \"{text}\"." : $"\"{text}\" does nothing when tapped.";
         target.Tap();
@@ -178,10 +180,11 @@ public static partial class Screen
         return null;
     }
 
-    // A swipe down at the top of a page that refreshes starts its refresh.
-    static string PullToRefresh()
+    // A finger pulling the page down starts its refresh view's refresh, as the platform does.
+    static string Pull()
     {
-        if (Descendants(PhonePlatform.TopPage).OfType<RefreshView>().FirstOrDefault(view => view.IsEnabled) is not { } refresh)
+        var refresh = Descendants(PhonePlatform.TopPage).OfType<RefreshView>().FirstOrDefault(view => view.IsVisible && view.IsEnabled);
+        if (refresh == null)
             return "Nothing on the screen refreshes.";
         refresh.IsRefreshing = true;
         return null;
@@ -213,7 +216,7 @@ public static partial class Screen
 
     // The element with that gesture that holds the text, or the element itself when it has one.
     static View Holder<T>(string text) where T : GestureRecognizer =>
-        Descendants(PhonePlatform.TopPage).OfType<Label>().Where(label => LabelText(label).Contains(text, StringComparison.CurrentCultureIgnoreCase))
+        Descendants(PhonePlatform.TopPage).OfType<Label>().Where(label => label.IsVisible && LabelText(label).Contains(text, StringComparison.CurrentCultureIgnoreCase))
             .Select(label => Holder<T>(label)).FirstOrDefault(view => view != null);
 
     static View Holder<T>(Element element) where T : GestureRecognizer
@@ -225,8 +228,7 @@ public static partial class Screen
     }
 
     static IEnumerable<Element> Descendants(Element element) =>
-        element == null || element is VisualElement { IsVisible: false } ? []
-            : ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(child => Descendants(child).Prepend(child));
+        element == null ? [] : ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(child => Descendants(child).Prepend(child));
 
     static readonly MethodInfo SendDragStarting = typeof(DragGestureRecognizer).GetMethod("SendDragStarting", BindingFlags.Instance | BindingFlags.NonPublic)!;
     static readonly MethodInfo SendDrop = typeof(DropGestureRecognizer).GetMethod("SendDrop", BindingFlags.Instance | BindingFlags.NonPublic)!;
@@ -246,11 +248,14 @@ public static partial class Screen
     static string Describe(Page page) => string.IsNullOrWhiteSpace(page.Title) ? page.GetType().Name : $"{page.GetType().Name}: {page.Title}";
 
     // The one whose name is the text, else the first whose name holds it.
-    static T Best<T>(IEnumerable<T> items, Func<T, string> name, string text) where T : class
+    static T Best<T>(IEnumerable<T> items, Func<T, string> name, string text) where T : class => Matches(items, name, text).FirstOrDefault();
+
+    // Those whose name is the text, else those whose name holds it, in the order shown.
+    static List<T> Matches<T>(IEnumerable<T> items, Func<T, string> name, string text) where T : class
     {
         var list = items.Where(item => !string.IsNullOrWhiteSpace(name(item))).ToList();
-        return list.FirstOrDefault(item => string.Equals(name(item).Trim(), text, StringComparison.CurrentCultureIgnoreCase))
-            ?? list.FirstOrDefault(item => name(item).Contains(text, StringComparison.CurrentCultureIgnoreCase));
+        var exact = list.Where(item => string.Equals(name(item).Trim(), text, StringComparison.CurrentCultureIgnoreCase)).ToList();
+        return exact.Count > 0 ? exact : list.Where(item => name(item).Contains(text, StringComparison.CurrentCultureIgnoreCase)).ToList();
     }
 
     /// <summary>One line of the screen: what it reads, and what touching or typing into it reaches.</summary>
@@ -266,7 +271,7 @@ public static partial class Screen
 
     static void Walk(Element element, List<Line> lines, string indent)
     {
-        if (element is VisualElement { IsVisible: false })
+        if (element is VisualElement { IsVisible: false } or VisualElement { Opacity: <= 0 })
             return;
         switch (element)
         {

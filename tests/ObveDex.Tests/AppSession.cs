@@ -49,8 +49,7 @@ public static class AppSession
     /// <summary>The buttons of the popup once it opens.</summary>
     public static async Task<StandardPopupViewModel> PopupAsync()
     {
-        var stack = AppPlatformSetup.MainPage.Window.Navigation.ModalStack;
-        await Until(() => stack.LastOrDefault() is ContentPage { Content: StandardPopup });
-        return (StandardPopupViewModel)((ContentPage)stack.Last()).Content.BindingContext;
+        await Until(() => CommunityToolkit.Maui.Views.Popup.Shown.LastOrDefault() is ContentPage { Content: StandardPopup });
+        return (StandardPopupViewModel)((ContentPage)CommunityToolkit.Maui.Views.Popup.Shown.Last()).Content.BindingContext;
     }
 }
