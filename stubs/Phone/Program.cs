@@ -20,5 +20,10 @@ while (Console.ReadLine() is { } command && command.Trim() != "quit")
     if (answer != null)
         Console.WriteLine(answer);
     ui.WaitUntilSettled(PhonePlatform.Settle, () => PhonePlatform.Dialogs.Count > 0 || CommunityToolkit.Maui.Views.Popup.Shown.Count > 0);
+    while (ui.Invoke(() => Screen.NextStep) is { } step)
+    {
+        ui.Invoke(() => { step(); return true; });
+        ui.WaitUntilSettled(PhonePlatform.Settle, () => PhonePlatform.Dialogs.Count > 0 || CommunityToolkit.Maui.Views.Popup.Shown.Count > 0);
+    }
     Console.WriteLine(ui.Invoke(Screen.Show));
 }

@@ -16,7 +16,7 @@ public static partial class Screen
     static readonly ConditionalWeakTable<ItemsView, List<(object Item, View Row)>> rows = new();
 
     public const string Help =
-        "Commands: tap <text> [#n] | type <field> <text> | pick <option> | tab <name> | swipe [back|down] | back | resume | screen | quit\n" +
+        "Commands: tap <text> [#n] | type <field> <text> | pick <option> | tab <name> | swipe [back|down] | drag <text> to <text> | back | resume | screen | quit\n" +
         "  <field> is a field's placeholder, title or label, or its number; <text> may be part of what is shown;\n" +
         "  #n taps the n-th of several that read the same; swipe down pulls a list to refresh it.";
 
@@ -68,6 +68,8 @@ public static partial class Screen
                 return Tab(rest);
             case "swipe":
                 return rest.Equals("down", StringComparison.OrdinalIgnoreCase) ? Pull() : Swipe(rest.Equals("back", StringComparison.OrdinalIgnoreCase) ? -1 : 1);
+            case "drag":
+                return Drag(rest);
             case "back":
                 return PhonePlatform.Back() ? null : "(the app is at its start; back would close it)";
             case "resume":
@@ -191,8 +193,48 @@ public static partial class Screen
         return null;
     }
 
+    /// <summary>The rest of a gesture, once the app has settled after its first part.</summary>
+    public static Action NextStep { get; private set; }
+
+    // A finger held on one element (drag starts), moved over another (drag over) and, once the app has settled,
+    // let go where that one was (drop on what shows there now).
+    static string Drag(string arguments)
+    {
+        var names = arguments.Split(" to ", 2, StringSplitOptions.TrimEntries);
+        var source = names.Length == 2 ? Holder<DragGestureRecognizer>(names[0]) : null;
+        var target = names.Length == 2 ? Holder<DropGestureRecognizer>(names[1]) : null;
+        if (source == null || target == null)
+            return "drag <text> to <text>: the first must be something to drag, the second something to drop on.";
+        var data = ((DragStartingEventArgs)SendDragStarting.Invoke(source.GestureRecognizers.OfType<DragGestureRecognizer>().First(), [source, null, null])).Data;
+        target.GestureRecognizers.OfType<DropGestureRecognizer>().First().SendDragOver(new DragEventArgs(data));
+        var (layout, index) = (target.Parent as Layout, (target.Parent as Layout)?.Children.IndexOf(target) ?? -1);
+        NextStep = () =>
+        {
+            NextStep = null;
+            var under = index >= 0 && index < layout.Children.Count ? Holder<DropGestureRecognizer>((Element)layout.Children[index]) : target;
+            SendDrop.Invoke(under.GestureRecognizers.OfType<DropGestureRecognizer>().First(), [new DropEventArgs(data.View)]);
+        };
+        return null;
+    }
+
+    // The element with that gesture that holds the text, or the element itself when it has one.
+    static View Holder<T>(string text) where T : GestureRecognizer =>
+        Descendants(PhonePlatform.TopPage).OfType<Label>().Where(label => label.IsVisible && LabelText(label).Contains(text, StringComparison.CurrentCultureIgnoreCase))
+            .Select(label => Holder<T>(label)).FirstOrDefault(view => view != null);
+
+    static View Holder<T>(Element element) where T : GestureRecognizer
+    {
+        for (var current = element; current is not (null or Page); current = current.Parent)
+            if (current is View view && view.GestureRecognizers.OfType<T>().Any())
+                return view;
+        return null;
+    }
+
     static IEnumerable<Element> Descendants(Element element) =>
         element == null ? [] : ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(child => Descendants(child).Prepend(child));
+
+    static readonly MethodInfo SendDragStarting = typeof(DragGestureRecognizer).GetMethod("SendDragStarting", BindingFlags.Instance | BindingFlags.NonPublic)!;
+    static readonly MethodInfo SendDrop = typeof(DropGestureRecognizer).GetMethod("SendDrop", BindingFlags.Instance | BindingFlags.NonPublic)!;
 
     static string Tab(string name)
     {
