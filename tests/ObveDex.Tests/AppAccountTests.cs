@@ -9,12 +9,14 @@ namespace ObveDex.Tests;
 
 /// <summary>The account tab: its links out of the app, and logging out.</summary>
 [Collection("Backend")]
-public class AppAccountTests
+public class AppAccountTests : IDisposable
 {
     public AppAccountTests(BackendFixture backend) => AppJobs.Start();
 
+    public void Dispose() => AppJobs.Settle();
+
     [Fact]
-    public async Task The_account_links_open_their_pages_in_the_browser()
+    public void The_account_links_open_their_pages_in_the_browser()
     {
         var settings = AppJobs.Get<SettingsViewModel>();
         var links = new[]
@@ -23,15 +25,14 @@ public class AppAccountTests
             settings.OpenInstagramCommand, settings.OpenTwitterCommand, settings.OpenLinkedInCommand, settings.OpenYoutubeCommand,
             settings.ReadTermsCommand, settings.ReadPrivacyPolicyCommand, settings.AccessibilityCommand
         };
+        string printed;
 
-        var printed = await AppJobs.Printed(async () =>
+        using (var printing = new AppJobs.Printing())
         {
             foreach (var link in links)
-            {
                 link.Execute(null);
-                await Task.Delay(20);
-            }
-        });
+            printed = printing.Text;
+        }
 
         var opened = printed.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(line => line.Trim()).ToList();
         Assert.Equal(links.Length, opened.Count);

@@ -10,9 +10,11 @@ namespace ObveDex.Tests;
 
 /// <summary>Choosing the facility: from the list after login and from the header picker on the tabs.</summary>
 [Collection("Backend")]
-public class AppFacilityTests
+public class AppFacilityTests : IDisposable
 {
     public AppFacilityTests(BackendFixture backend) => AppJobs.Start();
+
+    public void Dispose() => AppJobs.Settle();
 
     [Fact]
     public async Task A_facility_picked_in_the_header_is_current_and_shown_in_the_header()

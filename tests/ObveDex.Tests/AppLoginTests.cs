@@ -14,9 +14,11 @@ namespace ObveDex.Tests;
 /// <summary>Logging in from the login screen (password, BankID on this phone or on another device) and the next start,
 /// through the app's own view models and services against the backend stand-in.</summary>
 [Collection("Backend")]
-public class AppLoginTests
+public class AppLoginTests : IDisposable
 {
     public AppLoginTests(BackendFixture backend) => AppJobs.Start();
+
+    public void Dispose() => AppJobs.Settle();
 
     [Theory]
     [InlineData("anna.lindqvist", "Sommar2024", "//Login/LoginPage/Subscriptions", null)] // several facilities: choose one
@@ -43,20 +45,17 @@ public class AppLoginTests
     public async Task BankID_on_this_phone_opens_the_BankID_app_and_logs_in_as_the_chosen_user_after_a_cancelled_try()
     {
         using var shell = new AppTestShell();
+        using var printing = new AppJobs.Printing();
         var login = AppJobs.Get<LoginViewModel>();
         login.LoginBankIdCommand.Execute(null);
-        await AppJobs.Until(() => login.IsBankIdBusy);
+        await AppJobs.Until(() => printing.Text.Contains("[launcher]")); // waiting for the BankID app
         login.CancelBankIdCommand.Execute(null);
         await AppJobs.Until(() => login.IsVersionVisible && !login.IsBankIdBusy);
 
-        PhonePlatform.Dialog users = null;
-        var printed = await AppJobs.Printed(async () =>
-        {
-            login.LoginBankIdCommand.Execute(null);
-            users = await AppJobs.Sheet();
-        });
+        login.LoginBankIdCommand.Execute(null);
+        var users = await AppJobs.Sheet();
 
-        Assert.StartsWith("[launcher] opens https://app.bankid.com/?autostarttoken=", printed);
+        Assert.Equal(2, printing.Text.Split("[launcher] opens https://app.bankid.com/?autostarttoken=").Length - 1);
         Assert.Equal(3, users.Buttons.Count);
         Assert.Equal("//Login/LoginPage/Subscriptions", await shell.LocationAfter(() => users.Press(users.Buttons.First(button => button.StartsWith("Anna Lindqvist")))));
     }
@@ -119,15 +118,13 @@ public class AppLoginTests
     }
 
     [Fact]
-    public async Task The_forgotten_password_link_opens_in_the_browser()
+    public void The_forgotten_password_link_opens_in_the_browser()
     {
-        var printed = await AppJobs.Printed(() =>
-        {
-            AppJobs.Get<LoginViewModel>().ForgotPasswordCommand.Execute(null);
-            return Task.CompletedTask;
-        });
+        using var printing = new AppJobs.Printing();
 
-        Assert.Equal("[browser] opens https://minasidor.example/login?forgotPassword=1&appversion=1", printed.Trim());
+        AppJobs.Get<LoginViewModel>().ForgotPasswordCommand.Execute(null);
+
+        Assert.Equal("[browser] opens https://minasidor.example/login?forgotPassword=1&appversion=1", printing.Text.Trim());
     }
 }
 
@@ -137,9 +134,20 @@ static class AppJobs
     /// <summary>Each test starts with no alert open, and with no view model of an earlier test following the facility.</summary>
     public static void Start()
     {
+        Settle();
         AppPlatformSetup.CloseAlerts();
         typeof(SubscriptionService).GetField(nameof(SubscriptionService.CurrentSubscriptionChanged), BindingFlags.NonPublic | BindingFlags.Instance)!
             .SetValue(Get<ISubscriptionService>(), null);
+    }
+
+    /// <summary>Shown again after a test's shell, the app's shell makes its login page anew, which logs in with what is
+    /// stored and goes on from there: waits until it is done.</summary>
+    public static void Settle()
+    {
+        var shell = (Shell)AppPlatformSetup.MainPage;
+        var login = (((IShellContentController)shell.Items[0].Items[0].Items[0]).Page as LoginPage)?.BindingContext as LoginViewModel;
+        for (var waited = 0; waited < 10000 && login?.IsBusy == true; waited += 50)
+            Thread.Sleep(50);
     }
 
     public static T Get<T>()
@@ -162,14 +170,16 @@ static class AppJobs
         return PhonePlatform.Dialogs.Last(dialog => dialog.Message == null);
     }
 
-    /// <summary>What the phone prints (the addresses its launcher and browser open) while the action runs.</summary>
-    public static async Task<string> Printed(Func<Task> action)
+    /// <summary>What the phone prints (the addresses its launcher and browser open) until disposed.</summary>
+    public sealed class Printing : IDisposable
     {
-        var console = Console.Out;
-        var printed = new StringWriter();
-        Console.SetOut(printed);
-        try { await action(); }
-        finally { Console.SetOut(console); }
-        return printed.ToString();
+        private readonly TextWriter console = Console.Out;
+        private readonly StringWriter printed = new();
+
+        public Printing() => Console.SetOut(printed);
+
+        public string Text => printed.ToString();
+
+        public void Dispose() => Console.SetOut(console);
     }
 }

@@ -4,9 +4,11 @@ namespace ObveDex.Tests;
 
 /// <summary>The server-disturbance banner and the page of messages it opens, from the backend stand-in.</summary>
 [Collection("Backend")]
-public class AppServerDisturbancesTests
+public class AppServerDisturbancesTests : IDisposable
 {
     public AppServerDisturbancesTests(BackendFixture backend) => AppJobs.Start();
+
+    public void Dispose() => AppJobs.Settle();
 
     [Fact]
     public async Task The_banner_names_the_first_message_and_its_page_lists_the_current_ones()
