@@ -3,15 +3,13 @@ using Firebase.Messaging;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models;
 using ObveDex.Core.Models.AppItems;
-using ObveDex.Core.Models.Enums;
+using DeviceType = ObveDex.Core.Models.Enums.DeviceType;
 using ObveDex.Maui.Helpers;
 using static Android.OS.Bundle;
 using Application = Android.App.Application;
 using AndroidX.Core.App;
 using ObveDex.Core;
-using ObveDex.Core.Data;
 using System.Text.Json;
-using ObveDex.Core.Extensions;
 
 namespace ObveDex.Maui;
 
@@ -63,12 +61,12 @@ public class AppFirebaseMessagingService_Droid : FirebaseMessagingService
 
                 if (pushMessage is not null)
                 {
-                    if ((pushMessage.MessageType.Equals(PushMessageType.OperatingInfoMessage.ToString()) && settings?.IsOperatingInfoOn != false))
+                    if ((pushMessage.MessageType.Equals(PushMessageType.Driftmeddelanden.ToString()) && settings?.IsOperatingInfoOn != false))
                     {
                         // Only send notification when the user has not selected the block setting
                         SendNotification(pushMessage);
                     }
-                    else if ((pushMessage.MessageType.Equals(PushMessageType.MonitorMessage.ToString()) && settings?.IsMonitorOn != false))
+                    else if ((pushMessage.MessageType.Equals(PushMessageType.Bevakning.ToString()) && settings?.IsMonitorOn != false))
                     {
                         // Only send notification when the user has not selected the block setting
                         SendNotification(pushMessage);

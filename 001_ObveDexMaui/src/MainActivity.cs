@@ -15,9 +15,7 @@ using ObveDex.Core;
 using ObveDex.Core.Interfaces;
 using ObveDex.Core.Models;
 using ObveDex.Core.Services;
-using ObveDex.Core.StateMachines;
 using ObveDex.Maui.Helpers;
-using ObveDex.Maui.Interfaces;
 using ObveDex.Maui.ViewModels;
 using System.Globalization;
 using System.Xml.XPath;
@@ -37,7 +35,6 @@ using Google.Android.Material.Navigation;
 using App = Android.App.Application;
 using System.Text;
 using CommunityToolkit.Maui.Extensions;
-using ObveDex.Core.Extensions;
 
 namespace ObveDex.Maui;
 
@@ -136,11 +133,11 @@ public class MainActivity : MauiAppCompatActivity
             Preferences.Set("messageType", messageType);
             Preferences.Set("notificationTapped", true);
 
-            if (messageType.Equals(PushMessageType.OperatingInfoMessage.ToString()))
+            if (messageType.Equals(PushMessageType.Driftmeddelanden.ToString()))
             {
                 WeakReferenceMessenger.Default.Send(new OperatingInfoNotificationMessage(messageId));
             }
-            else if (messageType.Equals(PushMessageType.MonitorMessage.ToString()))
+            else if (messageType.Equals(PushMessageType.Bevakning.ToString()))
             {
                 WeakReferenceMessenger.Default.Send(new MonitorNotificationMessage(messageId));
             }

@@ -59,7 +59,7 @@ public static class Documents
             var description = string.Join("<br>", status, $"Start: {Date(o["Start"]):yyyy-MM-dd HH:mm}",
                 $"{(finished ? "Slut" : "Beräknat slut")}: {Date(o["End"]):yyyy-MM-dd HH:mm}", $"Berörda kunder: {Num(o["AffectedCustomers"])}", Str(o["Comments"]));
             return new XElement(ns + "Placemark",
-                new XElement(ns + "name", $"{Str(o["Title"])} {Num(o["AffectedCustomers"])}"),
+                new XElement(ns + "name", $"{Str(o["Title"])}: {Num(o["AffectedCustomers"])}"),
                 new XElement(ns + "description", description),
                 points.Count == 1
                     ? new XElement(ns + "Point", new XElement(ns + "coordinates", Coordinates(points[0])))

@@ -703,7 +703,7 @@ app.MapGet("/operatinginfo", () =>
     {
         Id = (int)Num(o["Id"]), Title = Str(o["Title"]), Comments = Str(o["Comments"]),
         Created = Date(o["Created"]).ToUniversalTime(), DisturbanceStart = Date(o["Start"]).ToUniversalTime(), DisturbanceEnd = Date(o["End"]).ToUniversalTime(),
-        DisturbanceFinished = Date(o["End"]) <= Now ? $"{Date(o["End"]):yyyy-MM-dd HH:mm}" : null
+        DisturbanceFinished = $"{Date(o["End"]):yyyy-MM-dd} klockan {Date(o["End"]):HH:mm}"
     }).ToList(), json);
 });
 app.MapGet("/setting/operatinginfo", () => Results.Json(data["OperatingInfoSetting"], json));

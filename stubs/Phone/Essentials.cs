@@ -5,6 +5,8 @@
 using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 using System.Text.Json;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
@@ -30,7 +32,7 @@ static class Essentials
         Set(typeof(PhoneDialer), "SetDefault", new PrintingDialer());
         Set(typeof(HapticFeedback), "SetDefault", new SilentHapticFeedback());
         Set(typeof(Geolocation), "SetDefault", new PhoneGeolocation());
-        Set(typeof(MediaPicker), "SetDefault", new NoCameraMediaPicker());
+        Set(typeof(MediaPicker), "SetDefault", new NoCameraMediaPicker(Path.Combine(dataFolder, "Pictures")));
         Set(typeof(DeviceDisplay), "SetCurrent", new PhoneDisplay());
         Set(typeof(DeviceInfo), "SetCurrent", new PhoneDeviceInfo());
         Set(typeof(AppInfo), "SetCurrent", new PhoneAppInfo());
@@ -38,6 +40,30 @@ static class Essentials
 
     static void Set(Type essential, string setter, object implementation) =>
         essential.GetMethod(setter, BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, [implementation]);
+
+    // A file the phone hands to the app. Essentials' portable build leaves opening it to the platform (an internal
+    // virtual method), so the phone makes, at run time, a FileResult whose platform part reads the file.
+    static readonly Type PhoneFile = MakePhoneFile();
+
+    static Type MakePhoneFile()
+    {
+        var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PhoneFiles"), AssemblyBuilderAccess.Run);
+        assembly.SetCustomAttribute(new CustomAttributeBuilder(typeof(IgnoresAccessChecksToAttribute).GetConstructor([typeof(string)])!, [typeof(FileBase).Assembly.GetName().Name]));
+        var type = assembly.DefineDynamicModule("PhoneFiles").DefineType("PhoneFile", TypeAttributes.Public, typeof(FileResult));
+        var constructor = type.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, [typeof(string)]).GetILGenerator();
+        constructor.Emit(OpCodes.Ldarg_0);
+        constructor.Emit(OpCodes.Ldarg_1);
+        constructor.Emit(OpCodes.Call, typeof(FileResult).GetConstructor([typeof(string)])!);
+        constructor.Emit(OpCodes.Ret);
+        var open = typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        var read = type.DefineMethod(open.Name, MethodAttributes.Assembly | MethodAttributes.Virtual | MethodAttributes.HideBySig, open.ReturnType, []).GetILGenerator();
+        read.Emit(OpCodes.Ldarg_0);
+        read.Emit(OpCodes.Call, typeof(FileBase).GetProperty(nameof(FileBase.FullPath))!.GetMethod!);
+        read.Emit(OpCodes.Call, typeof(File).GetMethod(nameof(File.OpenRead))!);
+        read.Emit(OpCodes.Call, typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(typeof(Stream)));
+        read.Emit(OpCodes.Ret);
+        return type.CreateType();
+    }
 
     // A JSON file of string values, rewritten on every change.
     class FileStore(string file)
@@ -212,12 +238,18 @@ static class Essentials
         public event EventHandler<GeolocationListeningFailedEventArgs> ListeningFailed { add { } remove { } }
     }
 
-    // The phone has no camera, and picking a photo finds none (as when the person cancels).
-    class NoCameraMediaPicker : IMediaPicker
+    // The phone has no camera; its gallery holds one photo (a small blank picture), which picking a photo hands over.
+    class NoCameraMediaPicker(string gallery) : IMediaPicker
     {
         public bool IsCaptureSupported => false;
 
-        public Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+        public Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null)
+        {
+            var photo = Path.Combine(Directory.CreateDirectory(gallery).FullName, "photo.png");
+            if (!File.Exists(photo))
+                File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8/x8AAwMCAO+ip1sAAAAASUVORK5CYII="));
+            return Task.FromResult((FileResult)Activator.CreateInstance(PhoneFile, photo));
+        }
 
         public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => throw new FeatureNotSupportedException("The phone has no camera.");
 

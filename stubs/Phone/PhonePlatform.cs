@@ -85,6 +85,9 @@ public static class PhonePlatform
     /// <summary>The page that is shown beneath any open popups.</summary>
     public static Page PageUnderPopups => Window?.Page == null ? null : ModalStack().LastOrDefault(modal => !IsPopup(modal)) ?? ShownPage(Window.Page);
 
+    /// <summary>Whether the app waits for the person: an alert, action sheet or popup is open.</summary>
+    public static bool WaitsForPerson => Dialogs.Count > 0 || TopPage is { } page && IsPopup(page);
+
     /// <summary>Whether the page is the page an open popup is shown in.</summary>
     public static bool IsPopup(Page page) => page is ContentPage { Content: CommunityToolkit.Maui.Views.Popup };
 

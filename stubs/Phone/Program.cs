@@ -19,6 +19,6 @@ while (Console.ReadLine() is { } command && command.Trim() != "quit")
     var answer = ui.Invoke(() => Screen.Run(command));
     if (answer != null)
         Console.WriteLine(answer);
-    ui.WaitUntilSettled(PhonePlatform.Settle);
+    ui.WaitUntilSettled(PhonePlatform.Settle, () => PhonePlatform.WaitsForPerson);
     Console.WriteLine(ui.Invoke(Screen.Show));
 }

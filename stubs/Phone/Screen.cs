@@ -157,6 +157,14 @@ public static partial class Screen
                 else
                     refused = "Give a number.";
                 break;
+            // A finger drags the map until the given latitude and longitude are in its centre.
+            case Microsoft.Maui.Controls.Maps.Map map:
+                var degrees = value.Split([' ', ','], StringSplitOptions.RemoveEmptyEntries);
+                if (degrees.Length == 2 && double.TryParse(degrees[0], CultureInfo.InvariantCulture, out var latitude) && double.TryParse(degrees[1], CultureInfo.InvariantCulture, out var longitude))
+                    map.MoveToRegion(Microsoft.Maui.Maps.MapSpan.FromCenterAndRadius(new Location(latitude, longitude), map.VisibleRegion?.Radius ?? Microsoft.Maui.Maps.Distance.FromMeters(200)));
+                else
+                    refused = "Give the centre as latitude longitude.";
+                break;
         }
 
         ((IView)field).IsFocused = false;
@@ -218,6 +226,8 @@ public static partial class Screen
                 if (text.Length > 0)
                     lines.Add(new Line(text, text, TapFor(label), Indent: indent));
                 return;
+            case Button button when Covers(button):
+                return;
             case Button button:
                 Add(lines, indent, $"[{Name(button, button.Text)}]", Name(button, button.Text), button.IsEnabled ? () => Press(button) : null);
                 return;
@@ -244,6 +254,11 @@ public static partial class Screen
             case ItemsView items:
                 AddRows(lines, indent, items);
                 return;
+            case Microsoft.Maui.Controls.Maps.Map map:
+                AddField(lines, indent, map);
+                foreach (var pin in map.Pins)
+                    Add(lines, indent, $"(pin) {pin.Label}: {pin.Address}", $"{pin.Label}: {pin.Address}", pin.SendMarkerClick);
+                return;
             case Image or BoxView or Microsoft.Maui.Controls.Shapes.Shape or ProgressBar or IndicatorView:
                 return;
         }
@@ -269,6 +284,7 @@ public static partial class Screen
             TimePicker time => (null, time.Time?.ToString(@"hh\:mm", CultureInfo.InvariantCulture)),
             Slider slider => (null, slider.Value.ToString(CultureInfo.InvariantCulture)),
             Stepper stepper => (null, stepper.Value.ToString(CultureInfo.InvariantCulture)),
+            Microsoft.Maui.Controls.Maps.Map map => ("map", map.VisibleRegion == null ? "" : FormattableString.Invariant($"{map.VisibleRegion.Center.Latitude:0.0000} {map.VisibleRegion.Center.Longitude:0.0000}")),
             _ => (null, null)
         };
         // A field inside a control of the app's (an outlined entry) goes by the control's placeholder.
@@ -374,7 +390,8 @@ public static partial class Screen
         _ => null
     };
 
-    // What a touch on the element reaches: its own or an enclosing tap gesture, or the only switch beside it.
+    // What a touch on the element reaches: its own or an enclosing tap gesture, or the only switch beside it; else a
+    // button without text laid over it across a grid's columns.
     static Action TapFor(Element element)
     {
         for (var current = element; current is not (null or Page); current = current.Parent)
@@ -389,8 +406,17 @@ public static partial class Screen
             }
         }
 
+        for (var current = element; current is not (null or Page); current = current.Parent)
+        {
+            if (current is Grid grid && grid.Children.OfType<Button>().FirstOrDefault(cover => Covers(cover) && cover.IsVisible && cover.IsEnabled) is { } over)
+                return () => Press(over);
+        }
+
         return null;
     }
+
+    // A button without text laid across a grid's columns: touching what it covers presses it.
+    static bool Covers(Button button) => string.IsNullOrEmpty(button.Text) && button.Parent is Grid && Grid.GetColumnSpan(button) > 1;
 
     static readonly MethodInfo SendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!;
 
@@ -403,7 +429,7 @@ public static partial class Screen
     }
 
     static string Name(View view, string text) =>
-        new[] { Plain(text), SemanticProperties.GetDescription(view), view.AutomationId, (view as ImageButton)?.Source is FileImageSource file ? Path.GetFileNameWithoutExtension(file.File) : null }
+        new[] { Plain(text), SemanticProperties.GetDescription(view), SemanticProperties.GetHint(view), view.AutomationId, (view as ImageButton)?.Source is FileImageSource file ? Path.GetFileNameWithoutExtension(file.File) : null }
             .FirstOrDefault(name => !string.IsNullOrWhiteSpace(name)) ?? view.GetType().Name;
 
     static string LabelText(Label label)

@@ -107,14 +107,15 @@ public class UiThread : IDispatcher, IDispatcherProvider
         return done.Task.GetAwaiter().GetResult();
     }
 
-    /// <summary>Waits until no work is queued and no async void work is in flight for a moment, or until limit.</summary>
-    public void WaitUntilSettled(TimeSpan limit)
+    /// <summary>Waits until no work is queued and no async void work is in flight for a moment, or until limit;
+    /// work in flight counts as settled while it waits for the person (waitsForPerson).</summary>
+    public void WaitUntilSettled(TimeSpan limit, Func<bool> waitsForPerson = null)
     {
         var clock = Stopwatch.StartNew();
         var quiet = Stopwatch.StartNew();
         while (clock.Elapsed < limit && quiet.ElapsedMilliseconds < 150)
         {
-            if (Volatile.Read(ref working) > 0 || Volatile.Read(ref operations) > 0)
+            if (Volatile.Read(ref working) > 0 || Volatile.Read(ref operations) > 0 && waitsForPerson?.Invoke() != true)
                 quiet.Restart();
             Thread.Sleep(10);
         }

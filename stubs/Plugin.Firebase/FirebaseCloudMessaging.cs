@@ -1,4 +1,5 @@
-// Stands in for Plugin.Firebase's cloud messaging on a device without Google services: no token; topic subscriptions are kept in a list.
+// Stands in for Plugin.Firebase's cloud messaging on a device with Google services whose user allows notifications: it
+// issues the device one registration token and keeps the topic subscriptions in a list.
 namespace Plugin.Firebase.CloudMessaging;
 
 public interface IFirebaseCloudMessaging
@@ -20,6 +21,7 @@ public static class CrossFirebaseCloudMessaging
 public class FirebaseCloudMessagingImplementation : IFirebaseCloudMessaging
 {
     readonly List<string> subscribedTopics = new();
+    readonly Lazy<string> token = new(() => Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32)));
 
     // Set by the Android activity for the notifications it builds.
     public static string ChannelId { get; set; }
@@ -35,10 +37,9 @@ public class FirebaseCloudMessagingImplementation : IFirebaseCloudMessaging
         }
     }
 
-    public Task CheckIfValidAsync() =>
-        Task.FromException(new InvalidOperationException("Google Play services are not available on this device."));
+    public Task CheckIfValidAsync() => Task.CompletedTask;
 
-    public Task<string> GetTokenAsync() => Task.FromResult<string>(null);
+    public Task<string> GetTokenAsync() => Task.FromResult(token.Value);
 
     public Task SubscribeToTopicAsync(string topic)
     {

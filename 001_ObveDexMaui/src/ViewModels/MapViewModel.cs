@@ -130,7 +130,7 @@ public class MapViewModel : BaseViewModel
                 }
                 else
                 {
-                    if (Microsoft.Maui.Controls.Application.Current!.MainPage is NavigationPage navigationPage)
+                    if (Microsoft.Maui.Controls.Application.Current!.MainPage is Shell navigationPage)
                     {
                         if (navigationPage.CurrentPage is MapPage)
                         {
@@ -377,7 +377,12 @@ public class MapViewModel : BaseViewModel
 
             foreach (CustomPin customPin in pins)
             {
+#if ANDROID
                 if (!customPin.HasClickedEvent && DeviceInfo.Platform == DevicePlatform.iOS)
+#else
+                // Android's map handler shows the pin's info window; elsewhere the page's info box does.
+                if (!customPin.HasClickedEvent)
+#endif
                 {
                     customPin.MarkerClicked += Pin_MarkerClicked;
                     customPin.HasClickedEvent = true;

@@ -54,6 +54,7 @@ public class MonitorViewModel : BaseViewModel
     public override void OnInitialize()
     {
         base.OnInitialize();
+        RefreshMonitorsCommand.Execute(null);
     }
 
     public override async void OnAppearing()

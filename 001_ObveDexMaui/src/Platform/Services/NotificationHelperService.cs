@@ -21,7 +21,8 @@ namespace ObveDex.Maui.Platform.Services
             var res = manager.AreNotificationsEnabled();
             return Task.FromResult(res);
 #else
-            return Permissions.CheckStatusAsync<Permissions.PostNotifications>().ContinueWith(status => status.Result == PermissionStatus.Granted);
+            // The device can show the app's notifications when Firebase messaging can reach it (on iOS that asks the user).
+            return Plugin.Firebase.CloudMessaging.CrossFirebaseCloudMessaging.Current.CheckIfValidAsync().ContinueWith(check => check.IsCompletedSuccessfully);
 #endif
         }
     }
