@@ -1,8 +1,14 @@
 // Stands in for CommunityToolkit.Maui's Popup and its page extensions: a popup shows as a modal page until Close(result).
+using System.Reflection;
+
 namespace CommunityToolkit.Maui.Views;
 
 public class Popup : ContentView
 {
+    // A popup shows over the page without taking it off the screen: the page below gets no Disappearing when the popup
+    // opens and no Appearing when it closes (the modal page's navigation sends neither to a page that has appeared).
+    static readonly FieldInfo Appeared = typeof(Page).GetField("_hasAppeared", BindingFlags.Instance | BindingFlags.NonPublic)!;
+
     INavigation navigation;
     ContentPage host;
     TaskCompletionSource<object> closed;
@@ -21,7 +27,11 @@ public class Popup : ContentView
         }
 
         host = new PopupPage(this);
+        var below = (page as Shell)?.CurrentPage ?? page;
+        var appeared = Appeared.GetValue(below);
+        Appeared.SetValue(below, false);
         await navigation.PushModalAsync(host, false);
+        Appeared.SetValue(below, appeared);
         return await result;
     }
 

@@ -77,7 +77,20 @@ public class UiThread : IDispatcher, IDispatcherProvider
             {
                 Interlocked.Decrement(ref working);
             }
+
+            if (thread == null)
+                return;
         }
+    }
+
+    /// <summary>Stops the UI thread once the work queued before is done; work then runs at once on the caller's thread.</summary>
+    public void Stop()
+    {
+        var running = thread;
+        if (running == null)
+            return;
+        Dispatch(() => thread = null);
+        running.Join();
     }
 
     /// <summary>Runs work on the UI thread and waits for it; before the UI thread starts, runs it here, its awaits
