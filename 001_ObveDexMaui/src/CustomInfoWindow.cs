@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using ObveDex.Maui.Controls;
 using ObveDex.Maui.Helpers;
-using ObveDex.Maui.Pages;
 using Android;
 using AndroidX.CoordinatorLayout.Widget;
 using View = Android.Views.View;

@@ -44,7 +44,7 @@ public static class Documents
     }
 
     public static string OutageStatus(JsonObject outage) =>
-        Date(outage["End"]) <= Now ? "Åtgärdat" : Flag(outage["Planned"]) ? "Planerat avbrott" : "Strömavbrott";
+        Date(outage["End"]) <= Now ? "Åtgärdat" : Flag(outage["Planned"]) ? "Planerat avbrott" : "Driftstörning";
 
     /// <summary>The outage map: one placemark for each outage, a point or a line through its positions.</summary>
     public static string Kml(IEnumerable<JsonObject> outages)

@@ -21,7 +21,7 @@ public class OutagesJobTests(LoggedInApp app)
         try
         {
             Assert.Equal(("1", "1", "179"), (map.Errors, map.Maintenance, map.AffectedCustomers));
-            Assert.Equal(["Strömavbrott: Berörda kunder: 142", "Planerat avbrott: Berörda kunder: 37", "Åtgärdat: Berörda kunder: 58"],
+            Assert.Equal(["Driftstörning: Berörda kunder: 142", "Planerat avbrott: Berörda kunder: 37", "Åtgärdat: Berörda kunder: 58"],
                 map.Map.Pins.Select(pin => $"{pin.Label}: {pin.Address}"));
 
             app.Run(map.Map.Pins[1].SendMarkerClick);
