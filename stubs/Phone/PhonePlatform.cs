@@ -85,9 +85,6 @@ public static class PhonePlatform
     /// <summary>The page that is shown beneath any open popups.</summary>
     public static Page PageUnderPopups => Window?.Page == null ? null : ModalStack().LastOrDefault(modal => !IsPopup(modal)) ?? ShownPage(Window.Page);
 
-    /// <summary>Whether the app waits for the person: an alert, action sheet or popup is open.</summary>
-    public static bool WaitsForPerson => Dialogs.Count > 0 || TopPage is { } page && IsPopup(page);
-
     /// <summary>Whether the page is the page an open popup is shown in.</summary>
     public static bool IsPopup(Page page) => page is ContentPage { Content: CommunityToolkit.Maui.Views.Popup };
 
@@ -159,10 +156,11 @@ public static class PhonePlatform
     }
 
 
+    // The modal pages, then the pages of the open popups above them.
     static List<Page> ModalStack()
     {
         var stack = Window.Page.Navigation.ModalStack;
-        return (stack.Count > 0 ? stack : Window.Navigation.ModalStack).Where(page => page != null).ToList();
+        return (stack.Count > 0 ? stack : Window.Navigation.ModalStack).Where(page => page != null).Concat(CommunityToolkit.Maui.Views.Popup.Shown).ToList();
     }
 
     // The Shell's shown page is the top of the shown section's stack, else its content (made when first shown).

@@ -48,24 +48,23 @@ public sealed class LoggedInApp : IDisposable
         return facility;
     }
 
-    /// <summary>Does what a touch does, on the phone's UI thread, and waits until the app has settled or waits for the
-    /// person: a new alert, or a popup other than the one the touch closes, is open.</summary>
-    public void Run(Action touch, Popup closes = null)
+    /// <summary>Does what a touch does, on the phone's UI thread, and waits until the app has settled or asks the
+    /// person (a new alert or a popup is open).</summary>
+    public void Run(Action touch)
     {
         var alerts = PhonePlatform.Dialogs.Count;
         PhonePlatform.UiThread.Invoke(() => { touch(); return true; });
-        PhonePlatform.UiThread.WaitUntilSettled(PhonePlatform.Settle,
-            () => PhonePlatform.Dialogs.Count > alerts || PhonePlatform.TopPage is ContentPage { Content: Popup popup } && popup != closes);
+        PhonePlatform.UiThread.WaitUntilSettled(PhonePlatform.Settle, () => PhonePlatform.Dialogs.Count > alerts || CommunityToolkit.Maui.Views.Popup.Shown.Count > 0);
     }
 
     /// <summary>The popup the app shows on top.</summary>
-    public T Popup<T>() where T : Popup => (T)((ContentPage)PhonePlatform.TopPage).Content;
+    public T Popup<T>() where T : Popup => (T)((ContentPage)CommunityToolkit.Maui.Views.Popup.Shown.Last()).Content;
 
     /// <summary>Answers the popup on top, as its buttons do.</summary>
     public void Answer<T>(bool accept) where T : Popup
     {
         var popup = Popup<T>();
-        Run(() => popup.Close(accept), popup);
+        Run(() => popup.Close(accept));
     }
 
     /// <summary>What the phone prints (the browser, launcher and dialler) while the touch runs.</summary>

@@ -25,7 +25,7 @@ public class MonitoringJobTests(LoggedInApp app)
         app.Run(() => limits.ButtonClickedCommand.Execute(null));
         Assert.Same(popup, app.Popup<PopupViewWithLimits>());
         app.Run(() => (limits.LowerVal.Value, limits.UpperVal.Value) = ("5", "15"));
-        app.Run(() => limits.ButtonClickedCommand.Execute(null), popup);
+        app.Run(() => limits.ButtonClickedCommand.Execute(null));
         Assert.Equal(("5", "15"), (villa.LimitValues.LowerLimitString, villa.LimitValues.UpperLimitString));
 
         foreach (var on in new[] { false, true })

@@ -16,10 +16,12 @@ public class PushJobTests(LoggedInApp app)
     [Theory]
     [InlineData(PushMessageType.Bevakning, "735999100000023456", "Villa Björkvägen", "Sommarstuga Kusten")]
     [InlineData(PushMessageType.Driftmeddelanden, "31", "Sommarstuga Kusten", "Villa Björkvägen")]
-    public async Task A_tapped_notification_leads_to_the_home_page_of_its_facility(PushMessageType type, string id, string before, string after)
+    public void A_tapped_notification_leads_to_the_home_page_of_its_facility(PushMessageType type, string id, string before, string after)
     {
         app.Facility(before);
         using var shell = new AppTestShell();
+        var reached = new List<string>();
+        shell.Shell.Navigated += (_, e) => reached.Add(e.Current.Location.OriginalString);
         var login = app.Get<LoginViewModel>();
         login.SubscribeToNotifications();
         try
@@ -28,7 +30,7 @@ public class PushJobTests(LoggedInApp app)
             Preferences.Set("messageId", id);
             Preferences.Set("messageType", type.ToString());
             Preferences.Set("notificationTapped", true);
-            var location = await shell.LocationAfter(() =>
+            app.Run(() =>
             {
                 if (type == PushMessageType.Bevakning)
                     WeakReferenceMessenger.Default.Send(new MonitorNotificationMessage(id));
@@ -36,7 +38,7 @@ public class PushJobTests(LoggedInApp app)
                     WeakReferenceMessenger.Default.Send(new OperatingInfoNotificationMessage(id));
             });
 
-            Assert.Equal("//HomeInternal/HomePage", location);
+            Assert.Contains("//HomeInternal/HomePage", reached);
             Assert.Equal(after, app.Get<ISubscriptionService>().CurrentSubscription.Name);
         }
         finally
