@@ -2,8 +2,10 @@
  * The app of AppPlatformSetup (MauiProgram.CreateMauiApp on the stand-in phone's platform, in this process) against a
  * backend stand-in of its own (BackendFixture), with anna.lindqvist logged in through the app's login service and her
  * villa the current facility, what is new in this version seen. The phone's UI thread runs the app's work in turn while
- * these tests run, as on the phone. The app's cached monitors and alerts are cleared before and after; she logs out after.
+ * these tests run, as on the phone. The app's cached monitors and alerts are cleared before and after; she logs out after,
+ * and the view models these tests made stop listening to the app's services.
  */
+using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
@@ -36,7 +38,15 @@ public sealed class LoggedInApp : IDisposable
         Facility("Villa Björkvägen");
     }
 
-    public T Get<T>() => IPlatformApplication.Current.Services.GetRequiredService<T>();
+    readonly List<object> made = [];
+
+    public T Get<T>()
+    {
+        var service = IPlatformApplication.Current.Services.GetRequiredService<T>();
+        if (service is ObveDex.Maui.ViewModels.BaseViewModel)
+            made.Add(service);
+        return service;
+    }
 
     /// <summary>Makes the facility of that name the current one, as the facility picker does, and waits until the pages'
     /// view models have loaded it (closing what they report).</summary>
@@ -86,6 +96,10 @@ public sealed class LoggedInApp : IDisposable
 
     public void Dispose()
     {
+        foreach (var service in new object[] { Get<ISubscriptionService>(), Get<ISmartControlService>(), Get<IHomePageService>(), Get<ISmartInsightsService>() })
+            foreach (var field in service.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(field => typeof(Delegate).IsAssignableFrom(field.FieldType)))
+                if (field.GetValue(service) is Delegate handlers)
+                    field.SetValue(service, Delegate.Combine(handlers.GetInvocationList().Where(handler => !made.Contains(handler.Target)).ToArray()));
         AppPlatformSetup.CloseAlerts();
         Task.Run(() => Get<ILogoutService>().LogoutAsync()).Wait();
         ClearCachedMonitors();
