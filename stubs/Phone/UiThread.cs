@@ -121,13 +121,13 @@ public class UiThread : IDispatcher, IDispatcherProvider
     }
 
     /// <summary>Waits until no work is queued and no async void work is in flight for a moment, or until limit; while
-    /// the app asks the person something (asking), work in flight that has queued nothing for two seconds waits for the answer.</summary>
+    /// the app asks the person something (asking), work in flight that has queued nothing for five seconds waits for the answer.</summary>
     public void WaitUntilSettled(TimeSpan limit, Func<bool> asking = null)
     {
         var clock = Stopwatch.StartNew();
         var quiet = Stopwatch.StartNew();
         var idle = Stopwatch.StartNew();
-        while (clock.Elapsed < limit && quiet.ElapsedMilliseconds < 150 && !(idle.ElapsedMilliseconds >= 2000 && asking?.Invoke() == true))
+        while (clock.Elapsed < limit && quiet.ElapsedMilliseconds < 150 && !(idle.ElapsedMilliseconds >= 5000 && asking?.Invoke() == true))
         {
             if (Volatile.Read(ref working) > 0)
                 idle.Restart();

@@ -148,6 +148,7 @@ static class AppJobs
         var login = (((IShellContentController)shell.Items[0].Items[0].Items[0]).Page as LoginPage)?.BindingContext as LoginViewModel;
         for (var waited = 0; waited < 10000 && login?.IsBusy == true; waited += 50)
             Thread.Sleep(50);
+        AppPlatformSetup.WaitUntilQuiet();
     }
 
     public static T Get<T>()

@@ -28,7 +28,7 @@ public static class AppSession
     /// <summary>Logs in (the what's-new cards already seen) and chooses the facility.</summary>
     public static async Task<SubscriptionItem> LoginAsync(string facility = "Villa Björkvägen", string username = "anna.lindqvist", string password = "Sommar2024")
     {
-        AppPlatformSetup.Init();
+        AppPlatformSetup.WaitUntilQuiet();
         Assert.True(await Get<ILoginService>().LoginAsync(username, password));
         await Get<IAppSettingsService>().SetAppVersion(AppInfo.VersionString);
         var chosen = (await Get<ISubscriptionService>().GetSubscriptionsAsync()).Single(x => x.Name == facility);

@@ -39,7 +39,7 @@ public static class JobSession
 {
     public static async Task LoginAsync(string username, string password, string facility)
     {
-        AppPlatformSetup.Init();
+        AppPlatformSetup.WaitUntilQuiet();
         var services = IPlatformApplication.Current.Services;
         Assert.True(await services.GetRequiredService<ILoginService>().LoginAsync(username, password));
         var subscriptions = services.GetRequiredService<ISubscriptionService>();

@@ -29,7 +29,7 @@ public sealed class LoggedInApp : IDisposable
 
     public LoggedInApp()
     {
-        AppPlatformSetup.Init();
+        AppPlatformSetup.WaitUntilQuiet();
         if (startsUiThread)
             PhonePlatform.UiThread.Start();
         ClearCachedMonitors();
@@ -101,6 +101,7 @@ public sealed class LoggedInApp : IDisposable
                 if (field.GetValue(service) is Delegate handlers)
                     field.SetValue(service, Delegate.Combine(handlers.GetInvocationList().Where(handler => !made.Contains(handler.Target)).ToArray()));
         AppPlatformSetup.CloseAlerts();
+        AppPlatformSetup.WaitUntilQuiet();
         Task.Run(() => Get<ILogoutService>().LogoutAsync()).Wait();
         ClearCachedMonitors();
         if (startsUiThread)

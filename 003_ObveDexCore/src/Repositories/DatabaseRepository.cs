@@ -35,7 +35,9 @@ public class DatabaseRepository
 
     public void Init(string dbPath)
     {
-        connection = new SQLiteAsyncConnection(dbPath);
+        // Without FullMutex each call holds the connection's lock, so that a transaction (InsertAll) of one task
+        // does not interleave with another's.
+        connection = new SQLiteAsyncConnection(dbPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
     }
 
     public Task CreateTablesAsync(List<Type> types)
