@@ -74,7 +74,7 @@ public class AgreementsJobTests(BackendFixture backend)
     public void A_customer_changes_the_electricity_agreement_from_a_chosen_date_with_an_add_on_and_signs_with_BankID_on_this_phone()
     {
         var screen = AppStartTests.Phone(backend, [.. ToAgreements, "tap Förnya elavtal", "tap Välj #2", $"tap {Month(1)}", $"tap {Month(2)}",
-            "tap Lägg till", "tap Lägg till", "tap Signera med BankID", "tap Jag godkänner", "tap Signera med BankID"]);
+            "tap Lägg till", "tap Lägg till", "tap Signera med BankID", "tap Jag godkänner", "tap Signera med BankID", "screen"]);
 
         Assert.StartsWith("== AgreementsPage", screen);
         Assert.Contains($"Elavtal Timpris\nAvtalstyp\nTillsvidare\nPris\n6,75 öre/kWh\nBindningstid\n2023-01-01 - {Month(2, -1)}", screen);

@@ -59,12 +59,13 @@ public sealed class LoggedInApp : IDisposable
     }
 
     /// <summary>Does what a touch does, on the phone's UI thread, and waits until the app has settled or asks the
-    /// person (a new alert or a popup is open).</summary>
+    /// person (a new alert or a popup is open), and its requests are done.</summary>
     public void Run(Action touch)
     {
         var alerts = PhonePlatform.Dialogs.Count;
         PhonePlatform.UiThread.Invoke(() => { touch(); return true; });
         PhonePlatform.UiThread.WaitUntilSettled(PhonePlatform.Settle, () => PhonePlatform.Dialogs.Count > alerts || CommunityToolkit.Maui.Views.Popup.Shown.Count > 0);
+        AppPlatformSetup.WaitUntilQuiet(); // loads that a facility's change starts run as tasks, beside the UI thread's work
     }
 
     /// <summary>The popup the app shows on top.</summary>
