@@ -76,38 +76,38 @@ public partial class AppShell : Shell
 
     private void RegisterRoutes()
     {
-        Microsoft.Maui.Controls.Routing.RegisterRoute("Spotprices", typeof(SpotPricePage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("Events", typeof(EventPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("ErrorReports", typeof(ErrorReportPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("Maps", typeof(MapPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("Monitor", typeof(MonitorPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("Notification", typeof(NotificationsPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("AgreementProposalsPage", typeof(AgreementProposalsPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("AgreementSubscribePage", typeof(AgreementSubscribePage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("AgreementsPageInternal", typeof(AgreementsPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("MapPositionPickerPage", typeof(MapPositionPickerPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("AgreementMikroprodPage", typeof(AgreementMikroprodPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("AgreementMikroSubscribePage", typeof(AgreementMikroSubscribePage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("MeasuredValuePage", typeof(MeasuredValuePage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("SmartControlPage", typeof(SmartControlPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("AddDevicePage", typeof(AddDevicePage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("AddDeviceModelPage", typeof(AddDeviceModelPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("ServicesPage", typeof(ServicesPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("GraphSettingsPage", typeof(GraphSettingsPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("DeviceConfirmationPage", typeof(DeviceConfirmationPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("SmartControlInfoPage", typeof(SmartControlInfoPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("ServerDisturbancesPage", typeof(ServerDisturbancesPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("HomeProfilePage", typeof(HomeProfilePage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("EditHomePage", typeof(EditHomePage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("OnboardingPage", typeof(OnboardingPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("EnergyAdvisorPage", typeof(EnergyAdvisorPage));
-        Microsoft.Maui.Controls.Routing.RegisterRoute("MoreAboutHourPricePage", typeof(MoreAboutHourPricePage));
+        Routing.RegisterRoute("Spotprices", typeof(SpotPricePage));
+        Routing.RegisterRoute("Events", typeof(EventPage));
+        Routing.RegisterRoute("ErrorReports", typeof(ErrorReportPage));
+        Routing.RegisterRoute("Maps", typeof(MapPage));
+        Routing.RegisterRoute("Monitor", typeof(MonitorPage));
+        Routing.RegisterRoute("Notification", typeof(NotificationsPage));
+        Routing.RegisterRoute("AgreementProposalsPage", typeof(AgreementProposalsPage));
+        Routing.RegisterRoute("AgreementSubscribePage", typeof(AgreementSubscribePage));
+        Routing.RegisterRoute("AgreementsPageInternal", typeof(AgreementsPage));
+        Routing.RegisterRoute("MapPositionPickerPage", typeof(MapPositionPickerPage));
+        Routing.RegisterRoute("AgreementMikroprodPage", typeof(AgreementMikroprodPage));
+        Routing.RegisterRoute("AgreementMikroSubscribePage", typeof(AgreementMikroSubscribePage));
+        Routing.RegisterRoute("MeasuredValuePage", typeof(MeasuredValuePage));
+        Routing.RegisterRoute("SmartControlPage", typeof(SmartControlPage));
+        Routing.RegisterRoute("AddDevicePage", typeof(AddDevicePage));
+        Routing.RegisterRoute("AddDeviceModelPage", typeof(AddDeviceModelPage));
+        Routing.RegisterRoute("ServicesPage", typeof(ServicesPage));
+        Routing.RegisterRoute("GraphSettingsPage", typeof(GraphSettingsPage));
+        Routing.RegisterRoute("DeviceConfirmationPage", typeof(DeviceConfirmationPage));
+        Routing.RegisterRoute("SmartControlInfoPage", typeof(SmartControlInfoPage));
+        Routing.RegisterRoute("ServerDisturbancesPage", typeof(ServerDisturbancesPage));
+        Routing.RegisterRoute("HomeProfilePage", typeof(HomeProfilePage));
+        Routing.RegisterRoute("EditHomePage", typeof(EditHomePage));
+        Routing.RegisterRoute("OnboardingPage", typeof(OnboardingPage));
+        Routing.RegisterRoute("EnergyAdvisorPage", typeof(EnergyAdvisorPage));
+        Routing.RegisterRoute("MoreAboutHourPricePage", typeof(MoreAboutHourPricePage));
 
         Routes.Add("Subscriptions", typeof(SubscriptionsPage));
 
         foreach (var route in Routes)
         {
-            Microsoft.Maui.Controls.Routing.RegisterRoute(route.Key, route.Value);
+            Routing.RegisterRoute(route.Key, route.Value);
         }
     }
 

@@ -8,7 +8,23 @@ public partial class ErrorReportPage : ContentPageBase
     public ErrorReportPage(ErrorReportViewModel viewModel)
     {
         InitializeComponent();
+        BindableLayout.SetItemTemplate(selectedOptions, new DataTemplate(new df { parentValues = new object[] { this } }.LoadDataTemplate));
+        BindableLayout.SetItemTemplate(checkPoints, new DataTemplate(new CheckPointTemplate().LoadDataTemplate));
+        BindableLayout.SetItemTemplate(otherPlaceOptions, CreateErrorOptionTemplate());
+        var selector = (ErrorReportFormTemplateSelector)Resources["ErrorReportFormTemplateSelector"];
+        var callTemplate = selector.CallTemplate;
+        selector.CallTemplate = new DataTemplate(() =>
+        {
+            var layout = (Layout)callTemplate.CreateContent();
+            layout.Insert(1, (View)LoadErrorReportCallButtonTemplate());
+            return layout;
+        });
         BindingContext = viewModel;
+    }
+
+    private sealed partial class df
+    {
+        internal object[] parentValues;
     }
 
     protected override bool OnBackButtonPressed()

@@ -7,6 +7,9 @@ public partial class EventPage : ContentPageBase
     public EventPage(EventViewModel viewModel)
     {
         InitializeComponent();
+        BindableLayout.SetItemTemplate(eventGroups, new DataTemplate(CreateEventGroupView));
         BindingContext = viewModel;
     }
+
+    private View CreateEventItemView() => new Controls.EventCardControl();
 }

@@ -8,6 +8,7 @@ public partial class InvoicesPage : ContentPageBase
     public InvoicesPage(InvoicesViewModel viewModel)
     {
         InitializeComponent();
+        BindableLayout.SetItemTemplate(paidInvoices, new DataTemplate(LoadInvoiceItemTemplate));
 
         BindingContext = viewModel;
     }

@@ -5,4 +5,5 @@ using ObveDex.Core.Models;
 namespace ObveDex.Maui;
 public static partial class Routing
 {
+    public static void RegisterRoute(string route, Type type) => Microsoft.Maui.Controls.Routing.RegisterRoute(route, type);
 }

@@ -16,7 +16,7 @@ public static class Documents
     {
         var text = new StringBuilder("BT /F1 11 Tf 56 790 Td 16 TL\n");
         foreach (var line in lines)
-            text.Append('(').Append(line.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)")).Append(") Tj T*\n");
+            text.Append('(').Append(line.Replace('\u2212', '-').Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)")).Append(") Tj T*\n");
         text.Append("ET");
         var content = Encoding.Latin1.GetBytes(text.ToString());
         string[] objects =

@@ -573,7 +573,7 @@ Post("/smartinsights/updatehomeprofile", (r, _) =>
     var (_, _, answers) = Insights(r);
     foreach (var option in Sections.SelectMany(s => Objects(r["HomeProfile"]?[s])))
     {
-        var value = option["ValueStringMulti"] ?? option["ValueNumber"] ?? option["ValueString"];
+        var value = option[Num(option["DataType"]) switch { 2 => "ValueStringMulti", 3 => "ValueNumber", _ => "ValueString" }];
         if (value == null) answers.Remove(Str(option["Key"]));
         else answers[Str(option["Key"])] = Clone(value);
     }

@@ -52,6 +52,7 @@ public class AppErrorReportTests
         vm.RemoveErrorOptionCommand.Execute(vm.SelectedErrorOptions.Last());
         Assert.False(vm.IsSelectedOptionsVisible);
         Assert.Same(root, vm.InsideNetErrorOption);
+        Assert.Same(root, vm.CurrentErrorOption); // the undone choice's checkpoints go
     }
 
     [Theory]

@@ -32,13 +32,18 @@ public class AppHomeProfileAndAdviceTests
             Assert.Equal(saunaShown, profile.HomeProfile.Extras.Single(x => x.Key == "sauna").IsVisible);
         }
         Question("heating_type_primary").SelectedValuesMultiPicker = [0, 1];
+        var sauna = profile.HomeProfile.Extras.Single(x => x.Key == "sauna");
+        sauna.SelectedPropertyItem = 0; // Ja
+        sauna.UpdateValueCommand.Execute(sauna);
         profile.SendHomeProfileCommand.Execute(profile.HomeProfile);
         (await AppSession.PopupAsync()).CancelCommand.Execute(null);
         await AppSession.Until(() => !profile.IsBusyLoadingUI);
 
-        var sent = (await insights.GetHomeProfileAsync(villa.Services)).Properties;
+        var saved = await insights.GetHomeProfileAsync(villa.Services);
+        var sent = saved.Properties;
         await insights.UpdateHomeProfileAsync(villa.Services, before);
         Assert.Equal((120d, "townhouse"), (sent.Single(x => x.Key == "living_area").ValueNumber, sent.Single(x => x.Key == "house_type").ValueString));
+        Assert.Equal(["induction", "yes", "yes"], saved.Cooking.Concat(saved.Extras).Select(x => x.ValueString)); // kept as chosen
         Assert.Equal(["districtHeating", "heatPump"], sent.Single(x => x.Key == "heating_type_primary").ValueStringMulti);
         Assert.Equal(100, profile.HomeProfileCompletion);
     });

@@ -158,6 +158,8 @@ public class BackendTests(BackendFixture backend)
         var pdf = Encoding.Latin1.GetString(File.ReadAllBytes(Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "files", backend.OpenedPdfs.Last())));
         Assert.StartsWith("%PDF-1.4", pdf);
         Assert.Contains("(OCR: 51004670)", pdf);
+        await invoices.GetPDFInvoiceAsync("5100350");
+        Assert.Contains("(Att betala: -212,25 kr)", Encoding.Latin1.GetString(File.ReadAllBytes(Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "files", backend.OpenedPdfs.Last()))));
         await Assert.ThrowsAsync<InvoiceNotFoundException>(() => invoices.GetPDFInvoiceAsync("999"));
     }
 

@@ -31,6 +31,23 @@ public class EventFeedJobTests(LoggedInApp app)
         Assert.All(feed.FilteredEventGroups.SelectMany(x => x.Events), x => Assert.Equal(EventType.Monitor, x.EventType));
     }
 
+    [Fact]
+    public void Another_facility_shows_its_own_monitor_alerts_only()
+    {
+        var feed = Feed();
+        Assert.NotEmpty(feed.MonitorTriggedViewItemViewModels);
+        try
+        {
+            app.Facility("Sommarstuga Kusten"); // the facility button on the feed
+            Assert.Empty(feed.MonitorTriggedViewItemViewModels);
+            Assert.False(feed.IsFilterMonitorVisible);
+        }
+        finally
+        {
+            app.Facility("Villa Björkvägen");
+        }
+    }
+
     [Theory]
     [InlineData(EventType.OperatingInfo, "//HomeInternal/OperatingInformationPage")]
     [InlineData(EventType.Monitor, "//HomeInternal/ConsumptionPage/ServicesPage")]

@@ -56,8 +56,9 @@ public class SmartControlJobTests(LoggedInApp app)
         var control = (SmartControlViewModel)Shell.CurrentPage.BindingContext;
         SpinWait.SpinUntil(() => control.PercentageSaved != null, PhonePlatform.Settle); // the page's own first cost load, a second after it shows
 
-        // What is chosen on the page's pickers and time picker is saved.
+        // The pickers show the car's status and minimum charge; what is chosen on them and the time picker is saved.
         var controls = Shell.CurrentPage.GetVisualTreeDescendants();
+        Assert.Equal(["Aktiv", "40%"], controls.OfType<Picker>().Select(picker => picker.SelectedIndex < 0 ? null : picker.Items[picker.SelectedIndex]));
         foreach (var (picker, choice) in controls.OfType<Picker>().Zip(["Inaktiv", "50%"]))
             app.Run(() => picker.SelectedIndex = picker.Items.IndexOf(choice));
         app.Run(() => controls.OfType<TimePicker>().Single().Time = new TimeSpan(6, 30, 0));

@@ -443,6 +443,10 @@ namespace ObveDex.Maui.ViewModels
                     var monitorItemViewModels = new List<MonitorTriggedViewItemViewModel>(items.Select(item => MonitorViewItemsHelper.MapMonitorTriggedViewItemViewModel(item)));
                     MonitorTriggedViewItemViewModels.ReplaceRange(monitorItemViewModels);
                 }
+                else
+                {
+                    MonitorTriggedViewItemViewModels.Clear();
+                }
             }
             catch (RequestException requestException) when (requestException.ErrorCode.Equals(ErrorCodeType.Cancelled))
             {

@@ -388,6 +388,7 @@ public class ErrorReportViewModel : BaseViewModel
                 {
                     // Back at the top, the roots kept at load replace whatever levels were shown.
                     IsSelectedOptionsVisible = false;
+                    CurrentErrorOption = errorOption.PreviousOption;
                     InsideNetErrorOption = _insideNetErrorOptions;
                     OutsideNetErrorOption = _outsideNetErrorOptions;
                     OtherPlaceErrorOption = _otherPlaceErrorOptions;

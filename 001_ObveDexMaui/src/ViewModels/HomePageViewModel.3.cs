@@ -179,6 +179,8 @@ namespace ObveDex.Maui.ViewModels
                                         : new StatusItemViewModel { Name = "Position saknas!", Value = 3 }
                                     : new StatusItemViewModel { Name = "Inställningar saknas", Value = 4 }
                     };
+                    deviceItemViewModel.Status = deviceItemViewModel.StatusList.FirstOrDefault(x => x.Value == deviceItemViewModel.Status.Value) ?? deviceItemViewModel.Status;
+                    deviceItemViewModel.Settings.MinimumCharge = deviceItemViewModel.Settings.ChargeTimes.FirstOrDefault(x => x.Value == deviceItemViewModel.Settings.MinimumCharge?.Value) ?? deviceItemViewModel.Settings.MinimumCharge;
                     return deviceItemViewModel;
                 }));
 
