@@ -9,6 +9,7 @@ using LiveChartsCore.SkiaSharpView;
 using LiveChartsCore.SkiaSharpView.Drawing.Geometries;
 using LiveChartsCore.SkiaSharpView.Painting;
 using SkiaSharp;
+using LinearGradientPaint = LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,7 +61,7 @@ namespace ObveDex.Maui.Helpers
                     Values = elChartEntries,
                     Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, 0, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue * 3, 0, 0, Error.Empty),
                     IsVisible = true,
-                    Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null) // Semi-transparent lavender fill
+                    Fill = new LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null) // Semi-transparent lavender fill
                 },
                 new LineSeries<double, SVGPathGeometry>
                 {
@@ -99,7 +100,7 @@ namespace ObveDex.Maui.Helpers
                     Values = elCompareWithProductionChartEntries.Select(x => x == MissingDataCheckValue ? x : -x).ToList(),
                     Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),
                     IsVisible = compareElWithProductionActive,
-                    Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(236, 161, 84, 245), new(236, 161, 84, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent brown fill
+                    Fill = new LinearGradientPaint(new SKColor[] { new(236, 161, 84, 245), new(236, 161, 84, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent brown fill
                     Tag = "kWh"
                 },
                 new LineSeries<double, SVGPathGeometry>
@@ -164,7 +165,7 @@ namespace ObveDex.Maui.Helpers
                     Values = compareWithElConsumptionActive ? elCompareWithFjarrvarmeChartEntries : fjarrvarmeChartEntries,
                     Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 3, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue * 3, 0, 0, Error.Empty),
                     IsVisible = true,
-                    Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent lavender fill
+                    Fill = new LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent lavender fill
                     Tag = "kWh"
                 },
                 new LineSeries<double, SVGPathGeometry>
@@ -230,7 +231,7 @@ namespace ObveDex.Maui.Helpers
                     Values = compareWithElConsumptionActive ? elCompareWithProductionChartEntries.Select(x => x == MissingDataCheckValue ? x : -x).ToList() : productionChartEntries,
                     Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 4, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue * 4, 0, 0, Error.Empty),
                     IsVisible = true,
-                    Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent lavender fill
+                    Fill = new LinearGradientPaint(new SKColor[] { new(201, 177, 208, 245), new(201, 177, 208, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent lavender fill
                     Tag = "kWh"
                 },
                 new LineSeries<double, SVGPathGeometry>
@@ -271,7 +272,7 @@ namespace ObveDex.Maui.Helpers
                     Values = elChartEntries,
                     Mapping = (entry, index) => entry.Equals(MissingDataCheckValue) ? new(0, index, 1, quarternaryValue * 2, 0, 0, Error.Empty) : new(entry, index, 0, quarternaryValue * 2, 0, 0, Error.Empty),
                     IsVisible = compareWithElConsumptionActive,
-                    Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint(new SKColor[] { new(236, 161, 84, 245), new(236, 161, 84, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent brown fill
+                    Fill = new LinearGradientPaint(new SKColor[] { new(236, 161, 84, 245), new(236, 161, 84, 10) }, new(0.5f, 0), new(0.5f, 1), null), // Semi-transparent brown fill
                     Tag = "kWh"
                 },
                 new StepLineSeries<double, SVGPathGeometry>

@@ -7,6 +7,7 @@ using LiveChartsCore.SkiaSharpView.Drawing;
 using LiveChartsCore.SkiaSharpView.Drawing.Geometries;
 using LiveChartsCore.SkiaSharpView.Painting;
 using SkiaSharp;
+using LinearGradientPaint = LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint;
 
 namespace ObveDex.Maui.Helpers;
 
@@ -49,7 +50,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue * 3, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue * 3, 0, 0, Error.Empty),                
                 IsVisible = true,
-                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
+                Fill = new LinearGradientPaint
                 (
                     new SKColor[] { new (130, 70, 175, 245), new (130, 70, 175, 10) },
                     new SKPoint(0.5f, 0),
@@ -72,7 +73,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, 0, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareWithPreviousPeriodActive,
-                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
+                Fill = new LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -97,7 +98,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareElWithProductionActive,
-                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
+                Fill = new LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -121,7 +122,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareElWithFjarrvarmeActive,
-                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
+                Fill = new LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -173,7 +174,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue * 3, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue * 3, 0, 0, Error.Empty),                
                 IsVisible = true,
-                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
+                Fill = new LinearGradientPaint
                 (
                     new SKColor[] { new (130, 70, 175, 245), new (130, 70, 175, 10) },
                     new SKPoint(0.5f, 0),
@@ -197,7 +198,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, 0, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareWithPreviousPeriodActive,
-                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
+                Fill = new LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -221,7 +222,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareWithElConsumptionActive,
-                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
+                Fill = new LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -250,7 +251,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue * 4, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue * 4, 0, 0, Error.Empty),                
                 IsVisible = true,
-                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
+                Fill = new LinearGradientPaint
                 (
                     new SKColor[] { new (130, 70, 175, 245), new (130, 70, 175, 10) },
                     new SKPoint(0.5f, 0),
@@ -275,7 +276,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, 0, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue, 0, 0, Error.Empty),                
                 IsVisible = compareWithPreviousPeriodActive,
-                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
+                Fill = new LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
@@ -300,7 +301,7 @@ Mapping = (entry, index) => entry.Equals(MissingDataCheckValue)
     ? new Coordinate(0, index, 1, quarternaryValue * 2, 0, 0, Error.Empty) 
     : new Coordinate(entry, index, 0, quarternaryValue * 2, 0, 0, Error.Empty),                
                 IsVisible = compareWithElConsumptionActive,
-                Fill = new LiveChartsCore.SkiaSharpView.Painting.LinearGradientPaint
+                Fill = new LinearGradientPaint
                 (
                     new SKColor[] { new (236, 161, 84, 245), new (236, 161, 84, 80) },
                     new SKPoint(0.5f, 0),
