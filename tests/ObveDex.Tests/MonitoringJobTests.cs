@@ -1,5 +1,7 @@
+using Microsoft.Maui;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Maui;
+using ObveDex.Maui.Controls;
 using ObveDex.Maui.Controls.CustomPopups;
 using ObveDex.Maui.ViewModels;
 
@@ -13,6 +15,7 @@ public class MonitoringJobTests(LoggedInApp app)
     public void Limits_are_changed_in_the_popup_which_refuses_an_upper_limit_below_the_lower_and_the_monitor_turns_off_and_on()
     {
         var monitors = app.Get<MonitorViewModel>();
+        var page = new MonitorPage(monitors);
         app.Run(monitors.OnInitialize);
         Assert.Equal([("Villa Björkvägen", true, "12"), ("Sommarstuga Kusten", false, "Inget angett")],
             monitors.MonitorViewItems.Select(x => (x.Name, x.Active, x.LimitValues.UpperLimitString)));
@@ -28,13 +31,10 @@ public class MonitoringJobTests(LoggedInApp app)
         app.Run(() => limits.ButtonClickedCommand.Execute(null));
         Assert.Equal(("5", "15"), (villa.LimitValues.LowerLimitString, villa.LimitValues.UpperLimitString));
 
+        var toggle = page.GetVisualTreeDescendants().OfType<CustomSwitch>().First(); // Villa's switch
         foreach (var on in new[] { false, true })
         {
-            app.Run(() =>
-            {
-                villa.Active = on; // the switch
-                monitors.ToggleChangedCommand.Execute(villa);
-            });
+            app.Run(() => toggle.IsToggled = on);
             app.Answer<StandardPopup>(true);
             Task.Run(() => app.Get<IMonitorService>().SyncMonitorsAsync()).Wait();
             var saved = Task.Run(() => app.Get<IMonitorService>().GetMonitorsAsync()).Result.Single(x => x.Name == "Villa Björkvägen");
