@@ -248,7 +248,7 @@ namespace ObveDex.Maui
 
             Dispatcher.Dispatch(() =>
             {
-                if (viewModel.SpeedIndexSightReport == 0)
+                if (viewModel.SpeedIndexSightReport != 1)
                 {
                     viewModel.SpeedIndexSightReport = 1;
                     SightYes.TextColor = ThemeManager.SelectedTextColor;
@@ -275,7 +275,7 @@ namespace ObveDex.Maui
 
             Dispatcher.Dispatch(() =>
             {
-                if (viewModel.SpeedIndexSightReport == 0)
+                if (viewModel.SpeedIndexSightReport != 2)
                 {
                     viewModel.SpeedIndexSightReport = 2;
                     SightNo.BackgroundColor = ThemeManager.ErrorColor;
@@ -305,7 +305,7 @@ namespace ObveDex.Maui
             
             Dispatcher.Dispatch(() =>
             {
-                if (viewModel.SpeedIndexSightAccessReport == 0)
+                if (viewModel.SpeedIndexSightAccessReport != 1)
                 {
                     viewModel.SpeedIndexSightAccessReport = 1;
                     ReportYes.TextColor = ThemeManager.SelectedTextColor;
@@ -333,7 +333,7 @@ namespace ObveDex.Maui
             
             Dispatcher.Dispatch(() =>
             {
-                if (viewModel.SpeedIndexSightAccessReport == 0)
+                if (viewModel.SpeedIndexSightAccessReport != 2)
                 {
                     viewModel.SpeedIndexSightAccessReport = 2;
                     ReportNo.TextColor = ThemeManager.SelectedTextColor;
