@@ -35,9 +35,9 @@ public class AppFirebaseMessagingService_Droid : FirebaseMessagingService
 {
     int messageId = 0;
 
-    public override async void HandleIntent(Android.Content.Intent intent)
+    public override void HandleIntent(Android.Content.Intent intent)
     {
-        var subscriptions = await GetSubscriptions();
+        var subscriptions = GetSubscriptions().GetAwaiter().GetResult();
 
         if(subscriptions?.Any(x => x.IsLocalNetArea) == true 
             || subscriptions?.Any() == false)
@@ -46,17 +46,17 @@ public class AppFirebaseMessagingService_Droid : FirebaseMessagingService
         }
     }
 
-    public override async void OnMessageReceived(RemoteMessage message)
+    public override void OnMessageReceived(RemoteMessage message)
     {
         base.OnMessageReceived(message);
-        List<SubscriptionItem>? subscriptions = await GetSubscriptions();
+        List<SubscriptionItem>? subscriptions = GetSubscriptions().GetAwaiter().GetResult();
 
         if (subscriptions?.Any(x => x.IsLocalNetArea) == true
             || subscriptions?.Any() == false)
         {
             try
             {
-                NotificationSettingItem? settings = await GetNotificationSettings();
+                NotificationSettingItem? settings = GetNotificationSettings().GetAwaiter().GetResult();
                 var pushMessage = PushMessage.GetPushMessage(message.Data, message.From);
 
                 if (pushMessage is not null)
