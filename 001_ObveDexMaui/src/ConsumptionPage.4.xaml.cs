@@ -42,10 +42,10 @@ public partial class ConsumptionPage : ContentPageBase
 
             if (devices is null || devices.Count == 0)
             {
-                await Shell.Current.DisplayAlert(
+                await MainThread.InvokeOnMainThreadAsync(() => Shell.Current.DisplayAlert(
                     AppResources.Warning,
                     AppResources.NoDevices,
-                    AppResources.Ok);
+                    AppResources.Ok));
 
                 return;
             }
@@ -69,18 +69,18 @@ public partial class ConsumptionPage : ContentPageBase
             }
             else
             {
-                await Shell.Current.DisplayAlert(
+                await MainThread.InvokeOnMainThreadAsync(() => Shell.Current.DisplayAlert(
                     AppResources.Warning,
                     AppResources.EmptySensorDataQuery,
-                    AppResources.Ok);
+                    AppResources.Ok));
             }
         }
         catch (Exception ex)
         {
-            await Shell.Current.DisplayAlert(
+            await MainThread.InvokeOnMainThreadAsync(() => Shell.Current.DisplayAlert(
                 AppResources.ErrorText,
                 ex.Message,
-                AppResources.Ok);
+                AppResources.Ok));
         }
     }
 
