@@ -106,7 +106,7 @@ public partial class SpotPricePage : ContentPageBase
     private bool IsSameHourAsCurrentChartItem(ChartValueItem item)
     {
         return item.Date.HasValue
-               && item.Date.Value.Hour == SpotPriceChart?.CurrentChartItem?.Date.Value.Hour;
+               && item.Date.Value.Hour == SpotPriceChart?.CurrentChartItem?.Date?.Hour;
     }
 
     private void SetChartLabels(ChartValueItem? chartItem)

@@ -108,6 +108,14 @@ public class LineChart : BaseChart
         canvasView.InvalidateSurface();
     }
 
+    protected override void OnPropertyChanging([CallerMemberName] string? propertyName = null)
+    {
+        base.OnPropertyChanging(propertyName);
+
+        if (propertyName == ChartEntriesProperty.PropertyName && ChartEntries is not null)
+            ChartEntries.CollectionChanged -= Collection_CollectionChanged;
+    }
+
     protected override void OnPropertyChanged([CallerMemberName] string? propertyName = null)
     {
         base.OnPropertyChanged(propertyName);
@@ -224,12 +232,12 @@ public class LineChart : BaseChart
                     TouchedPoint = new SKPoint(frame.MidX, 0);
                 }
             }
-            DrawSlider(canvas, frame, chart);
 
             foreach (var item in ChartEntries.Where(x => x.IsVisible).OrderByDescending(x => x.Items.Count()))
             {
                 DrawChart(item, canvas, CalculatePoints(item.Items, frame, chart));
             }
+            DrawSlider(canvas, frame, chart);
 
             DrawHorizontalLabels(canvas, frame, chart, IsSpotChart);
 
@@ -361,8 +369,8 @@ public class LineChart : BaseChart
     {
         if (points is null || !points.Any(x => x.Y > -4)) return; // Exit if no valid points
 
-        var path = new SKPath();
-        var fillPath = new SKPath();
+        using var path = new SKPath();
+        using var fillPath = new SKPath();
 
         var firstPoint = GetFirstPoint(points);
         var chartBarColors = GetChartBarColors();
@@ -370,7 +378,6 @@ public class LineChart : BaseChart
         DrawColumns(canvas, points, path, fillPath, chartBarColors);
         DrawGradientEffect(canvas, fillPath);
         DrawGraphLine(canvas, points, chartBarColors);
-        DrawSlider(canvas, frame, chart);
         DrawCurrentHourCircle(canvas, frame, chart, chartBarColors);
     }
 
@@ -396,7 +403,7 @@ public class LineChart : BaseChart
     private void InitializePaths(SKPath path, SKPath fillPath, SKPoint firstPoint, SKCanvas canvas)
     {
         path.MoveTo(firstPoint);
-        fillPath.MoveTo(firstPoint.X, canvas.LocalClipBounds.Width);
+        fillPath.MoveTo(firstPoint.X, canvas.LocalClipBounds.Height);
         fillPath.LineTo(firstPoint);
     }
 
@@ -430,7 +437,7 @@ public class LineChart : BaseChart
             canvas.DrawRect(barRect, barPaint);
         }
 
-        fillPath.LineTo(points[points.Length - 1].X, canvas.LocalClipBounds.Width);
+        fillPath.LineTo(points[points.Length - 1].X, canvas.LocalClipBounds.Height);
         fillPath.Close();
     }
 
@@ -461,7 +468,7 @@ public class LineChart : BaseChart
             var p1 = points[i];
             var p2 = points[i + 1];
 
-            if (p1.Y < 0) continue;
+            if (p1.Y < 0 || p2.Y < 0) continue;
 
             //First horizontal line - Darker.
             var line1Color = chartBarColors[i % chartBarColors.Count];
@@ -684,7 +691,7 @@ public class LineChart : BaseChart
 
     private float CalculateYPositionForHour(int hour)
     {
-        var item = ChartEntries.SelectMany(x => x.Items).FirstOrDefault(item => item.Date.Value.Hour == hour);
+        var item = ChartEntries.SelectMany(x => x.Items).FirstOrDefault(item => item.Date?.Hour == hour);
         if(item is null)
         {
             return chart.Bottom;
