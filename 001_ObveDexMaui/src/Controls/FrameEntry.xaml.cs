@@ -21,7 +21,7 @@ namespace ObveDex.Maui.Controls
         /// code that assigns the property.
         /// </summary>
         public static readonly BindableProperty TextProperty =
-            BindableProperty.Create(nameof(Text), typeof(ValidatableObject<string>), typeof(FrameEntry), null, BindingMode.TwoWay, null);
+            BindableProperty.Create(nameof(Text), typeof(ValidatableObject<string>), typeof(FrameEntry), null, BindingMode.TwoWay, null, propertyChanged: TextChanged);
         public static readonly BindableProperty TextChangedCommandProperty =
             BindableProperty.Create(nameof(TextChangedCommand), typeof(ICommand), typeof(FrameEntry), null, BindingMode.OneWay, null);
         public static readonly BindableProperty CursorPositionProperty =
@@ -69,7 +69,7 @@ namespace ObveDex.Maui.Controls
         {
             if (bindable is FrameEntry entry && oldValue is null && newValue is not null)
             {
-                entry.IsHeaderVisible = !string.IsNullOrEmpty(newValue?.ToString());
+                entry.IsHeaderVisible = !string.IsNullOrEmpty((newValue as ValidatableObject<string>)?.Value);
                 entry.InternalPlaceholder = entry.IsHeaderVisible ? string.Empty : entry.Placeholder;
                 entry.InternalBorderColor = entry.BorderColor;
             }
