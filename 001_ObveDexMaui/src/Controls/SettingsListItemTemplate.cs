@@ -14,7 +14,8 @@ public class SettingsListItemTemplate : Grid
         {
             BackgroundColor = (Color)App.Current.Resources["PrimaryColor"],
             HeightRequest = 1,
-            Margin = new Thickness(16,0,16,0)
+            Margin = new Thickness(16,0,16,0),
+            VerticalOptions = LayoutOptions.End
         };
 
         boxView.SetBinding(IsVisibleProperty, new Binding() {
@@ -86,6 +87,7 @@ public class SettingsListItemTemplate : Grid
             Mode = BindingMode.OneWay,
         });
         Children.Add(switchWidget);
+        Children.Add(boxView);
     }
 
 }
