@@ -33,8 +33,8 @@ public partial class SwitchWidget : ContentView
     public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(string), typeof(SwitchWidget), default(string));
     public static readonly BindableProperty UnitProperty = BindableProperty.Create(nameof(Unit), typeof(string), typeof(SwitchWidget), default(string));
     public static readonly BindableProperty IconProperty = BindableProperty.Create(nameof(Icon), typeof(object), typeof(SwitchWidget), null);
-    public static readonly BindableProperty LogoProperty = BindableProperty.Create(nameof(Logo), typeof(object), typeof(Widget), null);
-    public static readonly BindableProperty ShowLogoProperty = BindableProperty.Create(nameof(ShowLogo), typeof(bool), typeof(Widget), true);
+    public static readonly BindableProperty LogoProperty = BindableProperty.Create(nameof(Logo), typeof(object), typeof(SwitchWidget), null);
+    public static readonly BindableProperty ShowLogoProperty = BindableProperty.Create(nameof(ShowLogo), typeof(bool), typeof(SwitchWidget), true);
     /// <summary>
     /// The colours are typed object rather than Color, so no conversion or check happens here; the
     /// getter returns whatever object was stored.
