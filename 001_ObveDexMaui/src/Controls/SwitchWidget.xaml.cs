@@ -184,6 +184,8 @@ public partial class SwitchWidget : ContentView
             BorderColor = Colors.Transparent,
         };
         AutomationProperties.SetIsInAccessibleTree(overlayButton, false);
+        Grid.SetColumnSpan(overlayButton, 2);
+        Grid.SetRowSpan(overlayButton, 2);
         overlayButton.SetBinding(Button.CommandProperty, new Binding("Command", source: this));
         grid.Children.Add(overlayButton);
 
