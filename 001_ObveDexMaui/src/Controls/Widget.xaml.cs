@@ -42,6 +42,7 @@ namespace ObveDex.Maui.Controls
         public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(object), typeof(Widget), Application.Current!.PrimaryColor());
         public static readonly BindableProperty ChargingBoxTextColorProperty = BindableProperty.Create(nameof(ChargingBoxTextColor), typeof(object), typeof(Widget), Application.Current!.TextColor());
         public static readonly BindableProperty BackgroudColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(object), typeof(Widget), Application.Current!.PlainWhite());
+        public static new readonly BindableProperty BackgroundColorProperty = BackgroudColorProperty;
         public static readonly BindableProperty LabelTextColorProperty = BindableProperty.Create(nameof(LabelTextColor), typeof(object), typeof(Widget), Application.Current!.TextColor());
 
         public Widget()
