@@ -93,7 +93,11 @@ public class CustomInfoWindow : Java.Lang.Object, GoogleMap.IInfoWindowAdapter
                 infoLabel.SetMaxWidth(maxWidth);
             }
         }
-        catch (Exception) { }
+        catch (Exception ex)
+        {
+            Android.Util.Log.Error(nameof(CustomInfoWindow), ex.ToString());
+            return null;
+        }
 
         return mView;
     }
