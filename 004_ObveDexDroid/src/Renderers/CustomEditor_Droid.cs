@@ -30,9 +30,9 @@ namespace ObveDex.Droid.Renderers
                 var gd = new GradientDrawable();
                 gd.SetColor((int)Android.Graphics.Color.Transparent);
                 Control.SetBackground(gd);
-                // The raw input type is set to the no-suggestions flag alone, so the keyboard
+                // The no-suggestions flag is added to the raw input type, so the keyboard
                 // offers no word suggestions.
-                Control.SetRawInputType(global::Android.Text.InputTypes.TextFlagNoSuggestions);
+                Control.SetRawInputType(Control.InputType | global::Android.Text.InputTypes.TextFlagNoSuggestions);
                 Control.SetHintTextColor(ColorStateList.ValueOf(Android.Graphics.Color.Black));
             }
         }

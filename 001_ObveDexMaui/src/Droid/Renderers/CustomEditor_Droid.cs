@@ -32,7 +32,7 @@ namespace ObveDex.Maui.Droid.Renderers
                 Control.SetBackground(gd);
                 // SetRawInputType changes the input flags without altering how the existing text
                 // is shown; here it asks the keyboard not to offer suggestions.
-                Control.SetRawInputType(InputTypes.TextFlagNoSuggestions);
+                Control.SetRawInputType(Control.InputType | InputTypes.TextFlagNoSuggestions);
                 // ValueOf gives one colour for every state, so the hint stays black when focused
                 // or disabled.
                 Control.SetHintTextColor(global::Android.Content.Res.ColorStateList.ValueOf(Graphics.Color.Black));
