@@ -24,13 +24,15 @@ public partial class EventPage : ContentPageBase
         touchListener.Touched += OnCarouselTouched;
 
         MapSwitchBt.Effects.Add(touchListener);
-        CarouselViewControl.Effects.Add(touchListener);
+        var carouselTouchListener = new TouchEffect();
+        carouselTouchListener.Touched += OnCarouselTouched;
+        CarouselViewControl.Effects.Add(carouselTouchListener);
 
         CarouselViewControl.DragCompleted += OnDragCompleted;
         ContentLayout.IgnoreSafeArea = false;
         ContentLayout.HorizontalOptions = LayoutOptions.Fill;
 
-        On<Microsoft.Maui.Controls.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
+        Application.Current?.On<Microsoft.Maui.Controls.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
         On<Microsoft.Maui.Controls.PlatformConfiguration.Android>().SetToolbarPlacement(Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific.ToolbarPlacement.Bottom);
         On<Microsoft.Maui.Controls.PlatformConfiguration.iOS>().SetUseSafeArea(true);
     }
