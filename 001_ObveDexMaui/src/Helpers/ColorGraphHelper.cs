@@ -8,7 +8,12 @@ internal static class ColorGraphHelper
     {
         var allChartValueItems = chartItems.SelectMany(item => item.Items).OrderByDescending(item => item.Value).ToList();
 
-        var quarterIndex = (int)(allChartValueItems.Count * 0.25);
+        if (allChartValueItems.Count == 0)
+        {
+            return new List<Color>();
+        }
+
+        var quarterIndex = Math.Max(1, (int)(allChartValueItems.Count * 0.25));
         var quarterValue = allChartValueItems[quarterIndex - 1].Value;
 
         var colors = new List<Color>();
@@ -33,7 +38,12 @@ internal static class ColorGraphHelper
     {
         var allChartValueItems = chartItems.SelectMany(item => item.Items).OrderByDescending(item => item.Value).ToList();
 
-        var quarterIndex = (int)(allChartValueItems.Count * 0.25);
+        if (allChartValueItems.Count == 0)
+        {
+            return Application.Current.WidgetGreenColor();
+        }
+
+        var quarterIndex = Math.Max(1, (int)(allChartValueItems.Count * 0.25));
         var quarterValue = allChartValueItems[quarterIndex - 1].Value;
 
         if (currentPrice >= quarterValue)
