@@ -104,7 +104,6 @@ public partial class HomePage : ContentPageBase
                     anyUnseen = true;
                     break;
                 }
-                else break;
             }
 
             if (!anyUnseen)
