@@ -25,6 +25,7 @@ public partial class HomeProfilePage : ContentPageBase
         this.ViewModel.Col6M3.CollectionChanged += OnCol6M3CollectionChanged;
         this.ViewModel.Col6M101.CollectionChanged += OnCol6M101CollectionChanged;
         this.ViewModel.MessageRecieved += this.OnMessageReceived;
+        this.SetItemHandlers(NotifyCollectionChangedAction.Add);
 
     }
 
@@ -37,6 +38,26 @@ public partial class HomeProfilePage : ContentPageBase
         this.ViewModel.Col6M3.CollectionChanged -= OnCol6M3CollectionChanged;
         this.ViewModel.Col6M101.CollectionChanged -= OnCol6M101CollectionChanged;
         this.ViewModel.MessageRecieved -= this.OnMessageReceived;
+        this.SetItemHandlers(NotifyCollectionChangedAction.Remove);
+    }
+
+    private void SetItemHandlers(NotifyCollectionChangedAction action)
+    {
+        OnCol3M2CollectionChanged(this.ViewModel.Col3M2, ItemsArgs(action, this.ViewModel.Col3M2));
+        foreach (var m2Map in this.ViewModel.Col3M2.OfType<M2SOptionMapViewModel>())
+        {
+            OnM2sOptionsCollectionChanged(m2Map.OptionsMap.M2sOptions, ItemsArgs(action, m2Map.OptionsMap.M2sOptions));
+            OnKamOptionsCollectionChanged(m2Map.OptionsMap.KamOptions, ItemsArgs(action, m2Map.OptionsMap.KamOptions));
+        }
+        OnCol3M3CollectionChanged(this.ViewModel.Col3M3, ItemsArgs(action, this.ViewModel.Col3M3));
+        OnCol3M5CollectionChanged(this.ViewModel.Col3M5, ItemsArgs(action, this.ViewModel.Col3M5));
+        OnCol6M3CollectionChanged(this.ViewModel.Col6M3, ItemsArgs(action, this.ViewModel.Col6M3));
+        OnCol6M101CollectionChanged(this.ViewModel.Col6M101, ItemsArgs(action, this.ViewModel.Col6M101));
+    }
+
+    private static NotifyCollectionChangedEventArgs ItemsArgs(NotifyCollectionChangedAction action, System.Collections.IEnumerable items)
+    {
+        return new NotifyCollectionChangedEventArgs(action, items.Cast<object>().ToList());
     }
 
     private void OnMessageReceived(object sender, OperationResult args)
