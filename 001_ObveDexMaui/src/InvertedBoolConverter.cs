@@ -1,5 +1,5 @@
 /*
- * Negates a bound bool for display, while ConvertBack passes a bool through unchanged.
+ * Negates a bound bool for display, and ConvertBack negates a bool back again.
  */
 using System.Globalization;
 
@@ -23,7 +23,7 @@ public class InvertedBoolConverter : IValueConverter
 		if (value is bool)
 		{
 			bool val = (bool)value;
-			return val;
+			return !val;
 		}
 		return false;
 	}
