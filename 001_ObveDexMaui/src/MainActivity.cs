@@ -64,6 +64,7 @@ public class MainActivity : MauiAppCompatActivity
 
             base.OnCreate(savedInstanceState);
 
+            HandleCallbackIntent(Intent);
             HandleIntent(Intent);
 
             MapHandler.Bundle = savedInstanceState;
