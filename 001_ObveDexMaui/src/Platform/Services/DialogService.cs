@@ -40,6 +40,7 @@ namespace ObveDex.Maui.Platform.Services
             builder.SetCancelable(isCancelable);
 
             var dialog = builder.Show();
+            dialog.CancelEvent += (sender, args) => taskCompletionSource.TrySetResult(string.Empty);
             var res = await taskCompletionSource.Task;
 
             return res;
