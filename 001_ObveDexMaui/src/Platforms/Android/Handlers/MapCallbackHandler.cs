@@ -28,7 +28,10 @@ public class MapCallbackHandler(IMapHandler mapHandler) : Java.Lang.Object, IOnM
     private void GoogleMap_MarkerClick(object sender, GoogleMap.MarkerClickEventArgs e)
     {
         var customPin = MapHelper.GetCustomPin(e.Marker);
-        MapHelper.SetMarkerIconToActive(e.Marker, customPin.Label);
+        if (customPin is not null)
+        {
+            MapHelper.SetMarkerIconToActive(e.Marker, customPin.Label);
+        }
         e.Marker.ShowInfoWindow();
     }
 }
