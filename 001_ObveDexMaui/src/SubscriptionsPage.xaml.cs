@@ -39,6 +39,8 @@ public partial class SubscriptionsPage : ContentPageBase
                 // main-thread callback, so this handler returns before navigation happens.
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
+                  try
+                  {
                     var subscription = (e as TappedEventArgs).Parameter as SubscriptionViewItem;
                     _subscriptionService.SetCurrentSubscription(subscription!);
 
@@ -55,6 +57,12 @@ public partial class SubscriptionsPage : ContentPageBase
                         await Shell.Current.GoToAsync("//HomeExternal");
                         await Shell.Current.GoToAsync("//HomePageExternal");
                     }
+                  }
+                  catch (Exception)
+                  {
+                    // Clears the guard so a later tap can try again when loading or navigation fails.
+                    HasFocus = false;
+                  }
                 });
             }
         }
