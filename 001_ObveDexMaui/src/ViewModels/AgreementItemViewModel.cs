@@ -575,7 +575,7 @@ namespace ObveDex.Maui.ViewModels
                     // icon, and any other title gives an empty string.
                     default:
                         {
-                            if (Title.ToLower().Contains("produktion"))
+                            if (Title != null && Title.ToLower().Contains("produktion"))
                                 return Application.Current.Resources["SolarPanelIcon"].ToString();
                     else
                         return "";
