@@ -247,6 +247,11 @@ namespace ObveDex.Maui.ViewModels
 
                 // StatusId 1 is the only status treated as success; any other status shows the
                 // service's ErrorInfo text in an error alert.
+                if (result == null)
+                {
+                    return;
+                }
+
                 if (result.StatusId == 1)
                 {
                     try
@@ -470,8 +475,8 @@ namespace ObveDex.Maui.ViewModels
                 // polled on ticks where retryCount is 1 to 19 (19 checks); on the 20th tick it
                 // rises from 20 to 21, the order is cancelled and the start page is shown.
                 int retryCount = 1;
-                PeriodicTimer periodicTimer = new(BankIdHelper.GetCheckLoopTimeSpan());
-                CancellationTokenSource cts = new();
+                using PeriodicTimer periodicTimer = new(BankIdHelper.GetCheckLoopTimeSpan());
+                using CancellationTokenSource cts = new();
 
                 try
                 {
@@ -647,6 +652,9 @@ namespace ObveDex.Maui.ViewModels
                 // for the next poll.
                 if (signResult.SignedStatus == 1)
                 {
+                    if (LoopCanBeAborted)
+                        return;
+
                     LoopCanBeAborted = true;
                     await SignNewOffer();
                 }
@@ -928,6 +936,9 @@ namespace ObveDex.Maui.ViewModels
 
                         await InitializeSignWithQrCodeFlow();
 
+                        if (SignInfo == null)
+                            return;
+
                         // One status check right after the first code is shown, before the timer
                         // starts.
                         await InitializeSignFlowStep2();
@@ -957,6 +968,12 @@ namespace ObveDex.Maui.ViewModels
                     ShowExceptionDialog(ex);
 
                     ShowSignStartPage();
+                    return;
+                }
+                catch (OperationCanceledException)
+                {
+                    ShowSignStartPage();
+                    return;
                 }
                 catch (Exception)
                 {
@@ -968,8 +985,8 @@ namespace ObveDex.Maui.ViewModels
                 // to 27; after the increment reaches 30 the image is cleared and polling goes on
                 // at 30, 33 up to 48; at 50 the order is cancelled.
                 int retryCount = 1;
-                PeriodicTimer periodicTimer = new(BankIdHelper.GetGenerateNewTimeSpan());
-                CancellationTokenSource cts = new();
+                using PeriodicTimer periodicTimer = new(BankIdHelper.GetGenerateNewTimeSpan());
+                using CancellationTokenSource cts = new();
 
                 try
                 {
@@ -1007,8 +1024,8 @@ namespace ObveDex.Maui.ViewModels
                         }
 
                         // Retries are over: the order is cancelled and the start view is shown. An
-                        // Android stream-closed cancellation is ignored, and other errors escape
-                        // this queued callback.
+                        // Android stream-closed cancellation is ignored, and other errors go to
+                        // the loop's handler, which shows them and the start view.
                         if (retryCount >= 50)
                         {
                             try
@@ -1030,6 +1047,11 @@ namespace ObveDex.Maui.ViewModels
                 }
                 catch (OperationCanceledException)
                 {
+                }
+                catch (Exception ex)
+                {
+                    ShowExceptionDialog(ex);
+                    ShowSignStartPage();
                 }
             });
         }
