@@ -353,7 +353,7 @@ public class AgreementMikroprodViewModel : BaseViewModel
 
                 // Copies the current agreement's product description into CompensationPrice. This
                 // runs once the loop has finished.
-                CompensationPrice = CurrentMikroprodAgreement.ProductDescription;
+                CompensationPrice = CurrentMikroprodAgreement?.ProductDescription;
             }
             catch (Exception ex)
             {
