@@ -759,8 +759,8 @@ public class AgreementSubscribeViewModel : BaseViewModel
             // page is restored and the token is cancelled. The next WaitForNextTickAsync then
             // throws OperationCanceledException, which ends the loop.
             var retryCount = 1;
-            var periodicTimer = new PeriodicTimer(BankIdHelper.GetCheckLoopTimeSpan());
-            var cts = new CancellationTokenSource();
+            using var periodicTimer = new PeriodicTimer(BankIdHelper.GetCheckLoopTimeSpan());
+            using var cts = new CancellationTokenSource();
 
             try
             {
@@ -920,6 +920,9 @@ public class AgreementSubscribeViewModel : BaseViewModel
             {
                 // The flag is set before signing, so the calling loop cancels its timer after this
                 // tick instead of polling again.
+                if (LoopCanBeAborted)
+                    return;
+
                 LoopCanBeAborted = true;
                 await SignNewOffer();
             }
@@ -1203,6 +1206,8 @@ public class AgreementSubscribeViewModel : BaseViewModel
 
                     SignInfo = await ExecuteRequestWithTryCatch(() => _signService.SignBankIdAsync(Resources.Strings.Approve_New_Agreement), true, true);
                     await InitializeSignWithQrCodeFlow();
+                    if (SignInfo == null)
+                        return;
                     await InitializeSignFlowStep2();
                 }
                 catch (System.Net.WebException webEx)
@@ -1223,10 +1228,14 @@ public class AgreementSubscribeViewModel : BaseViewModel
             }
             catch (Exception ex) when (ex is ConnectionNotFoundException || ex is ServerCommunicationException || ex is ServerCommunicationGeneralException)
             {
-                // After this handler, execution still reaches the timer loop. With IsQrCodeVisible
-                // now false, the loop only counts ticks until its limit.
                 ShowExceptionDialog(ex);
                 ShowSignStartPage();
+                return;
+            }
+            catch (OperationCanceledException)
+            {
+                ShowSignStartPage();
+                return;
             }
             catch (System.Exception)
             {
@@ -1238,8 +1247,8 @@ public class AgreementSubscribeViewModel : BaseViewModel
             // cleared, and polling continues whenever retryCount is a multiple of 3 (30 through
             // 48). On tick 49, retryCount reaches 50 and the order is cancelled and the loop ends.
             var retryCount = 1;
-            var periodicTimer = new PeriodicTimer(BankIdHelper.GetGenerateNewTimeSpan());
-            var cts = new CancellationTokenSource();
+            using var periodicTimer = new PeriodicTimer(BankIdHelper.GetGenerateNewTimeSpan());
+            using var cts = new CancellationTokenSource();
 
             try
             {
@@ -1278,8 +1287,8 @@ public class AgreementSubscribeViewModel : BaseViewModel
                         try
                         {
                             // An OperationCanceledException from the cancel call is ignored. Any
-                            // other exception escapes the loop's handler, which only catches
-                            // OperationCanceledException.
+                            // other exception is rethrown to the loop's handler, which shows the
+                            // exception dialog and the start page.
                             await _signService.CancelBankIdRequest();
                         }
                         catch (OperationCanceledException)
@@ -1299,6 +1308,11 @@ public class AgreementSubscribeViewModel : BaseViewModel
             catch (OperationCanceledException)
             {
                 // User has aborted the procedure by tapping on the "Avbryt" link on sign page
+            }
+            catch (Exception ex)
+            {
+                ShowExceptionDialog(ex);
+                ShowSignStartPage();
             }
         });
     }
@@ -1579,6 +1593,11 @@ public class AgreementSubscribeViewModel : BaseViewModel
             var subscriptionService = SelectedSubscription.Services.Where(s => ((SimpleServiceItem)s).SubscriptionType == SubscrType.EL).FirstOrDefault();
 
             var result = await ExecuteRequestWithTryCatch(() => _signService.SignOfferAsync(((SimpleServiceItem)subscriptionService).SourceType, ((SimpleServiceItem)subscriptionService).Utility, ((SimpleServiceItem)subscriptionService).SubscriptionNr, SignAgreementItem));
+
+            if (result == null)
+            {
+                return;
+            }
 
             if (result.StatusId == 1)
             {
