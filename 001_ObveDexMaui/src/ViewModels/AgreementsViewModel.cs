@@ -146,6 +146,9 @@ public class AgreementsViewModel : BaseViewModel
                 
                 AgreementItem agreementItem = await ExecuteRequestWithTryCatch(() => _agreementService.GetAgreementAsync(currentAgreementItemViewModel.Id, currentAgreementItemViewModel.Title));
 
+                if (agreementItem == null)
+                    return;
+
                 Action<SubscriptionItem> callback = async subscription =>
                 {
                     await LoadData(subscription, true, true);
@@ -472,6 +475,11 @@ public class AgreementsViewModel : BaseViewModel
 
             var result = await ExecuteRequestWithTryCatch(() => _signService.SignAddOnOfferAsync(subscriptionService.SourceType, subscriptionService.Utility, subscriptionService.SubscriptionNr, signAgreementItem));
             
+            if (result == null)
+            {
+                return;
+            }
+
             if (result.StatusId == 1)
             {
                 addonOffer.IsAddonSigned = true;
