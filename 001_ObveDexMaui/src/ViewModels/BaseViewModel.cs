@@ -108,7 +108,14 @@ namespace ObveDex.Maui.ViewModels
             }
             catch (Exception exception)
             {
-                ShowExceptionDialog(exception);
+                if (showAlert)
+                {
+                    ShowExceptionDialog(exception);
+                }
+                else if (!(exception is BaseException baseException && (!baseException.LogException || baseException.ErrorCode.Equals(ErrorCodeType.Cancelled))))
+                {
+                    Logger.LogException(exception, GetType()?.Name);
+                }
 
                 if (await Crashes.IsEnabledAsync() && !(exception is ConnectionNotFoundException || exception is TimeoutException || exception is TaskCanceledException))
                 {
@@ -139,7 +146,14 @@ namespace ObveDex.Maui.ViewModels
             }
             catch (Exception exception)
             {
-                ShowExceptionDialog(exception);
+                if (showAlert)
+                {
+                    ShowExceptionDialog(exception);
+                }
+                else if (!(exception is BaseException baseException && (!baseException.LogException || baseException.ErrorCode.Equals(ErrorCodeType.Cancelled))))
+                {
+                    Logger.LogException(exception, GetType()?.Name);
+                }
 
                 if (await Crashes.IsEnabledAsync() && !(exception is ConnectionNotFoundException || exception is TimeoutException || exception is TaskCanceledException))
                 {
@@ -528,7 +542,7 @@ namespace ObveDex.Maui.ViewModels
             get => this.SubscriptionService.CurrentSubscription;
             set
             {
-                if (Equals(selectedSubscription, value)) return;
+                if (Equals(SelectedSubscription, value)) return;
 
                 selectedSubscription = value;
 
