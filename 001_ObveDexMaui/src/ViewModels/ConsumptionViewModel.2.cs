@@ -1648,7 +1648,7 @@ namespace ObveDex.Maui.ViewModels
                 
                 // The largest raw percentage is the full-width reference for every bar. A null
                 // result gives 0 here and an empty list below.
-                var maxValue = categories?.Max(x => x.Percentage) ?? 0;
+                var maxValue = categories?.Select(x => x.Percentage).DefaultIfEmpty().Max() ?? 0;
                 
                 var categoriesList = categories == null ? new List<EnergyCategoryItemViewModel>() :
                     new List<EnergyCategoryItemViewModel>(categories.Select(category => new EnergyCategoryItemViewModel
@@ -1847,7 +1847,7 @@ namespace ObveDex.Maui.ViewModels
                     ? null
                     : consumption.CurrentMonth.SimilarHomes.Value.Value.ToRounded(0),
                 HasHouseHoldValue = consumption.CurrentMonth.SimilarHomes?.Value.HasValue,
-                YourValueHeight = consumption.CurrentMonth.Current.Value is null
+                YourValueHeight = consumption.CurrentMonth.Current?.Value is null
                     ? 0
                     : consumption.CurrentMonth.Current.Value.Value.ToRounded(0),
                 HouseHoldValueHeight = consumption.CurrentMonth.SimilarHomes?.Value is null
@@ -2432,7 +2432,7 @@ namespace ObveDex.Maui.ViewModels
                     .Select(service => new ServiceItemViewModel(service, true)
                     {
                         IsDayMeasured = !IsExternalSubscription || service.IsHourMeasured
-                    }));
+                    }) ?? Enumerable.Empty<ServiceItemViewModel>());
 
                 if (ServiceItems?.Any(x => x.ServiceType == ServiceType.El) == true)
                 {
