@@ -132,7 +132,7 @@ public partial class ConsumptionViewModel : ObservableRecipient, IDisposable
         var currentCulture = CultureInfo.CurrentCulture;
         var firstLetterUpperCulture = new CultureInfo(currentCulture.Name);
         firstLetterUpperCulture.DateTimeFormat.MonthNames =
-            firstLetterUpperCulture.DateTimeFormat.MonthNames.Select(c => char.ToUpper(c[0]) + c.Substring(1)).ToArray();
+            firstLetterUpperCulture.DateTimeFormat.MonthNames.Select(c => c.Length > 0 ? char.ToUpper(c[0]) + c.Substring(1) : c).ToArray();
 
         return date.Date.ToString("MMMM yyyy", firstLetterUpperCulture); 
     }
@@ -177,7 +177,7 @@ public partial class ConsumptionViewModel : ObservableRecipient, IDisposable
 
             _logger.LogInformation($"RefreshCumulativeSeries()");
 
-            await RefreshCumulativeSeries();
+            await RefreshCumulativeSeries(startCurrentPeriod, endCurrentPeriod);
 
             _logger.LogInformation($"RefreshRelativeSeriesAsync({startCurrentPeriod}, {endCurrentPeriod}, {compareTemperature})");
 
@@ -296,7 +296,7 @@ public partial class ConsumptionViewModel : ObservableRecipient, IDisposable
             return;
         }
 
-        var percentageChartPeriodEnergy = ConsumptionTabViews.Find(x => x.Name.Equals(ConsumptionPageResources.PercentageChartPeriodEnergyTitle));
+        var percentageChartPeriodEnergy = ConsumptionTabViews.Find(x => string.Equals(x.Name, ConsumptionPageResources.PercentageChartPeriodEnergyTitle));
         var consumptionPercentageChartViewModel = new ConsumptionPercentageChartViewModel(percentageChartItems, percentageChartPeriodEnergy.Name, ConsumptionPageResources.PercentageChartPeriodEnergyMessage);
 
         Application.Current.Dispatcher.Dispatch(() =>
