@@ -236,7 +236,7 @@ public class EnergyAdvisorViewModel : BaseViewModel
     {
         var filteredAdvices = new List<EnergyAdviceGroup>();
 
-        foreach (var group in EnergyAdvices)
+        foreach (var group in EnergyAdvices.DefaultIfEmpty(new EnergyAdviceGroup { Advices = new List<EnergyAdvisorItemViewModel>() }))
         {
             var filteredGroupAdvices = new List<EnergyAdvisorItemViewModel>();
 
