@@ -160,7 +160,7 @@ public class ErrorReportViewModel : BaseViewModel
         else
         {
             IsOtherPlaceVisible = false;
-            IsOptionsVisible = false;
+            IsOptionsVisible = IsInsideNetVisible;
         }
         if (OutsideNetErrorOption?.Options?.Any() ?? false)
         {
@@ -591,6 +591,7 @@ public class ErrorReportViewModel : BaseViewModel
            if (ErrorReportFormItem?.Phone != null)
            {
                ErrorReportFormItem.Phone.IsValid = true;
+               ShowWarning = false;
            }
        }));
 
