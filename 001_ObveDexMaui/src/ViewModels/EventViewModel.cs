@@ -437,6 +437,11 @@ namespace ObveDex.Maui.ViewModels
                         break;
                 }
             }
+            catch (Exception ex)
+            {
+                ex.Print();
+                Logger.LogException(ex, GetType().ToString());
+            }
             finally
             {
                 IsCommandExecuting = false;
