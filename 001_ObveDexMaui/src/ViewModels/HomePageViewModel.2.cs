@@ -184,7 +184,7 @@ namespace ObveDex.Maui.ViewModels
                                                                       .Select(service => new ServiceItemViewModel(service, true)
                                                                       {
                                                                           IsDayMeasured = !IsExternalSubscription || service.IsHourMeasured
-                                                                      }));
+                                                                      }) ?? Enumerable.Empty<ServiceItemViewModel>());
 
                 if (ServiceItems?.Any(x => x.ServiceType == ServiceType.El) == true)
                 {
