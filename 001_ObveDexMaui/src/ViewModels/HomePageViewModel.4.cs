@@ -125,7 +125,7 @@ public partial class HomePageViewModel : BaseViewModel
 
             if (HasElConsumption)
             {
-                if (list[iEl].Items[CurrentMonth - 1]?.MissingValue ?? false)
+                if (list[iEl].Items[CurrentMonth - 1]?.MissingValue ?? true)
                 {
                     if (listCurrentMonthDays[iEl].Items.Any(i => i.MissingValue == false))
                     {
@@ -139,7 +139,7 @@ public partial class HomePageViewModel : BaseViewModel
                         if (now.Month == 1)
                         {
                             var element = listPrevYear[iEl].Items[now.AddMonths(-1).Month - 1];
-                            if (element != null && element.MissingValue)
+                            if (element == null || element.MissingValue)
                             {
                                 ConsumptionString = "Ingen data";
                                 ElConsumption = -1;
@@ -149,13 +149,13 @@ public partial class HomePageViewModel : BaseViewModel
                                 ElConsumption = (int)listPrevYear[iEl].Items[now.AddMonths(-1).Month - 1]?.Value.ToRounded(0);
                                 ConsumptionString = $"1 - {DaysPreviousMonth} {PreviousMonthShort}";
                             }
-                            ElConsumptionViewYear = listPrevYear[iEl].Items[now.AddMonths(-1).Month - 1].Date.HasValue == false ? null : listPrevYear[iEl].Items[now.AddMonths(-1).Month - 1].Date.Value.Year;
-                            ElConsumptionViewMonth = listPrevYear[iEl].Items[now.AddMonths(-1).Month - 1].Date.HasValue == false ? null : listPrevYear[iEl].Items[now.AddMonths(-1).Month - 1].Date.Value.Month;
+                            ElConsumptionViewYear = listPrevYear[iEl].Items[now.AddMonths(-1).Month - 1]?.Date.HasValue != true ? null : listPrevYear[iEl].Items[now.AddMonths(-1).Month - 1].Date.Value.Year;
+                            ElConsumptionViewMonth = listPrevYear[iEl].Items[now.AddMonths(-1).Month - 1]?.Date.HasValue != true ? null : listPrevYear[iEl].Items[now.AddMonths(-1).Month - 1].Date.Value.Month;
                         }
                         else
                         {
                             var element = list[iEl].Items[now.AddMonths(-1).Month - 1];
-                            if (element != null && element.MissingValue)
+                            if (element == null || element.MissingValue)
                             {
                                 ConsumptionString = "Ingen data";
                                 ElConsumption = -1;
@@ -165,8 +165,8 @@ public partial class HomePageViewModel : BaseViewModel
                                 ElConsumption = (int)list[iEl].Items[now.AddMonths(-1).Month - 1]?.Value.ToRounded(0);
                                 ConsumptionString = $"1 - {DaysPreviousMonth} {PreviousMonthShort}";
                             }
-                            ElConsumptionViewYear = list[iEl].Items[now.AddMonths(-1).Month - 1].Date.HasValue == false ? null : list[iEl].Items[now.AddMonths(-1).Month - 1].Date.Value.Year;
-                            ElConsumptionViewMonth = list[iEl].Items[now.AddMonths(-1).Month - 1].Date.HasValue == false ? null : list[iEl].Items[now.AddMonths(-1).Month - 1].Date.Value.Month;
+                            ElConsumptionViewYear = list[iEl].Items[now.AddMonths(-1).Month - 1]?.Date.HasValue != true ? null : list[iEl].Items[now.AddMonths(-1).Month - 1].Date.Value.Year;
+                            ElConsumptionViewMonth = list[iEl].Items[now.AddMonths(-1).Month - 1]?.Date.HasValue != true ? null : list[iEl].Items[now.AddMonths(-1).Month - 1].Date.Value.Month;
                         }
                     }
                 }
@@ -180,7 +180,7 @@ public partial class HomePageViewModel : BaseViewModel
 
             if (HasFjarrvarme)
             {
-                if (list[iFj].Items[CurrentMonth - 1]?.MissingValue ?? false)
+                if (list[iFj].Items[CurrentMonth - 1]?.MissingValue ?? true)
                 {
                     if (listCurrentMonthDays[iFj].Items.Any(i => i.MissingValue == false))
                     {
@@ -192,7 +192,7 @@ public partial class HomePageViewModel : BaseViewModel
                         if (now.Month == 1)
                         {
                             var element = listPrevYear[iFj].Items[now.AddMonths(-1).Month - 1];
-                            if (element.MissingValue)
+                            if (element == null || element.MissingValue)
                             {
                                 Fjarrvarme = -1;
                                 FjarrvarmeString = "Ingen data";
@@ -206,7 +206,7 @@ public partial class HomePageViewModel : BaseViewModel
                         else
                         {
                             var element = list[iFj].Items[now.AddMonths(-1).Month - 1];
-                            if (element.MissingValue)
+                            if (element == null || element.MissingValue)
                             {
                                 Fjarrvarme = -1;
                                 FjarrvarmeString = "Ingen data";
@@ -227,7 +227,7 @@ public partial class HomePageViewModel : BaseViewModel
 
             if (HasElProduction)
             {
-                if (list[iEln].Items[CurrentMonth - 1]?.MissingValue ?? false)
+                if (list[iEln].Items[CurrentMonth - 1]?.MissingValue ?? true)
                 {
                     if (listCurrentMonthDays[iEln].Items.Any(i => i.MissingValue == false))
                     {
@@ -239,7 +239,7 @@ public partial class HomePageViewModel : BaseViewModel
                         if (now.Month == 1)
                         {
                             var element = listPrevYear[iEln].Items[now.AddMonths(-1).Month - 1];
-                            if (element != null && element.MissingValue)
+                            if (element == null || element.MissingValue)
                             {
                                 ElProduction = -1;
                                 ProductionString = "Ingen data";
@@ -253,7 +253,7 @@ public partial class HomePageViewModel : BaseViewModel
                         else
                         {
                             var element = list[iEln].Items[now.AddMonths(-1).Month - 1];
-                            if (element != null && element.MissingValue)
+                            if (element == null || element.MissingValue)
                             {
                                 ElProduction = -1;
                                 ProductionString = "Ingen data";
