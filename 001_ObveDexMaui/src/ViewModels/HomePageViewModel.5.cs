@@ -78,6 +78,13 @@ public partial class HomePageViewModel : BaseViewModel
                     {
                         DeviceItemViewModel device = (DeviceItemViewModel)widget.Object!;
 
+                        var previousOptimizationEnabled = device.OptimizationEnabled;
+                        var previousSkipSpoUntil = device.Settings.SkipSpoUntil;
+                        var previousValue = widget.Value;
+                        var previousColor = widget.Color;
+                        var previousLabelTextColor = widget.LabelTextColor;
+                        var previousStatus = device.Status;
+
                         if (device.OptimizationEnabled is false || device.Settings.SkipSpoToday)
                         {
                             device.OptimizationEnabled = true;
@@ -105,8 +112,15 @@ public partial class HomePageViewModel : BaseViewModel
                             };
                         }
 
-                        await SetDeviceSettings(device, true);
-                        await SetDeviceSPO(device, false);
+                        if (!await SetDeviceSettings(device, true) || !await SetDeviceSPO(device, false))
+                        {
+                            device.OptimizationEnabled = previousOptimizationEnabled;
+                            device.Settings.SkipSpoUntil = previousSkipSpoUntil;
+                            widget.Value = previousValue;
+                            widget.Color = previousColor;
+                            widget.LabelTextColor = previousLabelTextColor;
+                            device.Status = previousStatus;
+                        }
                     });
                     break;
 
