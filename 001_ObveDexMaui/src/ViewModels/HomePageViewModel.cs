@@ -340,6 +340,7 @@ namespace ObveDex.Maui.ViewModels
 				catch (Exception ex) 
 				{
 					ex.Print();
+					ShowExceptionDialog(ex, true);
 				} 
 				finally { IsBusy = false;
                           IsRefreshing = false;}
