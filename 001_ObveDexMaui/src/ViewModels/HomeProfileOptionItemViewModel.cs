@@ -399,7 +399,8 @@ namespace ObveDex.Maui.ViewModels
 
                                     // The passed item's index must lie within its PossibleValues;
                                     // for example, index 1 of options x, y stores y.
-                                    ValueString = model.PossibleValues[model.SelectedPropertyItem].Value;
+                                    if (model.SelectedPropertyItem > -1)
+                                        ValueString = model.PossibleValues[model.SelectedPropertyItem].Value;
                                 }
                             }
 
@@ -415,9 +416,9 @@ namespace ObveDex.Maui.ViewModels
             var limits = new List<double>();
             if (Limits != null)
             {
-                for (double i = Limits.Min; i <= Limits.Max; i += Limits.Step)
+                for (decimal i = (decimal)Limits.Min; i <= (decimal)Limits.Max; i += (decimal)Limits.Step)
                 {
-                    limits.Add(i);
+                    limits.Add((double)i);
                 }
             }
             return limits;
