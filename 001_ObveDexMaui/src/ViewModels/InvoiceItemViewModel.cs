@@ -216,7 +216,20 @@ namespace ObveDex.Maui.ViewModels
 
         public string DisplayBalance
         {
-            get => Balance.ToString().Length > 3 ? Balance.ToString().Insert(1, " ") : Balance.ToString();
+            get => GroupDigits(Balance.ToString());
+        }
+
+        private static string GroupDigits(string s)
+        {
+            int start = 0;
+            while (start < s.Length && !char.IsDigit(s[start]))
+                start++;
+            int end = start;
+            while (end < s.Length && char.IsDigit(s[end]))
+                end++;
+            for (int i = end - 3; i > start; i -= 3)
+                s = s.Insert(i, " ");
+            return s;
         }
 
         public InvoiceStatus Status
