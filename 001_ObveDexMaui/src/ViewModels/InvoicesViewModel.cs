@@ -312,6 +312,7 @@ public class InvoicesViewModel : BaseViewModel, INotifyPropertyChanged
             ExpiryMonthShortName = invoice.ExpiryDate.GetShortMonthName(),
             ExpiryDate = invoice.ExpiryDate.ToString("yyyy-MM-dd"),
             ExpiryDateAccessibility = invoice.ExpiryDate.ToString("d MMMM yyyy"),
+            InvoiceDate = invoice.InvoiceDate.ToString("yyyy-MM-dd"),
             OCR = invoice.Ocr,
             HasPDF = invoice.PdfExists,
             Status = invoice.Status,
@@ -336,7 +337,6 @@ public class InvoicesViewModel : BaseViewModel, INotifyPropertyChanged
                     status = await Permissions.CheckStatusAsync<Permissions.StorageWrite>();
                     if (status != PermissionStatus.Granted)
                     {
-                        DependencyResolver.Resolve<ISettingsService>().OpenSettings();
                         status = await Permissions.RequestAsync<Permissions.StorageWrite>();
                     }
 
