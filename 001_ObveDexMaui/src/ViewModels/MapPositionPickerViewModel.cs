@@ -76,7 +76,7 @@ public class MapPositionPickerViewModel : BaseViewModel
         {
             try
             {
-                var center = CurrentMap.VisibleRegion?.Center ?? Location;
+                var center = CurrentMap?.VisibleRegion?.Center ?? Location;
                 Callback.Invoke(center);
                 await Shell.Current.GoToAsync("..");
             }
