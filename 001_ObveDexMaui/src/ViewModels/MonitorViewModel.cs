@@ -429,6 +429,9 @@ public class MonitorViewModel : BaseViewModel
     public async Task<bool> SavePopupValues(MonitorViewItem modelItem, string lowerValue, string upperValue)
     {
         bool returnValue = false;
+        var previousActive = modelItem.Active;
+        var previousLowerLimit = modelItem.LimitValues.LowerLimit;
+        var previousUpperLimit = modelItem.LimitValues.UpperLimit;
         try
         {
             IsBusy = true;
@@ -500,6 +503,13 @@ public class MonitorViewModel : BaseViewModel
         finally
         {
             IsBusy = false;
+        }
+        if (!returnValue)
+        {
+            //Återställ tidigare värden om inget sparades
+            modelItem.LimitValues.LowerLimit = previousLowerLimit;
+            modelItem.LimitValues.UpperLimit = previousUpperLimit;
+            modelItem.Active = previousActive && modelItem.LimitValues.HasValues;
         }
         return returnValue;
     }
