@@ -100,7 +100,7 @@ public class NotificationsViewModel : BaseViewModel
                         "Avbryt");
 
                     var accepted = await Application.Current?.MainPage?.ShowPopupAsync(popup);
-                    if ((bool)accepted)
+                    if (accepted is true)
                     {
                         var settingsService = DependencyResolver.Resolve<ISettingsService>();
                         settingsService.OpenSettings();
@@ -137,7 +137,14 @@ public class NotificationsViewModel : BaseViewModel
 
     private async Task SaveNotificationValue(string topic, bool isEnabled)
     {
-        notificationSettingItem!.IsOperatingInfoOn = isEnabled;
+        notificationSettingItem ??= await _notificationService.GetNotificationValues();
+        if (notificationSettingItem == null)
+        {
+            IsOperatingInformationEnabled = !isEnabled;
+            return;
+        }
+
+        notificationSettingItem.IsOperatingInfoOn = isEnabled;
 
         var result = await _notificationService.SaveNotificationSettings(topic, isEnabled, notificationSettingItem);
         if (result)
