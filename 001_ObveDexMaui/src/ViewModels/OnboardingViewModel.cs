@@ -79,6 +79,10 @@ public class OnboardingViewModel : BaseViewModel
                         await Shell.Current.GoToAsync("///HomeInternal");
                 });
             }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
             finally
             {
                 IsCommandExecuting = false;
