@@ -265,7 +265,8 @@ namespace ObveDex.Maui.ViewModels
 
                         if(NetStatusHelper.IsConnected)
                         {
-                            IsOperatingInformationDisplayed = await LoadEventInfoAsync(true, false, true, false, showAlert); 
+                            await LoadEventInfoAsync(true, false, true, false, showAlert); 
+                            IsOperatingInformationVisible = OperatingInformationItemViewModels?.Any() ?? false;
                         }
                         else
                         {
