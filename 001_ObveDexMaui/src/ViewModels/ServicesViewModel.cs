@@ -1591,6 +1591,9 @@ namespace ObveDex.Maui.ViewModels
             catch (Exception e)
             {
                 e.Print();
+                ChartEntries.Clear();
+                ChartEntries.AddRange(ServiceItems?.Select(service => new ChartItem { Id = (int)service.ServiceType, IsVisible = service.IsSelected, Items = new List<ChartValueItem>() }) ?? Enumerable.Empty<ChartItem>());
+                PreviousPeriodChartEntries.Clear();
             }
         }
         private async Task LoadSpotPriceAsync()
