@@ -67,6 +67,10 @@ public class SmartControlViewModel : BaseViewModel
 
 			DisableSettings = CurrentDevice.MissingLocation || CurrentDevice.IsBroken;
 
+			SmartControlStatus = CurrentDevice.Status;
+			MinimumCharge = CurrentDevice.Settings?.MinimumCharge;
+			ChargeUntil = CurrentDevice.Settings?.ChargeUntil;
+
 			_debouncer.Debounce(async () =>
 			{
 				await GetDeviceCostAndSavings(true);
@@ -92,7 +96,7 @@ public class SmartControlViewModel : BaseViewModel
 
 		var savings = DeviceCostWithoutSmartControl - DeviceCostWithSmartControl;
 
-		var percentageSaved = savings / DeviceCostWithoutSmartControl;
+		var percentageSaved = DeviceCostWithoutSmartControl == 0.0 ? 0.0 : savings / DeviceCostWithoutSmartControl;
 
 		PercentageSaved = (percentageSaved * 100).ToString("0.##");
 
