@@ -81,7 +81,9 @@ public partial class HomeMenuWidgetsUserControl : ContentViewBase
                 {
                     item.PropertyChanged -= Widget_PropertyChanged;
 
-                    WidgetContainerGrid.Remove(WidgetContainerGrid.Children.Where(x => x.BindingContext == item).First());
+                    var removedControl = WidgetContainerGrid.Children.OfType<HomeMenuWidgetCellUserControl>().FirstOrDefault(x => ReferenceEquals(x.ClickCommandParameter, item));
+                    if (removedControl != null)
+                        WidgetContainerGrid.Remove(removedControl);
                         
                     
                 }
