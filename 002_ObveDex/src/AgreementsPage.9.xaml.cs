@@ -39,11 +39,28 @@ namespace ObveDex
         // Automatically updates whenever a new agreement is received
         private void HandleAgreementsReceived()
         {
-            AgreementNotifier.GetInstance().AgreementsReceived += (Agreements) =>
-            {
-                agreements = Agreements;
-                AgreementsListView.ItemsSource = agreements;
-            };
+            AgreementNotifier.GetInstance().AgreementsReceived -= OnAgreementsReceived;
+            AgreementNotifier.GetInstance().AgreementsReceived += OnAgreementsReceived;
+        }
+
+        private void OnAgreementsReceived(List<Agreement_body> Agreements)
+        {
+            agreements = Agreements;
+            AgreementsListView.ItemsSource = agreements;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            agreements = AgreementNotifier.GetInstance().ReadAgreements();
+            AgreementsListView.ItemsSource = agreements;
+            HandleAgreementsReceived();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            AgreementNotifier.GetInstance().AgreementsReceived -= OnAgreementsReceived;
         }
 
         private void AgreementSelected(object sender, SelectionChangedEventArgs e)
