@@ -23,6 +23,7 @@ namespace ObveDex
         {
             if (!ItemsSource?.Any() ?? true)
             {
+                Content = null;
                 return;
             }
 
