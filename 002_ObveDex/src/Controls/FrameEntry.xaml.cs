@@ -12,7 +12,7 @@ namespace ObveDex.Controls
     {
         public static readonly BindableProperty TextProperty =
             BindableProperty.Create(nameof(Text), typeof(ValidatableObject<string>), typeof(FrameEntry), null,
-                BindingMode.TwoWay);
+                BindingMode.TwoWay, propertyChanged: TextChanged);
         
         public static readonly BindableProperty TextChangedCommandProperty =
             BindableProperty.Create(nameof(TextChangedCommand), typeof(ICommand), typeof(FrameEntry), null,
@@ -51,7 +51,7 @@ namespace ObveDex.Controls
                 return;
             }
 
-            view.IsHeaderVisible = !string.IsNullOrEmpty(newValue?.ToString());
+            view.IsHeaderVisible = !string.IsNullOrEmpty((newValue as ValidatableObject<string>)?.Value);
             view.InternalPlaceholder = view.IsHeaderVisible ? string.Empty : view.Placeholder;
             view.InternalBorderColor = view.BorderColor;
 
