@@ -154,7 +154,7 @@ namespace ObveDex.Controls.Maps
                 if (string.Equals(PinType, value, StringComparison.Ordinal))
                     return;
 
-                OnPropertyChanged();
+                FirstTitle = value;
             }
         }
 
