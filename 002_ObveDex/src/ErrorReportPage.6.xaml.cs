@@ -5,6 +5,8 @@ using Newtonsoft.Json;
 using ObveDex.ViewModels;
 using Xamarin.Forms.Xaml;
 using ObveDex.Core;
+using System;
+using System.Globalization;
 
 namespace ObveDex
 {
@@ -25,6 +27,7 @@ namespace ObveDex
             AddPhoto.SetBinding(VisualElement.IsVisibleProperty,
                             new Binding(string.Format("{0}.{1}", nameof(ErrorReportFormItem), nameof(ErrorReportFormItem.HasPhoto)),
                                         mode: BindingMode.TwoWay,
+                                        converter: new InverseBoolConverter(),
                                         source: BindingContext));
 
             AddPhoto.SetBinding(Button.CommandProperty,
@@ -42,6 +45,19 @@ namespace ObveDex
                                         mode: BindingMode.OneTime,
                                         source: BindingContext));
             
+        }
+
+        private class InverseBoolConverter : IValueConverter
+        {
+            public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+            {
+                return !(value is bool b && b);
+            }
+
+            public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+            {
+                return !(value is bool b && b);
+            }
         }
     }
 }
