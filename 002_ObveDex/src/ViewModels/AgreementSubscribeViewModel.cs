@@ -146,6 +146,7 @@ namespace ObveDex.ViewModels
                     this.ShowAlert(Strings.Signed_New_Agreement_Dialog_Message, Strings.Signed_New_Agreement_Dialog_Title);
                     Callback(SubscriptionsViewModel.SelectedSubscription);
                     await Navigation.PopToRootAsync();
+                    FirebaseAnalyticsService.LogEvent("renew_agreement");
                 }
                 else
                 {
@@ -213,7 +214,6 @@ namespace ObveDex.ViewModels
                 if (res)
                 {
                     await SignNewOffer();
-                    FirebaseAnalyticsService.LogEvent("renew_agreement");
                 }
                 else
                 {
@@ -273,7 +273,6 @@ namespace ObveDex.ViewModels
                 if (signResult.SignedStatus == 1)
                 {
                     await SignNewOffer();
-                    FirebaseAnalyticsService.LogEvent("renew_agreement");
                 }
                 else
                 {
