@@ -146,13 +146,18 @@ namespace ObveDex.ViewModels
             {
                 if (!NetStatusHelper.IsConnected)
                 {
+                    LoadingGraph = false;
                     ShowNoNetworkError();
                     return;
                 }
                 IsGraphsInitialized = false;
                 LoadingGraph = true;
                 var chartEntries = await LoadConsumptionAsync();
-                if (chartEntries == null) return;
+                if (chartEntries == null)
+                {
+                    LoadingGraph = false;
+                    return;
+                }
 
                 ChartEntries = new ObservableCollection<ChartItem>(chartEntries);
                 UnfilteredChartEntries = ChartEntries;
@@ -303,6 +308,10 @@ namespace ObveDex.ViewModels
 
         private void LoadTableItems(IEnumerable<ChartItem> chartEntries)
         {
+            var periodType = SelectedPeriod.PeriodType;
+            var elSelected = ServiceItems?.FirstOrDefault(x => x.ServiceType == ServiceType.Consumption)?.IsSelected == true;
+            var fjarrSelected = ServiceItems?.FirstOrDefault(x => x.ServiceType == ServiceType.ConsumptionRemoted)?.IsSelected == true;
+            var prodSelected = ServiceItems?.FirstOrDefault(x => x.ServiceType == ServiceType.ProductionAndConsumption)?.IsSelected == true;
             Task.Run(() =>
             {
                 var tableItems = new ObservableCollection<ConsumptionTableItem>();
@@ -310,19 +319,19 @@ namespace ObveDex.ViewModels
                 {
                     foreach (var entryItem in item.Items.OrderBy(x => x.Date))
                     {
-                        if (!entryItem.IsDateValid(SelectedPeriod.PeriodType))
+                        if (!entryItem.IsDateValid(periodType))
                         {
                             continue;
                         }
 
                         var existingItem = tableItems.FirstOrDefault(x =>
-                            x.Date == entryItem.Date.Value.GetNumberLabelName(SelectedPeriod.PeriodType));
+                            x.Date == entryItem.Date.Value.GetNumberLabelName(periodType));
                         if (existingItem == null)
                         {
                             existingItem = new ConsumptionTableItem
                             {
                                 Date = entryItem.Date.Value.GetNumberLabelName(
-                                    SelectedPeriod.PeriodType),
+                                    periodType),
                                 ActualDate = entryItem.Date.Value
                             };
                             tableItems.Add(existingItem);
@@ -331,8 +340,7 @@ namespace ObveDex.ViewModels
                         switch ((ServiceType) item.Id)
                         {
                             case ServiceType.Consumption:
-                                if (ServiceItems
-                                    ?.FirstOrDefault(x => x.ServiceType == ServiceType.Consumption)?.IsSelected == true)
+                                if (elSelected)
                                 {
                                     if (string.IsNullOrEmpty(entryItem.Value.ToString()) ||
                                         entryItem.MissingValue)
@@ -356,8 +364,7 @@ namespace ObveDex.ViewModels
 
                                 break;
                             case ServiceType.ConsumptionRemoted:
-                                if (ServiceItems?.FirstOrDefault(x => x.ServiceType == ServiceType.ConsumptionRemoted)
-                                    ?.IsSelected == true)
+                                if (fjarrSelected)
                                 {
                                     if (string.IsNullOrEmpty(entryItem.Value.ToString()) ||
                                         entryItem.MissingValue)
@@ -374,9 +381,7 @@ namespace ObveDex.ViewModels
 
                                 break;
                             case ServiceType.ProductionAndConsumption:
-                                if (ServiceItems
-                                    ?.FirstOrDefault(x => x.ServiceType == ServiceType.ProductionAndConsumption)
-                                    ?.IsSelected == true)
+                                if (prodSelected)
                                 {
                                     if (string.IsNullOrEmpty(entryItem.Value.ToString()) ||
                                         entryItem.MissingValue)
@@ -518,6 +523,7 @@ namespace ObveDex.ViewModels
 
                 if (NoDataViewIsVisible)
                 {
+                    NoDataViewMessage = noDataViewMessage;
                     return;
                 }
 
