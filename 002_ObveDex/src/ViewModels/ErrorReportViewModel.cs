@@ -329,6 +329,7 @@ namespace ObveDex.ViewModels
                 catch (Exception ex)
                 {
                     ex.Print();
+                    Device.BeginInvokeOnMainThread(() => ShowExceptionDialog(ex));
                 }
                 finally
                 {
