@@ -21,20 +21,26 @@ namespace ObveDex.ViewModels
             public double Balance { get; set; }
             public string OCR { get; set; }
             /// <summary>
-            /// Once the default string form is longer than three characters, a space goes in after
-            /// the first character. For example, 1500 gives "1 500" and 150 stays "150". Only one
-            /// space is ever added.
+            /// The whole-number digits of the default string form are split into groups of three
+            /// with spaces. For example, 1500 gives "1 500" and 150 stays "150". A sign and any
+            /// decimals are left as they are.
             /// </summary>
             public string DisplayBalance
             {
                 get
                 {
-                    if (Balance.ToString().Length > 3)
+                    var temp = Balance.ToString();
+                    var start = temp.Length > 0 && !char.IsDigit(temp[0]) ? 1 : 0;
+                    var end = start;
+                    while (end < temp.Length && char.IsDigit(temp[end]))
                     {
-                        var temp = Balance.ToString().Insert(1, " ");
-                        return temp;
+                        end++;
                     }
-                    return Balance.ToString();
+                    for (var i = end - 3; i > start; i -= 3)
+                    {
+                        temp = temp.Insert(i, " ");
+                    }
+                    return temp;
                 }
             }
             public InvoiceStatus Status { get; set; }
