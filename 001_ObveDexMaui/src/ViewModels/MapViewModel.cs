@@ -184,6 +184,15 @@ public class MapViewModel : BaseViewModel
                 return;
             if (addPolygons)
             {
+                ClearMap();
+            }
+            else
+            {
+                pins.Clear();
+                Map.Pins.Clear();
+            }
+            if (addPolygons)
+            {
                 previousMapInfoData = mapData;
                 previousMarkerData = mapData;
             }
@@ -423,7 +432,6 @@ public class MapViewModel : BaseViewModel
 
         MainThread.BeginInvokeOnMainThread(async () =>
         {
-            ClearMap();
             var addPolyons = DeviceInfo.Platform == DevicePlatform.iOS;
             await FillMapAsync(addPolygons: addPolyons, showConnectionAlert: false);
         });
@@ -511,7 +519,6 @@ public class MapViewModel : BaseViewModel
             Map = new CustomMap(pins);
 
             Map.MoveToRegion(currentRegion);
-            ClearMap();
             await FillMapAsync(true, false);
         });
     }

@@ -248,6 +248,16 @@ namespace ObveDex.ViewModels
 
                 if (addPolygons)
                 {
+                    ClearMap();
+                }
+                else
+                {
+                    pins.Clear();
+                    Map.Pins.Clear();
+                }
+
+                if (addPolygons)
+                {
                     previousMapInfoData = mapData;
                     previousMarkerData = mapData;
                 }
@@ -503,7 +513,6 @@ namespace ObveDex.ViewModels
 
             Device.BeginInvokeOnMainThread(async () =>
             {
-                ClearMap();
                 await FillMapAsync(Device.RuntimePlatform == Device.iOS);
             });
         }
@@ -559,7 +568,6 @@ namespace ObveDex.ViewModels
                 Map = new CustomMap(pins);
                 Map.MoveToRegion(currentRegion);
 
-                ClearMap();
                 await FillMapAsync(true);
             });
         }
