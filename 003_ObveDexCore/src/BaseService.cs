@@ -50,7 +50,7 @@ namespace ObveDex.Core
                 if (response.StatusCode == HttpStatusCode.Moved)
                 {
                     requestMessage = new HttpRequestMessage(httpMethod, response.Headers.Location) { Content = requestMessage.Content };
-                    response = await client.SendAsync(requestMessage);
+                    response = await client.SendAsync(requestMessage, cancellationToken.Token);
                 }
 
                 var responseData = new ResponseData { ResultStatusCode = response.StatusCode };
@@ -101,7 +101,10 @@ namespace ObveDex.Core
                     else if (parseType == ParseType.XML)
                     {
                         XmlSerializer xsSubmit = new XmlSerializer(typeof(T));
-                        return (T)xsSubmit.Deserialize(XmlReader.Create(url));
+                        using (var reader = XmlReader.Create(new System.IO.StringReader(responseData.Data.ToString())))
+                        {
+                            return (T)xsSubmit.Deserialize(reader);
+                        }
                     }
                     else
                     {
@@ -148,7 +151,7 @@ namespace ObveDex.Core
                                         LogException = false
                                     };
                                 }
-                                var requestUrl = JObject.Parse(JsonConvert.SerializeObject(param));
+                                var requestUrl = JObject.Parse(param != null ? JsonConvert.SerializeObject(param) : "{}");
                                 requestUrl["Dst"] = await SecureRepository.Current.LoadAsync<string>("Token");
 
                                 return await MakeRequestAsync<T>(url, httpMethod, requestUrl.ToObject(typeof(object)) as object, parseType, timeout: timeout, updateDst: false);
@@ -296,7 +299,10 @@ namespace ObveDex.Core
                                 ErrorCode = error.ErrorCode
                             };
                         case ErrorCodeType.BadRequest:
-                            throw new TimeoutException($"{ErrorCode.ErrorCodeName(error.ErrorCode)}\n InnerError: {error.InnerErrorMessage}\n InnerException: {error.InnerExceptionMessage}");
+                            throw new RequestException($"{ErrorCode.ErrorCodeName(error.ErrorCode)}\n InnerError: {error.InnerErrorMessage}\n InnerException: {error.InnerExceptionMessage}")
+                            {
+                                ErrorCode = error.ErrorCode
+                            };
                         default:
                             throw new RequestException($"{ErrorCode.ErrorCodeName(error.ErrorCode)}\n InnerError: {error.InnerErrorMessage}\n InnerException: {error.InnerExceptionMessage}")
                             {
