@@ -772,9 +772,9 @@ public static class Mapper
                             Longitude = lat
                         });
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        throw new Exception("Error with item.Point single coord(Point.coordinates): " + ex.Message);
+                        continue;
                     }
 
                     placemarks.Add(placemarkItem);
@@ -798,9 +798,9 @@ public static class Mapper
                         }
                         placemarks.Add(placemarkItem);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        throw new Exception("Error with item.Point multiple coords (LineString.coordinates): " + ex.Message);
+                        continue;
                     }
                     
                 }
