@@ -40,7 +40,7 @@ namespace ObveDex.Core
             // The value goes through its text into decimal so the digits shown are what gets
             // rounded. As a double, 2.675 lies just below 2.675 and would round to 2.67, but as a
             // decimal it gives 2.68. Text that decimal cannot parse, such as NaN, yields 0.
-            return decimal.TryParse(value.ToString(), out var result) ? (double)Math.Round(result, decimals, MidpointRounding.AwayFromZero) : (double)decimal.Zero;
+            return decimal.TryParse(value.ToString(), NumberStyles.Float, CultureInfo.CurrentCulture, out var result) ? (double)Math.Round(result, decimals, MidpointRounding.AwayFromZero) : (double)decimal.Zero;
         }
     }
 
