@@ -13,6 +13,8 @@ public class Debouncer
     private Timer _timer;
     private Action _action;
     private double _interval;
+    private readonly object _lock = new object();
+    private DateTime _lastCall;
 
     public Debouncer(double intervalMilliseconds)
     {
@@ -23,16 +25,28 @@ public class Debouncer
 
     public void Debounce(Action action)
     {
-        _action = action;
-        _timer.Stop();
-        _timer.Start();
+        lock (_lock)
+        {
+            _action = action;
+            _lastCall = DateTime.Now;
+            _timer.Stop();
+            _timer.Start();
+        }
     }
 
     private void OnElapsed(object sender, ElapsedEventArgs e)
     {
         // Stopping the repeating timer makes it fire once per burst; the action runs on a timer
         // thread, not on the caller's thread.
-        _timer.Stop();
-        _action();
+        Action action;
+        lock (_lock)
+        {
+            if (_action == null || (e.SignalTime - _lastCall).TotalMilliseconds < _interval)
+                return;
+            _timer.Stop();
+            action = _action;
+            _action = null;
+        }
+        action();
     }
 }
