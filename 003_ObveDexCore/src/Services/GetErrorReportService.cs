@@ -92,6 +92,7 @@ public class GetErrorReportService : BaseService, IGetErrorReportService
         catch (Exception ex)
         {
             ex.Print();
+            throw;
         }
     }
 
@@ -132,6 +133,7 @@ public class GetErrorReportService : BaseService, IGetErrorReportService
         catch (Exception ex)
         {
             ex.Print();
+            throw;
         }
     }
 
@@ -155,6 +157,7 @@ public class GetErrorReportService : BaseService, IGetErrorReportService
         catch (Exception ex)
         {
             ex.Print();
+            throw;
         }
     }
 
