@@ -67,7 +67,7 @@ public class MonitorService(ISubscriptionService subscriptionService, IHttpClien
 						monitorList.Add(new MonitorItem
 						{
 							Name = subscriptionItem.DisplayName,
-							CanHaveMonitor = subscriptionItem.IsLocalNetArea,
+							CanHaveMonitor = subscriptionItem.IsLocalNetArea && subscriptionItem.Services.Any(x => x.ServiceType.Equals(ServiceType.El) && (x.IsHourMeasured || x.ShowDay)),
 							Active = false,
 							SavedId = -1,
 							LowerLimit = null,
