@@ -100,7 +100,7 @@ namespace ObveDex.Core.Services
                 var param = new { Token = token, AutostartToken = autostartToken, BankIdOrderRef = bankIdOrderRef, Time = responseDate, InfoText = "Sign Kundapp", SignText = signText };
                 var result = new BankIdSignStatusDto();
 
-                result = await MakeRequestAsync<BankIdSignStatusDto>(GetUrl("/sign/completesignwithbankidv3"), HttpMethod.Post, param);
+                result = await MakeRequestAsync<BankIdSignStatusDto>(GetUrl("/sign/completesignwithbankidv3"), HttpMethod.Post, param, cancellationToken: CancellationTokenSource);
                 return result;
             }
             catch (WebException ex)
