@@ -163,7 +163,7 @@ namespace ObveDex.Core.Services
             {
                 token = token,
                 manufacturerId = manufacturerId,
-                subscriptionno = serviceItems.FirstOrDefault().SubscriptionNr
+                subscriptionno = serviceItems.FirstOrDefault()?.SubscriptionNr
             };
 
             var onboardingLink = await MakeRequestAsync<string>(GetUrl("/smartcontrol/onboardinglink"), HttpMethod.Post, credentials, ParseType.JSON);
@@ -178,7 +178,7 @@ namespace ObveDex.Core.Services
             var credentials = new
             {
                 token = token,
-                subscriptionno = serviceItems.FirstOrDefault().SubscriptionNr
+                subscriptionno = serviceItems.FirstOrDefault()?.SubscriptionNr
             };
 
             var deviceDtos = await MakeRequestAsync<List<DeviceDto>>(GetUrl("/smartcontrol/devicesv3"), HttpMethod.Post, credentials, ParseType.JSON);
