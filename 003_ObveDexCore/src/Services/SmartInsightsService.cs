@@ -204,7 +204,7 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
 
     public async Task SyncEnergyAdviceItemsAsync(string subscriptionNr)
     {
-        if (!_isFetchingEnergyAdviceItems)
+        if (!_isFetchingEnergyAdviceItems && subscriptionNr is not null)
         {
             var now = DateTime.UtcNow;
             var lastUpdate = _lastFetchEnergyAdviceItemsTimestampList.ContainsKey(subscriptionNr) ? _lastFetchEnergyAdviceItemsTimestampList[subscriptionNr] : default;
