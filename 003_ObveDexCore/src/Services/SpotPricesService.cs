@@ -28,7 +28,7 @@ public class SpotPricesService : BaseService, ISpotPricesService
 			"SE3" => localSpotPrices?.FirstOrDefault()?.LiSpotHoursEA3,
 			"SE4" => localSpotPrices?.FirstOrDefault()?.LiSpotHoursEA4,
 			_ => new List<SpotHourItem>()
-		};
+		} ?? new List<SpotHourItem>();
 	}
 
 	public async Task<List<NordPoolSpotPricesItem>> GetNordPoolSpotPricesAsync()
