@@ -96,6 +96,9 @@ namespace ObveDex.Core
                                                   ? optionItem.PossibleValues.Select(valueDto => new PossibleValueDto { Name = valueDto.Name, Type = valueDto.Type, Value = valueDto.Value }).ToList()
                                                   : new List<PossibleValueDto>();
 
+            List<DependentPropertyDto>? dependentProperties = optionItem.DependentProperties != null
+                                                  ? optionItem.DependentProperties.Select(dp => new DependentPropertyDto { Property = dp.Property, AcceptedValues = dp.AcceptedValues }).ToList() : null;
+
             return new HomeProfileOptionDto
             {
                 Name = optionItem.Name,
@@ -106,7 +109,8 @@ namespace ObveDex.Core
                 ValueString = optionItem.ValueString,
                 ValueStringMulti = optionItem.ValueStringMulti,
                 Limits = limits,
-                PossibleValues = possibleValues
+                PossibleValues = possibleValues,
+                DependentProperties = dependentProperties
             };
         }
 
