@@ -59,8 +59,6 @@ namespace ObveDex.Droid
 			Intent newIntent = null;
 			newIntent = Intent.CreateChooser(intent, "Välj app");
 
-			newIntent.SetAction(Intent.ActionView);
-			newIntent.SetDataAndType(uri, mimeTypeFromExtension);
 			newIntent.SetFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.NewTask);
 
 			// Starting fails when no installed app handles the MIME type; that case shows a toast

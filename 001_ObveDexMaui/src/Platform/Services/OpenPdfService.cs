@@ -52,8 +52,6 @@ namespace ObveDex.Maui.Platform.Services
             intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
 
             Intent chooserIntent = Intent.CreateChooser(intent, "Välj app");
-            chooserIntent.SetAction(Intent.ActionView);
-            chooserIntent.SetDataAndType(uri, mimeType);
             chooserIntent.SetFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
 
             try
