@@ -10,7 +10,7 @@ public class AppBaseViewModelTests
 {
     class RequestViewModel : BaseViewModel
     {
-        public Task<int> Run(Exception failure) => ExecuteRequestWithTryCatch<int>(() => throw failure, true);
+        public Task<int> Run(Exception failure, bool showAlert = true) => ExecuteRequestWithTryCatch<int>(() => throw failure, showAlert);
     }
 
     public static TheoryData<Exception, string, string, bool> Failures => new()
@@ -37,5 +37,21 @@ public class AppBaseViewModelTests
 
         Assert.Equal(title is null ? [] : [(title, message)], AppPlatformSetup.Alerts);
         Assert.Equal(logged, AppPlatformSetup.LoggedExceptions.Contains(failure));
+    }
+
+    [Fact]
+    public async Task A_request_made_without_alerts_shows_none_and_logs_what_is_not_cancelled()
+    {
+        AppPlatformSetup.Init();
+        AppPlatformSetup.CloseAlerts();
+        var offline = new ConnectionNotFoundException("offline");
+        var cancelled = new RequestException("stopped") { ErrorCode = ErrorCodeType.Cancelled };
+
+        await new RequestViewModel().Run(offline, false);
+        await new RequestViewModel().Run(cancelled, false);
+
+        Assert.Empty(AppPlatformSetup.Alerts);
+        Assert.Contains(offline, AppPlatformSetup.LoggedExceptions);
+        Assert.DoesNotContain(cancelled, AppPlatformSetup.LoggedExceptions);
     }
 }

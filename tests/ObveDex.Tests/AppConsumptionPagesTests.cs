@@ -80,6 +80,18 @@ public class AppConsumptionPagesTests
     }
 
     [Fact]
+    public void A_single_choice_with_nothing_chosen_stores_no_answer()
+    {
+        var option = Option(SIDataType.SingleSelect);
+        option.SelectedPropertyItem = -1;
+
+        option.UpdateValueCommand.Execute(option);
+
+        Assert.Null(option.ValueString);
+        Assert.True(option.IsMissingInput);
+    }
+
+    [Fact]
     public void Checking_options_of_a_multiple_choice_question_stores_their_values()
     {
         var option = Option(SIDataType.MultipleSelect);

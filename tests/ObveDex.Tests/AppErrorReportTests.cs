@@ -33,6 +33,7 @@ public class AppErrorReportTests
     public void Choosing_down_to_a_leaf_opens_its_form_and_undoing_steps_back_up_to_the_roots()
     {
         var vm = Load();
+        Assert.True(vm.IsOptionsVisible); // the grid's tree shows, though other places gave none
         var root = vm.InsideNetErrorOption;
         var facility = root.Options.Single();
 

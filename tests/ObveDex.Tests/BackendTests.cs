@@ -248,6 +248,7 @@ public class BackendTests(BackendFixture backend)
         Assert.Equal(7, alerts.Count); // every one of the last seven days is over 12 kWh
         Assert.All(alerts, x => Assert.True(x.Consumption > 12));
         Assert.Equal(80, (await monitors.LoadMonitorAsync(501)).Single().UpperLimit);
+        Assert.False((await monitors.GetMonitorsAsync()).Single(x => x.SubscriptionNr == "735999100000023456").CanHaveMonitor); // the cottage's meter is read monthly
         await Assert.ThrowsAsync<MonitorCannotBeSavedException>(() => monitors.SetMonitorAsync(new MonitorItem { SubscriptionNr = "735999100000023456", UpperLimit = 5, Active = true }));
     }
 

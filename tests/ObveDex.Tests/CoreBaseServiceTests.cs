@@ -112,6 +112,7 @@ public class CoreBaseServiceTests
     [InlineData(ErrorCodeType.SmartInsightsServerNotResponding, typeof(SmartInsightsServerNotRespondingException))]
     [InlineData(ErrorCodeType.SmartInsightsNotEnoughData, typeof(SmartInsightsErrorException))]
     [InlineData(ErrorCodeType.NotFound, typeof(RequestException))]
+    [InlineData(ErrorCodeType.BadRequest, typeof(RequestException))]
     public async Task ServerErrorCodesBecomeTheirExceptions(ErrorCodeType code, Type expected)
     {
         var service = new SettingService(CorePlatformSetup.Backend((_, _) => Error(code)));
