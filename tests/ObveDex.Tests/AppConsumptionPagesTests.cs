@@ -9,7 +9,7 @@ using ObveDex.Maui.ViewModels;
 
 namespace ObveDex.Tests;
 
-/// <summary>The consumption, graph, home-profile, energy-advice and spot-price pages (issue 6): their XAML with their view models, and the rules those view models rest on.</summary>
+/// <summary>The consumption, graph, home-profile, energy-advice and spot-price pages: their XAML with their view models, and the rules those view models rest on.</summary>
 public class AppConsumptionPagesTests
 {
     static readonly IHttpClientFactory Offline = CorePlatformSetup.Backend((_, _) => (HttpStatusCode.InternalServerError, "{}"));
