@@ -8,7 +8,7 @@ namespace ObveDex.Maui;
 // Base Class: ContentPageBase (ObveDex.Maui.Views)
 public partial class AgreementProposalsPage : ObveDex.Maui.Views.ContentPageBase
 {
-    private sealed partial class ck
+    private sealed partial class VatRowTemplate
     {
         internal object LoadDataTemplate()
         {

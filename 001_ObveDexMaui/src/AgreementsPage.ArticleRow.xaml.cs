@@ -2,9 +2,9 @@ namespace ObveDex.Maui;
 
 public partial class AgreementsPage
 {
-	private sealed partial class cp
+	private sealed partial class AgreementTemplates
 	{
-		internal sealed partial class cq
+		internal sealed partial class ArticleRowTemplate
 		{
 			internal object LoadDataTemplate()
 			{

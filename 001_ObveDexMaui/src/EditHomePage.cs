@@ -7,7 +7,7 @@ namespace ObveDex.Maui
 {
     public partial class EditHomePage : ObveDex.Maui.Views.ContentPageBase
     {
-        private sealed partial class dq
+        private sealed partial class WidgetRowTemplate
         {
             internal object LoadDataTemplate()
             {

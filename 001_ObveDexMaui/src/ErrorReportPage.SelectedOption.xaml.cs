@@ -11,7 +11,7 @@ namespace ObveDex.Maui;
 
 public partial class ErrorReportPage : Views.ContentPageBase
 {
-	private sealed partial class df
+	private sealed partial class SelectedOptionTemplate
 	{
 		internal object LoadDataTemplate()
 		{

@@ -8,7 +8,7 @@ public partial class ErrorReportPage : ContentPageBase
     public ErrorReportPage(ErrorReportViewModel viewModel)
     {
         InitializeComponent();
-        BindableLayout.SetItemTemplate(selectedOptions, new DataTemplate(new df { parentValues = new object[] { this } }.LoadDataTemplate));
+        BindableLayout.SetItemTemplate(selectedOptions, new DataTemplate(new SelectedOptionTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
         BindableLayout.SetItemTemplate(checkPoints, new DataTemplate(new CheckPointTemplate().LoadDataTemplate));
         BindableLayout.SetItemTemplate(otherPlaceOptions, CreateErrorOptionTemplate());
         var selector = (ErrorReportFormTemplateSelector)Resources["ErrorReportFormTemplateSelector"];
@@ -22,7 +22,7 @@ public partial class ErrorReportPage : ContentPageBase
         BindingContext = viewModel;
     }
 
-    private sealed partial class df
+    private sealed partial class SelectedOptionTemplate
     {
         internal object[] parentValues;
     }
