@@ -38,11 +38,12 @@ public class AppSmartControlTests
     public void The_first_change_after_the_page_shows_is_saved()
     {
         AppPlatformSetup.Init();
-        var vm = new SmartControlViewModel(AppServiceFake<ISmartControlService>.Create((_, _) => true, out var service), AppServiceFake<IHomePageService>.Create())
+        var vm = new SmartControlViewModel(AppServiceFake<ISmartControlService>.Create((method, _) =>
+            method == nameof(ISmartControlService.GetDeviceCostAndSavingsAsync) ? new DeviceCostAndSavingsItem() : true, out var service), AppServiceFake<IHomePageService>.Create())
         {
             CurrentDevice = Car(0),
         };
-        vm.OnAppearing();
+        vm.OnAppearing(); // also loads the day's cost a second later
 
         vm.CurrentDevice.Settings.MinimumCharge = new ChargeItemViewModel { Value = 60 }; // what the picker sets
         vm.SetDeviceSettingsCommand.Execute(vm);
