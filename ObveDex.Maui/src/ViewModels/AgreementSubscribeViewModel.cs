@@ -1587,12 +1587,11 @@ public class AgreementSubscribeViewModel : BaseViewModel
                 SignAgreementItem.SelectedProducts.Add(item.AddOnProductId);
             }
 
-            // Takes the first service of subscription type, with every service cast to
-            // SimpleServiceItem. If none matches, reading its fields below throws and the
-            // exception dialog is shown.
-            var subscriptionService = SelectedSubscription.Services.Where(s => ((SimpleServiceItem)s).SubscriptionType == SubscrType.EL).FirstOrDefault();
+            // Takes the first electricity service. If none matches, reading its fields below
+            // throws and the exception dialog is shown.
+            var subscriptionService = SelectedSubscription.Services.Where(s => s.SubscriptionType == SubscrType.EL).FirstOrDefault();
 
-            var result = await ExecuteRequestWithTryCatch(() => _signService.SignOfferAsync(((SimpleServiceItem)subscriptionService).SourceType, ((SimpleServiceItem)subscriptionService).Utility, ((SimpleServiceItem)subscriptionService).SubscriptionNr, SignAgreementItem));
+            var result = await ExecuteRequestWithTryCatch(() => _signService.SignOfferAsync(subscriptionService.SourceType, subscriptionService.Utility, subscriptionService.SubscriptionNr, SignAgreementItem));
 
             if (result == null)
             {

@@ -148,7 +148,7 @@ namespace ObveDex.Maui.ViewModels
                                         {
                                             var subscription = Subscriptions
                                                 ?.FirstOrDefault(x => x.Services.Any(a =>
-                                                    ((SimpleServiceItem)a).SubscriptionNr.Equals(id)));
+                                                    a.SubscriptionNr.Equals(id)));
                                             if (subscription != null)
                                             {
                                                 SubscriptionService.SetCurrentSubscription(subscription);
@@ -265,7 +265,7 @@ namespace ObveDex.Maui.ViewModels
                     Preferences.Default.Remove("messageType");
                     Preferences.Default.Remove("notificationTapped");
                     var subscription = Subscriptions
-                        ?.FirstOrDefault(x => x.Services.Any(a => ((SimpleServiceItem)a).SubscriptionNr.Equals(id)));
+                        ?.FirstOrDefault(x => x.Services.Any(a => a.SubscriptionNr.Equals(id)));
                     if (subscription != null)
                     {
                         SubscriptionService.SetCurrentSubscription(subscription);
