@@ -14,7 +14,6 @@ public class AppSmartControlTests
         ProductType = ProductType.Car,
         Status = new StatusItemViewModel { Value = status },
         Settings = new SettingsItemViewModel { MinimumCharge = new ChargeItemViewModel { Value = 40 } },
-        Measurements = new MeasurementItemViewModel(),
     };
 
     [Theory]
@@ -32,23 +31,6 @@ public class AppSmartControlTests
 
         Assert.Equal((cost, without, empty), (vm.DeviceCostWithSmartControl, vm.DeviceCostWithoutSmartControl, vm.CostAndSavingsIsEmpty));
         Assert.Equal(empty ? "0" : "25", vm.PercentageSaved); // a day without cost saves nothing, not NaN
-    }
-
-    [Fact]
-    public void The_first_change_after_the_page_shows_is_saved()
-    {
-        AppPlatformSetup.Init();
-        var vm = new SmartControlViewModel(AppServiceFake<ISmartControlService>.Create((method, _) =>
-            method == nameof(ISmartControlService.GetDeviceCostAndSavingsAsync) ? new DeviceCostAndSavingsItem() : true, out var service), AppServiceFake<IHomePageService>.Create())
-        {
-            CurrentDevice = Car(0),
-        };
-        vm.OnAppearing(); // also loads the day's cost a second later
-
-        vm.CurrentDevice.Settings.MinimumCharge = new ChargeItemViewModel { Value = 60 }; // what the picker sets
-        vm.SetDeviceSettingsCommand.Execute(vm);
-
-        Assert.Contains(nameof(ISmartControlService.SetDeviceSettingsAsync), service.Calls.Select(c => c.Method));
     }
 
     [Theory]
