@@ -41,7 +41,7 @@ public class Debouncer
         Action action;
         lock (_lock)
         {
-            if (_action == null || (e.SignalTime - _lastCall).TotalMilliseconds < _interval)
+            if (_action == null || e.SignalTime < _lastCall)
                 return;
             _timer.Stop();
             action = _action;
