@@ -5,6 +5,8 @@ using ObveDex.Core.Models.Enums;
 
 namespace ObveDex.Tests;
 
+/// <summary>The repositories are the app's own: these tests keep to keys and item types that the app does not store, so that
+/// they change none of its caches.</summary>
 public class CoreRepositoryTests
 {
     public CoreRepositoryTests() => CorePlatformSetup.Init();
@@ -22,27 +24,27 @@ public class CoreRepositoryTests
     [Fact]
     public async Task StoredValuesOutliveTheAppUntilTheyExpire()
     {
-        await StorageRepository.Current.SaveAsync("GraphSettings", DiagramType.Bar, -1);
-        await StorageRepository.Current.SaveAsync("serverdisturbances", new List<ServerDisturbanceItem> { new() }, TimeSpan.FromMinutes(20));
-        await StorageRepository.Current.SaveAsync("OperatingInfoItems", new List<OperatingInfoItem> { new() }, 0);
+        await StorageRepository.Current.SaveAsync("KeptSetting", DiagramType.Bar, -1);
+        await StorageRepository.Current.SaveAsync("KeptForMinutes", new List<ServerDisturbanceItem> { new() }, TimeSpan.FromMinutes(20));
+        await StorageRepository.Current.SaveAsync("Expired", new List<OperatingInfoItem> { new() }, 0);
 
         var restarted = new StorageRepository();
 
-        Assert.Equal(DiagramType.Bar, await restarted.LoadAsync<DiagramType>("GraphSettings"));
-        Assert.Single(await restarted.LoadAsync<List<ServerDisturbanceItem>>("serverdisturbances"));
-        Assert.Null(await restarted.LoadAsync<List<OperatingInfoItem>>("OperatingInfoItems"));
+        Assert.Equal(DiagramType.Bar, await restarted.LoadAsync<DiagramType>("KeptSetting"));
+        Assert.Single(await restarted.LoadAsync<List<ServerDisturbanceItem>>("KeptForMinutes"));
+        Assert.Null(await restarted.LoadAsync<List<OperatingInfoItem>>("Expired"));
     }
 
     [Fact]
     public async Task DeleteAllRemovesEveryListOfThatItem()
     {
-        await StorageRepository.Current.SaveAsync("MonitorTriggedItems", new List<MonitorTriggedItem> { new() { Id = "1" } }, 1);
-        await StorageRepository.Current.SaveAsync("AppVersionKey", "1.0");
+        await StorageRepository.Current.SaveAsync("Invoices", new List<InvoiceItem> { new() }, 1);
+        await StorageRepository.Current.SaveAsync("Version", "1.0");
 
-        await StorageRepository.Current.DeleteAllAsync<MonitorTriggedItem>();
+        await StorageRepository.Current.DeleteAllAsync<InvoiceItem>();
 
-        Assert.Null(await StorageRepository.Current.LoadAsync<List<MonitorTriggedItem>>("MonitorTriggedItems"));
-        Assert.Equal("1.0", await StorageRepository.Current.LoadAsync<string>("AppVersionKey"));
+        Assert.Null(await StorageRepository.Current.LoadAsync<List<InvoiceItem>>("Invoices"));
+        Assert.Equal("1.0", await StorageRepository.Current.LoadAsync<string>("Version"));
     }
 
     [Fact]
