@@ -13,8 +13,16 @@ using ObveDex.Core.Models.Enums;
 namespace ObveDex.Tests;
 
 [Collection("Backend")]
-public class BackendTests(BackendFixture backend)
+public class BackendTests
 {
+    private readonly BackendFixture backend;
+
+    public BackendTests(BackendFixture backend)
+    {
+        AppPlatformSetup.WaitUntilQuiet(); // the loads that an app test of this collection set going share the app's database
+        this.backend = backend;
+    }
+
     private const string VillaEl = "735999100000012345";
 
     private async Task<List<SubscriptionItem>> LoginAsync(string username = "anna.lindqvist", string password = "Sommar2024")
