@@ -6,6 +6,8 @@ using LiveChartsCore.SkiaSharpView;
 using LiveChartsCore.SkiaSharpView.Drawing.Geometries;
 using ObveDex.Maui.Controls.Charts;
 using ObveDex.Maui.Helpers;
+using SkiaSharp;
+using SkiaSharp.Views.Maui;
 
 namespace ObveDex.Tests;
 
@@ -37,6 +39,27 @@ public class AppChartTests
         Assert.Equal(items[1].Point.X - items[0].Point.X, items[20].Point.X - items[19].Point.X, 3);
         Assert.Same(items[0], chart.CurrentChartItem);
         Assert.Same(items[0], selected.ChartValueItems.Single().ChartValueItem);
+    }
+
+    [Fact]
+    public void LineChart_draws_the_provisional_prices_as_a_dashed_line()
+    {
+        AppPlatformSetup.Init();
+        var items = Enumerable.Range(0, 24).Select(hour => new ChartValueItem { Date = DateTime.Today.AddHours(hour), Label = hour.ToString("00"), Tag = hour.ToString(), Value = hour + 1 }).ToList();
+        var chart = new LineChart { IsSpotChart = true, WidthRequest = 480, HeightRequest = 300 };
+        SKBitmap drawn = null;
+        chart.PaintSurface += (_, e) => { using var image = e.Surface.Snapshot(); drawn = SKBitmap.FromImage(image); };
+        chart.ChartEntries = new ObservableCollection<ChartItem>
+        {
+            new() { IsVisible = true, Items = items.Take(12).ToList(), Color = Colors.Green, FillColor = Colors.Green },
+            new() { IsVisible = true, Items = items.Skip(12).ToList(), Color = Colors.Green, FillColor = Colors.Green, UseDashedEffect = true },
+        };
+
+        var (from, to) = (items[20].Point, items[21].Point);
+        var line = Enumerable.Range((int)from.X + 1, (int)(to.X - from.X) - 2).Select(x => drawn.GetPixel(x, (int)Math.Round(from.Y))).ToList();
+        var dash = Colors.Green.ToSKColor();
+        Assert.Contains(dash, line);
+        Assert.Contains(line, pixel => pixel != dash); // a gap between two dashes
     }
 
     [Theory]

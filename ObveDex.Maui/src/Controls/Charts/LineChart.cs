@@ -378,6 +378,7 @@ public class LineChart : BaseChart
         DrawColumns(canvas, points, path, fillPath, chartBarColors);
         DrawGradientEffect(canvas, fillPath);
         DrawGraphLine(canvas, points, chartBarColors);
+        canvas.DrawPath(path, paint);
         DrawCurrentHourCircle(canvas, frame, chart, chartBarColors);
     }
 
