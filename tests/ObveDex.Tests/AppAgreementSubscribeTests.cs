@@ -27,7 +27,7 @@ public class AppAgreementSubscribeTests
             CurrentAgreement = new AgreementItemViewModel { Id = "A-5521" },
             SelectedProposal = new ProposalItemViewModel
             {
-                Title = "Fast pris 12 mån", ProductId = 42, OfferId = 8002, ProductLength = 12, IsFurtherMore = furtherMore, Period = "2025-02-01 - 2026-01-31",
+                Title = "Fast pris 12 mån", VariableCost = "89,50", MonthlyCost = "39", ProductId = 42, OfferId = 8002, ProductLength = 12, IsFurtherMore = furtherMore, Period = "2025-02-01 - 2026-01-31",
                 StartDate = First, StartDates = [First, Second], Articles = [],
                 VariableCostArticles = [new() { Name = "Rabatt", VatValue = "-2,00 ", IsDiscount = true }], MonthlyCostArticles = [],
                 Addons = [new() { AddOnProductId = 91, IsAddonSigned = true }, new() { AddOnProductId = 92 }],
@@ -47,6 +47,7 @@ public class AppAgreementSubscribeTests
         Assert.Equal((period, "2025-02-01", true, First), (viewModel.SelectedPeriod, viewModel.SelectedStartDateText, viewModel.HasMultipleStartDates, viewModel.SignAgreementItem.AgreementDate));
         Assert.Equal((true, "Rabatt", "-2,00 ", false), (viewModel.HasVariableCostDiscount, viewModel.VariableCostDiscountName, viewModel.VariableCostDiscountValue, viewModel.HasMonthlyCostDiscount));
         Assert.Equal([(true, false), (false, true)], viewModel.Addons.Select(a => (a.IsFirstAddedAddon, a.IsFirstNonAddedAddon)));
+        Assert.Equal(("Kilowattimmepris 89,50 öre per kilowattimme", "Månadsavgift 39 kronor per månad"), (viewModel.KilowattSubscribtionAccessibility, viewModel.MonthCostSubscribtionAccessibility));
     }
 
     [Fact]

@@ -476,7 +476,7 @@ public class AgreementSubscribeViewModel : BaseViewModel
     {
         get => 
         _selectedProposal != null
-        ? "Månadsavgift " + $"{_selectedProposal.VariableCost} kronor per månad"
+        ? "Månadsavgift " + $"{_selectedProposal.MonthlyCost} kronor per månad"
         : string.Empty;
     }
 
