@@ -64,9 +64,9 @@ namespace ObveDex.Maui.Platform.Services
                 filepath = CreateFile(paths);
             }
 
-            // File.Create truncates an existing file, so the returned stream always starts empty;
-            // the caller owns it and must dispose it.
-            return File.Create(filepath);
+            // The stream opens the file with its contents kept; the caller owns it and must
+            // dispose it.
+            return File.Open(filepath, FileMode.Open);
         }
 
         public IEnumerable<string> GetFiles(params string[] paths)
