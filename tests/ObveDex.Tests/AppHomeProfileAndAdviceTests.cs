@@ -25,10 +25,10 @@ public class AppHomeProfileAndAdviceTests
 
         Question("living_area").ValidateNumber.Value = "120";
         var house = Question("house_type");
-        foreach (var (choice, saunaShown) in new[] { (2, false), (1, true) }) // an apartment has no sauna question
+        foreach (var (question, choice, saunaShown) in new[] { (house, 2, false), (Question("building_period"), 1, false), (house, 1, true) }) // an apartment has no sauna question, whenever it was built
         {
-            house.SelectedPropertyItem = choice;
-            house.UpdateValueCommand.Execute(house);
+            question.SelectedPropertyItem = choice;
+            question.UpdateValueCommand.Execute(question);
             Assert.Equal(saunaShown, profile.HomeProfile.Extras.Single(x => x.Key == "sauna").IsVisible);
         }
         Question("heating_type_primary").SelectedValuesMultiPicker = [0, 1];

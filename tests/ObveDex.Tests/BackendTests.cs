@@ -292,7 +292,7 @@ public class BackendTests
         var insights = backend.Get<ISmartInsightsService>();
         var profile = await insights.GetHomeProfileAsync(villa.Services);
         Assert.Equal("house", profile.Properties.Single(x => x.Key == "house_type").ValueString);
-        Assert.Equal(73, await insights.CompletionHomeProfileAsync(villa.Services)); // 8 of 11 answered
+        Assert.Equal(75, await insights.CompletionHomeProfileAsync(villa.Services)); // 9 of 12 answered
 
         profile.Extras.Single(x => x.Key == "sauna").ValueString = "yes";
         await insights.UpdateHomeProfileAsync(villa.Services, profile);

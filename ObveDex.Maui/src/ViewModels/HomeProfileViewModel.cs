@@ -144,14 +144,14 @@ namespace ObveDex.Maui.ViewModels
                             .Any(x => (selectedItem.ValueString != null && x.AcceptedValues.Contains(selectedItem.ValueString)) ||
                                       (selectedItem.ValueStringMulti != null && selectedItem.ValueStringMulti.Any(val => x.AcceptedValues.Contains(val)))))
                         {
-                            item.IsVisible = false;
+                            item.IsVisible = true;
                         }
                         else
                         {
-                            item.IsVisible = true;
+                            item.IsVisible = false;
                         }
                     }
-                    else
+                    else if (!(item.DependentProperties?.Any() ?? false))
                     {
                         item.IsVisible = true;
                     }
