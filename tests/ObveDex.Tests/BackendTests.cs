@@ -45,6 +45,10 @@ public class BackendTests
     [Fact]
     public async Task LoginRenewsTheSessionAndLogoutEndsIt()
     {
+        var monitors = backend.Get<IMonitorService>();
+        await VillaAsync();
+        await monitors.GetMonitorsAsync();
+        Assert.NotEmpty(await monitors.LoadAllMonitorsAsync()); // the villa's monitor, stored
         var apartment = Assert.Single(await LoginAsync("erik.j", "Vinter2024"));
         Assert.Equal("Lägenhet Storgatan", apartment.Name);
         var token = await SecureRepository.Current.LoadAsync<string>("Token");
@@ -53,6 +57,7 @@ public class BackendTests
         Assert.True(await backend.Get<ILogoutService>().LogoutAsync());
 
         Assert.Null(await SecureRepository.Current.LoadAsync<string>("Token"));
+        Assert.Empty(await monitors.LoadAllMonitorsAsync()); // the next user's list is synced afresh
         await SecureRepository.Current.SaveAsync("Token", token);
         Assert.False(await backend.Get<IRefreshDstService>().TryRenewAsync());
     }

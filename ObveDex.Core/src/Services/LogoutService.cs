@@ -1,6 +1,6 @@
 /*
  * Signs out by asking the server to end the session, then erasing the stored token and
- * credentials, the user and subscription rows, and resetting the current subscription to the empty
+ * credentials, the user, subscription and monitor rows, and resetting the current subscription to the empty
  * one.
  */
 using System.Net.Http;
@@ -48,6 +48,7 @@ public class LogoutService : BaseService, ILogoutService
 
 			await DatabaseRepository.Current.ClearAsync<UserItem>();
 			await DatabaseRepository.Current.ClearAsync<SubscriptionItem>();
+			await DatabaseRepository.Current.ClearAsync<MonitorItem>();
 
 			subscriptionService.SetCurrentSubscription(SubscriptionService.EmptySubscription);
 
