@@ -562,7 +562,7 @@ JsonObject CompleteAnswers(JsonObject r)
     return Options().Where(o => Flag(o["IsRequired"])).All(o => answers[Str(o["Key"])] != null)
         ? answers : throw new ApiError(ApiError.SmartInsightsHomeProfileIncomplete, "The home profile lacks required answers");
 }
-// FromDate/ToDate come as the device's short date format.
+// FromDate/ToDate come as yyyy-MM-dd; other short date forms are read as well.
 DateTime ShortDate(JsonNode node) => new[] { CultureInfo.InvariantCulture, CultureInfo.GetCultureInfo("en-GB"), Sv, CultureInfo.CurrentCulture }
     .Select(c => DateTime.TryParse(Str(node), c, DateTimeStyles.None, out var d) ? d : (DateTime?)null).First(d => d.HasValue).Value.Date;
 

@@ -2,6 +2,7 @@
  * The core's services, registered as the app registers them, against the backend stand-in started
  * by BackendFixture; every expected value follows from stubs/Backend/data.json.
  */
+using System.Globalization;
 using System.Text;
 using ObveDex.Core;
 using ObveDex.Core.Exceptions;
@@ -293,6 +294,7 @@ public class BackendTests
     [Fact]
     public async Task SmartInsightsFollowTheHomeProfileAndTheReadings()
     {
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-GB"); // a phone whose short date puts the day first
         var villa = await VillaAsync();
         var insights = backend.Get<ISmartInsightsService>();
         var profile = await insights.GetHomeProfileAsync(villa.Services);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using ObveDex.Core.Interfaces.Services;
 using ObveDex.Core.Models.AppItems;
 using ObveDex.Core.Models.AppItems.SmartInsightsItems;
@@ -75,8 +76,8 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
         {
             Token = token,
             SubscriptionNr = serviceItems.FirstOrDefault(x => x.SubscriptionType.Equals(SubscrType.EL))?.SubscriptionNr,
-            FromDate = fromDate.ToShortDateString(),
-            ToDate = toDate.ToShortDateString(),
+            FromDate = fromDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ToDate = toDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
         };
 
         var categoriesDtos = await MakeRequestAsync<EnergyUsageCategoriesDto>(
@@ -102,8 +103,8 @@ public class SmartInsightsService : BaseService, ISmartInsightsService
         {
             Token = token,
             SubscriptionNr = serviceItems.FirstOrDefault(x => x.SubscriptionType.Equals(SubscrType.EL))?.SubscriptionNr,
-            FromDate = fromDate.ToShortDateString(),
-            ToDate = toDate.ToShortDateString(),
+            FromDate = fromDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            ToDate = toDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
         };
 
         var dto = await MakeRequestAsync<CompareForecastSimilarHomeDto>(
